@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace EasyAR
+{
+	public class ImageTrackerBehaviour : ImageTrackerBaseBehaviour
+	{
+		public Transform Parent;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace EasyAR
+{
+	/// <summary>
+	/// QRCodeScanner.
+	/// </summary>
+	public class QRCodeScannerBehaviour : QRCodeScannerBaseBehaviour
+	{
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+namespace ObvaZa
+{
+    /// <summary>
+    /// 考卷提交使用时间
+    /// </summary>
+    public class ExaminationTimeInfo : SoldeNo.SQLObject
+    {
+        public int TaskID;
+        public int Uid;
+        /// <summary>
+        /// Stored as int here, while TestAssessCommitData keeps UseTime as ulong.
+        /// </summary>
+        public int UseTime;
+        public float TotalScore;
+    }
+}

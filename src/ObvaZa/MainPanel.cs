@@ -1,0 +1,25 @@
+namespace ObvaZa
+{
+    using BralaDor;
+    using ObvaZa.XR.Data;
+    using UnityEngine;
+
+    /// <summary>
+    /// Base for main panels; all three hooks do nothing unless overridden.
+    /// </summary>
+    public class MainPanel : ViewPanel
+    {
+        public virtual void SetSelfMSG()
+        {
+           
+        }
+
+        public virtual void FlushData()
+        {
+        }
+
+        public virtual void FlushPanel()
+        {
+        }
+    }
+}

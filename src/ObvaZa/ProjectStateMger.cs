@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ObvaZa
+{
+    // 项目管理
+    public class ProjectStateMger : MonoBehaviour
+    {
+    }
+}

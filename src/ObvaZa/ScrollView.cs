@@ -1,0 +1,42 @@
+using BralaDor;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace ObvaZa
+{
+    public class ScrollView : ShareView
+    {
+        [ViewTreeField]
+        protected ScrollRect scrollRect;
+
+        public ScrollView(string name) : base(name)
+        {
+
+        }
+        /// <summary>
+        /// Returns at once when no ScrollRect is bound. The old position is read before the lerp
+        /// starts.
+        /// </summary>
+        public void Rescorll()
+        {
+            if (scrollRect == null)
+            {
+                return;
+            }
+
+            float old_value = scrollRect.verticalNormalizedPosition;
+
+            RabbitUtility.PlayLerp((value) =>
+            {
+            }, () =>
+            {
+            }, 9);
+        }
+
+        protected override void Initialize(GameObject go)
+        {
+            base.Initialize(go);
+        }
+    }
+}
