@@ -1,4 +1,5 @@
 using UnityEngine;
+using ObvaZa;
 
 public class ClickTest : MonoBehaviour {
     InlineText _text;

@@ -51,6 +51,7 @@ public class MovieInfo : SQLTable
     public string mgercontent;
     [DataType(SQLType.TEXT)]
     public string applytime;
+    public string timelong;
 
     /// <summary>
     /// ToMovieInfo does not set this. filename already holds the first file's MD5.

@@ -55,7 +55,7 @@ public class TextureModal : ViewItem
 	/// <summary>
 	/// 单个图片初始化
 	/// </summary>
-	public TextureModal(Image targetImage, DataModel data)
+	public TextureModal(Image targetImage, DataModel data = null)
 	{
 		this.targetImage = targetImage;
 		this.data = data;
@@ -67,7 +67,7 @@ public class TextureModal : ViewItem
 		this.data = data;
 	}
 
-	public TextureModal(Image[] images, int targetIndex, DataModel data)
+	public TextureModal(Image[] images, int targetIndex, DataModel data = null)
 	{
 		targetImages = images;
 		this.targetIndex = targetIndex;

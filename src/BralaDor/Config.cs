@@ -106,6 +106,14 @@ namespace BralaDor
             return string.Format(ServerUrl + Source + format, args);
         }
 
+        /// <summary>
+        /// A file in the server's storage folder, the one that holds the asset bundles and XML.
+        /// </summary>
+        public string GetStorageUrl(string format, params object[] args)
+        {
+            return string.Format(ServerUrl + ServerPath + "storage/walkclass/" + format, args);
+        }
+
         public string GetServerAssetBundleUrl()
         {
             return ServerUrl + ServerPath + "storage/walkclass/assetbundle" + "/";

@@ -10,7 +10,7 @@ namespace BralaDor
     /// <summary>
     /// 常用的验证方法
     /// </summary>
-    public sealed class RegexUtility
+    public static class RegexUtility
     {
         //Internet URL 
         public static bool IsInternetURL(string value)
@@ -56,7 +56,7 @@ namespace BralaDor
         /// </summary>
         /// <param name="value">验证的参数</param>
         /// <returns></returns>
-        public static bool IsPhoneNumber(string value)
+        public static bool IsPhoneNumber(this string value)
         {
             string MobliePhone_1 = @"^1[35789][01379]\d{8}$";
             Regex reg1 = new Regex(MobliePhone_1);
@@ -114,7 +114,7 @@ namespace BralaDor
         /// </summary>
         /// <param name="value">验证的参数</param>
         /// <returns></returns>
-        public static bool IsPassWord(string value)
+        public static bool IsPassWord(this string value)
         {
             Regex rx = new Regex(@"^[a-zA-Z]\w{5,17}$");
             return rx.IsMatch(value);
@@ -140,7 +140,7 @@ namespace BralaDor
             return t2;
         }
 
-        public static string MD5Encrypt32(string password)
+        public static string MD5Encrypt32(this string password)
         {
             MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
             byte[] bytValue, bytHash;

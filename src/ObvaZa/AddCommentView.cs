@@ -3,7 +3,6 @@ using BralaDor;
 using UnityEngine.UI;
 using RabbitSQLite;
 using System.Collections.Generic;
-using RabbitUtil;
 
 namespace ObvaZa
 {

@@ -39,7 +39,7 @@ namespace ObvaZa
             table.style = TableStyle.striped;
             // Rows and the select-all listener are set up in the Created callback, because the
             // table's rows only exist after it runs.
-            table.Created(content, () =>
+            table.Created(scrollRect.content, () =>
               {
                   table.Show();
                   table.CreateHtr();

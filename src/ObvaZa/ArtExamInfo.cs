@@ -1,6 +1,5 @@
 using BralaDor;
 using RabbitSQLite;
-using Rvc.SDK.AssetServer.Client;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

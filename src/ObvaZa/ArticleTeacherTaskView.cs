@@ -99,7 +99,7 @@ namespace ObvaZa
                         case 0:
                             // Cancelling the confirmation does nothing. Deleting only happens
                             // after the user confirms.
-                            ModalUtility.ImageModal("请确认删除任务！", default(Sprite), () =>
+                            ModalUtility.ImageModal("请确认删除任务！", null, () =>
                             {
                                 // The delete call takes an array of ids, so this one task is
                                 // wrapped in an array.

@@ -52,7 +52,7 @@ namespace ObvaZa {
                 SecondTypeBack();
             }
 
-            Title.BackClick();
+            ViewWrapper.Title.BackClick();
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 using BralaDor;
-using SoldeNo;
+using RabbitSQLite;
 namespace ObvaZa
 {
     /// <summary>

@@ -104,16 +104,16 @@ namespace ObvaZa {
                             Submit.interactable = true;
                             if (li != null) {
                                 ModalUtility.ImageModal("绑定成功", null, () => {
-                                    Title.BackClick();
+                                    ViewWrapper.Title.BackClick();
                                 }, () => {
-                                    Title.BackClick();
+                                    ViewWrapper.Title.BackClick();
                                 });
                             }
                             else {
                                 ModalUtility.ImageModal("绑定成功请点击确定初始化手机号登录密码，如果取消之后可使用验证码找回方式设置密码", null, () => {
                                     Controller.Call<Page>().ToSetpasswordView(this, DataModel.CreateDatas(newInfo));
                                 }, () => {
-                                    Title.BackClick();
+                                    ViewWrapper.Title.BackClick();
                                 });
                             }
                         }

@@ -3,13 +3,9 @@ using Newtonsoft.Json;
 using BralaDor;
 using RabbitSQLite;
 using RabbitSQLite.Rabbit;
-using ObvaZa.MobShareSDK;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.CloudAssemble.Application;
-using UnityEngine.CloudAssemble.Marker;
-using UnityEngine.CloudAssemble.MPU;
 using UnityEngine.UI;
 
 namespace ObvaZa

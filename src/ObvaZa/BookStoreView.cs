@@ -3,9 +3,6 @@ using BralaDor;
 using RabbitSQLite;
 using RabbitSQLite.Rabbit;
 using UnityEngine;
-using UnityEngine.CloudAssemble.Application;
-using UnityEngine.CloudAssemble.Marker;
-using UnityEngine.CloudAssemble.MPU;
 using UnityEngine.UI;
 
 namespace ObvaZa

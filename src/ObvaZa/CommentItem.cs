@@ -3,7 +3,6 @@ using RabbitSQLite;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using TexDrawLib;
 
 namespace ObvaZa
 {

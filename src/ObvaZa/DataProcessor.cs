@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using BralaDor;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

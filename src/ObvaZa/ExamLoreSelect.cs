@@ -1,6 +1,5 @@
 using BralaDor;
 using RabbitSQLite;
-using Rvc.SDK.AssetServer.Client;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,7 +60,7 @@ namespace ObvaZa {
             if (action != null) {
                 action(info.loreList);
             }
-            Title.BackClick();
+            ViewWrapper.Title.BackClick();
         }
 
         protected override void OnShowed() {

@@ -2,9 +2,6 @@ namespace ObvaZa
 {
     using Newtonsoft.Json;
     using BralaDor;
-    using ObvaZa.AR;
-    using ObvaZa.WeChat;
-    using ObvaZa.XR.Data;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -172,7 +169,7 @@ namespace ObvaZa
                             // Removes the cloned option template before the real options are
                             // added; the removal is immediate so it is gone before the new
                             // children are added.
-                            DestroyImmediate(content.GetChild(0).gameObject);
+                            GameObject.DestroyImmediate(content.GetChild(0).gameObject);
                             //添加选项
                             foreach (var opts in infos[i].Array)
                             {
@@ -217,7 +214,7 @@ namespace ObvaZa
                         }
                         // The template is destroyed only after every question has been cloned from
                         // it.
-                        DestroyImmediate(SubjectItem);
+                        GameObject.DestroyImmediate(SubjectItem);
 
                         // Deferred by a frame so the heights read below include the questions just
                         // added.
@@ -401,7 +398,7 @@ namespace ObvaZa
                             // The submit area is removed in review; the check also covers an
                             // object already destroyed.
                             if (submit)
-                                DestroyImmediate(submit.gameObject);
+                                GameObject.DestroyImmediate(submit.gameObject);
 
                         }
 

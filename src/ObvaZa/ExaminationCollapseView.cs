@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using BralaDor;
-using SoldeNo;
+using RabbitSQLite;
 using UnityEngine;
 using UnityEngine.UI;
 namespace ObvaZa
@@ -11,7 +11,7 @@ namespace ObvaZa
         [ViewField] RectTransform Selects;
         [ViewField] RectTransform Filter;
         [ViewField] RectTransform SourcePanel;
-        [ViewField]GarsaVex SourceCollapse;
+        [ViewField]Collapse SourceCollapse;
         [ViewField] SearchInputField SourceSearch;
         GameObject SourceItem;
         GameObject NodeItem;
@@ -285,7 +285,7 @@ namespace ObvaZa
             {
                 item.gameObject.SetActive(false);
             }
-            IxlaRa.WaitFrame(delegate ()
+            RabbitUtility.WaitFrame(delegate ()
             {
                 foreach (Transform item in this.SourceCollapse.content)
                 {

@@ -1,6 +1,6 @@
 using System.Linq;
 using BralaDor;
-using BralaDor.Config;
+using static BralaDor.Config;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,7 @@ namespace ObvaZa
     /// <summary>
     /// 考卷提交使用时间
     /// </summary>
-    public class ExaminationTimeInfo : SoldeNo.SQLObject
+    public class ExaminationTimeInfo : RabbitSQLite.SQLObject
     {
         public int TaskID;
         public int Uid;

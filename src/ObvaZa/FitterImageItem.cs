@@ -1,5 +1,5 @@
 using BralaDor;
-using BralaDor.Config;
+using static BralaDor.Config;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -91,7 +91,7 @@ namespace ObvaZa
                                 ModalUtility.NormalModal("上传头像失败！");
                                 Sure.interactable = true;
                             }
-                        }, local: false);
+                        }, isApk: false);
                     }
                     else
                     {

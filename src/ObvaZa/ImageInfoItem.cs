@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using BralaDor;
-using BralaDor.Config;
+using static BralaDor.Config;
 using RabbitSQLite;
 using System.Linq;
 

@@ -48,7 +48,7 @@ namespace ObvaZa
             {
                 // Once the view object is destroyed, the update stops before any of its components
                 // are touched.
-                if (!viewObject)
+                if (!ahp)
                 {
                     RabbitUtility.RemoveUpdate(action);
                     return;

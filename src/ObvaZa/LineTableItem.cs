@@ -37,7 +37,7 @@ namespace ObvaZa
         View parentView;
         bool haveValue;
 
-        public LineTableItem(View parentView, float v1, string title,string allLabel,string classLabel, float[] values, string str, int students, int num, bool isTest = false)
+        public LineTableItem(View parentView, float v1, string title,string allLabel,string classLabel, float[] values, string str, int students, int num = 0, bool isTest = false)
         {
             sliderValue = v1;
             this.title = title;

@@ -6,7 +6,6 @@ namespace ObvaZa
     using UnityEngine.UI;
     using BralaDor;
     using RabbitSQLite;
-    using RabbitNet;
     using UnityEngine.Events;
 
     public class LoadMovieView : ScrollView, IAutomationField

@@ -2,18 +2,12 @@ using System;
 using System.Collections.Generic;
 
 using RabbitSQLite;
-using RabbitVideo;
-using RabbitSystem;
-using RabbitNetwork;
 using BralaDor;
-using RabbitAI;
-using RabbitSocket;
 
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 
-using DG.Tweening;
 
 namespace ObvaZa
 {

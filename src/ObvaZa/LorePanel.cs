@@ -1,7 +1,6 @@
 namespace ObvaZa {
     using BralaDor;
     using RabbitSQLite;
-    using ObvaZa.UI;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -97,8 +96,8 @@ namespace ObvaZa {
 
         public override void SetTitle() {
             base.SetTitle();
-            base.ViewWrapper.Title.BackState(false);
-            TitleView mainTitle = base.ViewWrapper.Title;
+            ViewWrapper.Title.BackState(false);
+            TitleView mainTitle = ViewWrapper.Title;
             GameObject go = mainTitle.SetCustom(TitleCustom.Center, "ViewItem/NormalItem/SearchBtn");
             UnityUtility.SetClick(go.GetComponent<Button>(),
                 delegate (Button btn) {

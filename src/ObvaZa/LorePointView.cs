@@ -1,12 +1,8 @@
 using System.Collections.Generic;
 
 
-using RabbitNetwork;
 using RabbitSQLite;
-using RabbitSystem;
 using BralaDor;
-using RabbitAI;
-using RabbitSocket;
 
 using UnityEngine;
 using UnityEngine.UI;

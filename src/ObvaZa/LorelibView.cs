@@ -256,18 +256,18 @@ namespace ObvaZa
 
         void SwitchPanel(int value)
         {
-            switch ((SourceType)value)
+            switch ((EnumSourceType)value)
             {
-                case SourceType.Word:
+                case EnumSourceType.Word:
                     InitLoreLabel();
                     break;
-                case SourceType.Movie:
+                case EnumSourceType.Movie:
                     InitLoreMovie();
                     break;
-                case SourceType.Assess:
+                case EnumSourceType.Assess:
                     InitLoreAssess();
                     break;
-                case SourceType.Other:
+                case EnumSourceType.Other:
                     InitLoreOther();
                     // Other material reports no progress of its own, so in TaskLore it is scored
                     // as soon as it loads.
@@ -354,7 +354,7 @@ namespace ObvaZa
                     {
                         if (rd.Success())
                         {
-                            if (type == (int) SourceType.Movie)
+                            if (type == (int) EnumSourceType.Movie)
                             {
                                 if (moviePanel != null)
                                 {
@@ -519,7 +519,7 @@ namespace ObvaZa
                         movieShowed = true;
 
                         // 知识点 视频 没有数据 时 直接给分
-                        panelGetScore((int) SourceType.Movie, 1);
+                        panelGetScore((int) EnumSourceType.Movie, 1);
                     }
                 }
             });

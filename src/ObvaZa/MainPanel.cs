@@ -1,7 +1,6 @@
 namespace ObvaZa
 {
     using BralaDor;
-    using ObvaZa.XR.Data;
     using UnityEngine;
 
     /// <summary>

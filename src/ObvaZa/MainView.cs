@@ -67,7 +67,7 @@ namespace ObvaZa
 				}
 				
 				// The ad view is removed once this view has been created.
-				GameObject.DestroyImmediate((ViewWrapper.AD as ADView).gameObject);
+				GameObject.DestroyImmediate(ViewWrapper.AD.gameObject);
 			};
 		}
 

@@ -1,6 +1,5 @@
 using BralaDor;
 using RabbitSQLite;
-using RabbitUP;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RabbitBus;
 using BralaDor;
 using BralaDor.Hardware;
 using Newtonsoft.Json;

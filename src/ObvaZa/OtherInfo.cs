@@ -1,4 +1,3 @@
-using AR;
 using System;
 using RabbitSQLite;
 using UnityEngine;

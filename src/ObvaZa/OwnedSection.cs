@@ -1,7 +1,6 @@
 using BralaDor;
 using UnityEngine;
 using UnityEngine.UI;
-using RabbitPlugins;
 using UnityEngine.Events;
 
 namespace ObvaZa

@@ -1,6 +1,5 @@
 using BralaDor;
 using UnityEngine.UI;
-using RabbitPlugins;
 using UnityEngine;
 
 namespace ObvaZa

@@ -35,7 +35,7 @@ namespace ObvaZa
         /// Same steps as BackToWebView, but the title and state bar are left as they are. Returns
         /// the main view so the caller can work with it after navigating.
         /// </summary>
-        internal MainView BackToMainView(ShareView view, DataModel data)
+        internal MainView BackToMainView(ShareView view, DataModel data = null)
         {
             var mainView = ViewWrapper.Find<MainView>();
             view.LastView = mainView;
@@ -48,7 +48,7 @@ namespace ObvaZa
         /// Sets LastView and the title's back target to the login view, then navigates there.
         /// Nothing is done with the data.
         /// </summary>
-        internal void BackToLoginView(ShareView view, DataModel data)
+        internal void BackToLoginView(ShareView view, DataModel data = null)
         {
             var loginView = ViewWrapper.Find<LoginView>();
             view.LastView = loginView;
@@ -72,7 +72,7 @@ namespace ObvaZa
         /// Opens the login screen without data. Returns null if Show gives back something other
         /// than a LoginView.
         /// </summary>
-        internal LoginView ToLoginView(View view, DataModel data)
+        internal LoginView ToLoginView(View view = null, DataModel data = null)
         {
             var v = ViewWrapper.Show(typeof(LoginView));
             return v as LoginView;
@@ -87,14 +87,14 @@ namespace ObvaZa
         /// Returns the scanner view so the caller can work with it after it opens. The data is not
         /// passed on.
         /// </summary>
-        internal QRView ShowScan(View view, DataModel data)
+        internal QRView ShowScan(View view, DataModel data = null)
         {
             var q = ViewWrapper.Show(typeof(QRView));
             var qvv = q as QRView;
             return qvv;
         }
 
-        internal void ToFeedbackView(View view, DataModel data)
+        internal void ToFeedbackView(View view, DataModel data = null)
         {
             ViewWrapper.Show(typeof(FeedbackView));
         }
@@ -225,7 +225,7 @@ namespace ObvaZa
             ViewWrapper.Show(typeof(CreateClass));
         }
 
-        internal void ToPersonalData(ViewBase view, DataModel data)
+        internal void ToPersonalData(ViewBase view, DataModel data = null)
         {
             ViewWrapper.Show(typeof(PersonalData));
         }
@@ -245,7 +245,7 @@ namespace ObvaZa
             ViewWrapper.Show(typeof(RepasswordView));
         }
 
-        internal void ToSystemView(ViewBase view, DataModel data)
+        internal void ToSystemView(ViewBase view, DataModel data = null)
         {
             ViewWrapper.Show(typeof(SystemView));
         }
@@ -255,12 +255,12 @@ namespace ObvaZa
             ViewWrapper.Show(typeof(TaskTypeSysView));
         }
 
-        internal void ToAboutUs(ViewBase view, DataModel data)
+        internal void ToAboutUs(ViewBase view, DataModel data = null)
         {
             ViewWrapper.Show(typeof(AboutUs));
         }
 
-        internal void ToHelpService(ViewBase view, DataModel data)
+        internal void ToHelpService(ViewBase view, DataModel data = null)
         {
             ViewWrapper.Show(typeof(HelpService));
         }
@@ -326,7 +326,7 @@ namespace ObvaZa
             ViewWrapper.Show(typeof(SendTask), data);
         }
 
-        internal void ToMessageView(ViewBase view, DataModel data)
+        internal void ToMessageView(ViewBase view, DataModel data = null)
         {
             ViewWrapper.Show(typeof(MessageView));
         }
@@ -375,12 +375,12 @@ namespace ObvaZa
 
         }
 
-        internal void ToLearnRemenber(ViewBase view, DataModel data)
+        internal void ToLearnRemenber(ViewBase view, DataModel data = null)
         {
             ViewWrapper.Show(typeof(LearnRemenber));
         }
 
-        internal void ToNotebookView(ViewBase view, DataModel data)
+        internal void ToNotebookView(ViewBase view, DataModel data = null)
         {
             ViewWrapper.Show(typeof(NotebookView));
         }
@@ -391,7 +391,7 @@ namespace ObvaZa
 
         }
 
-        internal void ToWrongbookView(ViewBase view, DataModel data)
+        internal void ToWrongbookView(ViewBase view, DataModel data = null)
         {
             ViewWrapper.Show(typeof(WrongbookView));
         }
@@ -540,7 +540,7 @@ namespace ObvaZa
             ViewWrapper.Show(typeof(ModelView),data);
         }
 
-        internal void ToPayView(ViewBase view, DataModel data)
+        internal void ToPayView(ViewBase view, DataModel data = null)
         {
             ViewWrapper.Show(typeof(PayView));
         }
@@ -554,7 +554,7 @@ namespace ObvaZa
             return v as HeadIcoView;
         }
 
-        internal void ToMatchView(ViewBase view, DataModel data)
+        internal void ToMatchView(ViewBase view, DataModel data = null)
         {
             ViewWrapper.Show(typeof(MatchView));
         }

@@ -1,9 +1,7 @@
 using EasyAR;
 using Newtonsoft.Json;
-using RabbitData;
 using BralaDor;
 using RabbitSQLite;
-using ObvaZa.DataTypes;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -445,7 +443,7 @@ namespace ObvaZa
         /// action runs only after the sprite has been assigned. A cached file is never refreshed
         /// from the server.
         /// </summary>
-        public void GetUploadImage(string url, Image image, UnityAction action)
+        public void GetUploadImage(string url, Image image, UnityAction action = null)
         {            
             string localUrl = Application.persistentDataPath + "/upload/" + url;
             string netUrl = Config.config.ServerUrl + "upload/" + url;

@@ -34,7 +34,7 @@ namespace ObvaZa
 		/// The as cast leaves parentView null when the view is not a QRView, and the URL branch of
 		/// qrScanFinished uses it.
 		/// </summary>
-		public QRScan(View parentView, DataModel data)
+		public QRScan(View parentView, DataModel data = null)
 		{
 			this.parentView = parentView as QRView;
 			this.data = data;

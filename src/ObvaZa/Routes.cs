@@ -591,7 +591,7 @@ namespace ObvaZa
         /// <param name="cid"></param>
         /// <param name="uid"></param>
         /// <param name="action"></param>
-        public void ApplyClass(int cid, int uid, UnityAction<ResultData> action)
+        public void ApplyClass(int cid, int uid, UnityAction<ResultData> action = null)
         {
             WebGet(BralaDor.Config.config.GetServerUrl("applyclass/{0}/{1}", cid, uid), (json) =>
             {
@@ -1123,6 +1123,18 @@ namespace ObvaZa
                 VersionInfo result = BralaDor.RabbitJson.ConvertJson<VersionInfo>(json);
                 if (action != null)
                     action(result);
+            });
+        }
+
+        /// <summary>
+        /// The movies of one lore point.
+        /// </summary>
+        public void GetMovie(int tid, UnityAction<MovieInfo[]> action)
+        {
+            GetSourceInfo(tid, RequireSourceType.movie, (sources) =>
+            {
+                if (action != null)
+                    action(SourcesInfo.ToMovieInfoArray(sources));
             });
         }
 
@@ -2243,7 +2255,7 @@ namespace ObvaZa
 
         }
 
-        public void GiveDynamicInfo(DynamicInfo info, UnityAction<ResultData> result)
+        public void GiveDynamicInfo(DynamicInfo info, UnityAction<ResultData> result = null)
         {
 
             NameValueCollection collection = new NameValueCollection();

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using BralaDor;
-using BralaDor.UI;
 
 namespace ObvaZa
 {

@@ -9,6 +9,10 @@ namespace ObvaZa
     {
         [ViewTreeField]
         protected ScrollRect scrollRect;
+        // The views also name it aik, scroll and ViewPanel.
+        protected ScrollRect aik { get { return scrollRect; } }
+        protected ScrollRect scroll { get { return scrollRect; } }
+        protected ScrollRect ViewPanel { get { return scrollRect; } set { scrollRect = value; } }
 
         public ScrollView(string name) : base(name)
         {

@@ -7,7 +7,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using BralaDor;
 using RabbitSQLite;
-using BralaDor.UI;
 
 namespace ObvaZa
 {
@@ -96,7 +95,7 @@ namespace ObvaZa
         /// <param name="sourceTypes"></param>
         private void SetSourceType(SourceType[] sourceTypes)
         {
-            this.Controller.Call<Routes>().GetPercentage(datas =>
+            Controller.Call<Routes>().GetPercentage(datas =>
             {
                 pi = new PercentageInfo();
                 pi.array = datas;
@@ -126,7 +125,7 @@ namespace ObvaZa
         public override void LoadNormalData()
         {
             base.LoadNormalData();
-            this.Controller.Call<Routes>().GetSourceType((sourceTypes) =>
+            Controller.Call<Routes>().GetSourceType((sourceTypes) =>
             {
                 this.SetSourceType(sourceTypes);
             });

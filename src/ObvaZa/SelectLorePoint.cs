@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using BralaDor;
 using RabbitSQLite;
-using BralaDor.UI;
 
 namespace ObvaZa
 {

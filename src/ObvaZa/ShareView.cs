@@ -77,7 +77,7 @@ namespace ObvaZa
 		{
 			// Local mode and these four views are created directly. All others come from an asset
 			// bundle loaded by view name.
-			if (RabbitUtility.mode == Mode.Local) {
+			if (RabbitUtility.mode == ProjectMode.Local) {
 				base.Create (parent);
 				return;
 			}

@@ -1,5 +1,5 @@
 using BralaDor;
-using SoldeNo;
+using RabbitSQLite;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -45,7 +45,7 @@ namespace ObvaZa
                 Require.WebDownLoad(Config.SoueceType.movieIco, info.filename + ".png",
                     path =>
                     {
-                        IxlaRa.LoadTexture(path, tex =>
+                        RabbitUtility.LoadTexture(path, tex =>
                           {
                               Image.texture = tex;
                           });

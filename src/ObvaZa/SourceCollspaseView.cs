@@ -74,7 +74,7 @@ namespace ObvaZa
 
             CourseLabel.text = layer.name;
 
-            ViewPanel = BralaDor.UnityUtility.FindFree<ScrollRect>(mainPanel, "ViewPanel");
+            ViewPanel = BralaDor.UnityUtility.FindFree<ScrollRect>(ahp, "ViewPanel");
             SourceItem = ViewPanel.content.GetChild(0).gameObject;
             SourceItem.SetActive(false);
             NodeItem = BralaDor.UnityUtility.FindChild<RectTransform>(SourceItem, "Items").GetChild(0).gameObject;

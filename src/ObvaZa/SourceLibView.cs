@@ -55,7 +55,7 @@ namespace ObvaZa
                 viewPanel.SearchSource(SourceSearch.GetText());
             });
 
-            mainPanel.SetActive(true);
+            ahp.SetActive(true);
             NormalData nData = data.GetData<NormalData>();
             bool initart = false;
             if (nData != null)

@@ -1,5 +1,5 @@
 using BralaDor;
-using SoldeNo;
+using RabbitSQLite;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

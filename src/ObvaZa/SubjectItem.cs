@@ -1,5 +1,5 @@
 using BralaDor;
-using SoldeNo;
+using RabbitSQLite;
 using ObvaZa;
 using System;
 using System.Collections.Generic;
@@ -347,7 +347,7 @@ namespace BralaDor
 
         public RectTransform CreateHtr()
         {
-            var tr = IxlaRa.AddChild(thead.transform, _temphtr.gameObject);
+            var tr = RabbitUtility.AddChild(thead.transform, _temphtr.gameObject);
             tr.gameObject.SetActive(true);
 
 
@@ -365,7 +365,7 @@ namespace BralaDor
 
         public RectTransform CreateBtr()
         {
-            var tr = IxlaRa.AddChild(this.tbody.transform, this._tempbtr.gameObject);
+            var tr = RabbitUtility.AddChild(this.tbody.transform, this._tempbtr.gameObject);
             tr.gameObject.SetActive(true);
 
             // Adding the row to bodytrs is what lets SetStyle, GetCol and GetRow see it.

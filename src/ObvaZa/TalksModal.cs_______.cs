@@ -51,7 +51,7 @@ namespace ObvaZa
             // Input stays off while the panel grows and is turned back on when the animation ends.
             ahp.GetComponent<CanvasGroup>().interactable = false;
 
-            IxlaRa.PlayLerp(delegate (float value)
+            RabbitUtility.PlayLerp(delegate (float value)
             {
                 // The height goes from 100 at value 0 to screen height minus 100 at value 1. For
                 // example, a 1080 screen goes from 100 to 980.
@@ -70,7 +70,7 @@ namespace ObvaZa
             var size = ViewWrapper.GetCurrentSize();
             ahp.GetComponent<CanvasGroup>().interactable = false;
 
-            IxlaRa.PlayLerp(delegate (float value)
+            RabbitUtility.PlayLerp(delegate (float value)
             {
                 // This is the reverse of Show. It also fades the backdrop, and at the end it
                 // destroys the modal rather than just hiding it.

@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using UnityEngine.Events;
 using DlgMessage = BralaDor.ConfirmModal;
 using RabbitSQLite;
-using RabbitNetwork;
 using UnityEngine.UI;
 using UnityEngine;
 

@@ -25,7 +25,7 @@ public class TimePickerModal : ViewItem
 
 	public UnityAction<DateTime> onDateSelected;
 
-	public TimePickerModal(DateTime initTime, DataModel data)
+	public TimePickerModal(DateTime initTime, DataModel data = null)
 	{
 		this.data = data;
 		this.initTime = initTime;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using RabbitBus;
 using BralaDor;
 using BralaDor.Hardware;
 using Newtonsoft.Json;

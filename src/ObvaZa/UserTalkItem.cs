@@ -32,7 +32,7 @@ public class UserTalkItem : ViewItem
 
 	private static UnityAction btu;
 
-	public UserTalkItem(View parentView, DataModel data)
+	public UserTalkItem(View parentView, DataModel data = null)
 	{
 		this.parentView = parentView;
 		this.data = data;

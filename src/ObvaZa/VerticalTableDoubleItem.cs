@@ -2,11 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using BralaDor;
 using System.Collections.Generic;
-using LitJson;
 using System;
-using Automation;
 using UnityEngine.Events;
-using Shao;
 
 namespace ObvaZa
 {

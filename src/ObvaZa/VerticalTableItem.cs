@@ -2,11 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using BralaDor;
 using System.Collections.Generic;
-using LitJson;
 using System;
-using Automation;
 using UnityEngine.Events;
-using Shao;
 
 namespace ObvaZa
 {
@@ -202,7 +199,7 @@ namespace ObvaZa
                 Slider.FindFree<Text>().text = (textvalue * value).ToString();
             },null,9);
         }
-        public void SetValue(float slidervalue, List<SliderItemInfo> sii, VerticalTableType type, int maxUseTime)
+        public void SetValue(float slidervalue, List<SliderItemInfo> sii, VerticalTableType type, int maxUseTime = 0)
         {
             this.slidervalue = slidervalue;
             this.sii = sii;

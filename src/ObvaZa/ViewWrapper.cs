@@ -286,7 +286,7 @@ namespace ObvaZa
         /// <summary>
         /// 设置LOADING客户端状态
         /// </summary>
-        public static void LoadingState(bool state)
+        public static void LoadingState(bool state = false)
         {
 			// No-op while CloseLoadingState(true) is in effect.
 			if (closeState)

@@ -56,7 +56,7 @@ namespace ObvaZa
 
                     foreach (var item in totals.lst){
                         foreach (var item1 in item.lst){
-                            var obj = UnityUtility.AddChild(Content, CourseItem);
+                            var obj = UnityUtility.AddChild(scrollRect.content, CourseItem);
                             obj.SetActive(true);
                             obj.FindChild<Text>().text = item1.name;
                         

@@ -1,0 +1,7 @@
+/// <summary>
+/// What a dragged model is.
+/// </summary>
+public enum ModelType
+{
+    NormalModel,
+}

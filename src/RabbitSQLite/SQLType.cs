@@ -1,0 +1,12 @@
+namespace RabbitSQLite
+{
+    /// <summary>
+    /// Column affinity of a stored field.
+    /// </summary>
+    public enum SQLType
+    {
+        INTEGER,
+        REAL,
+        TEXT
+    }
+}
