@@ -10,6 +10,12 @@ namespace UnityEngine
 		internal GameObject m_GameObject;
 
 		public GameObject gameObject { get { return m_GameObject; } }
+
+		/// <summary>Called when the component is added to a blank placeholder, before Awake: it sets the
+		/// references a prefab would have set, to blank children named as in Unity's default controls.</summary>
+		internal virtual void OnPlaceholder() { }
+
+		internal RectTransform PlaceholderChild(string path) { return (RectTransform)m_GameObject.transform.Find(path); }
 		public Transform transform { get { return m_GameObject?.transform; } }
 		public override string name { get { return m_GameObject != null ? m_GameObject.name : base.name; } set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; } }
 		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }

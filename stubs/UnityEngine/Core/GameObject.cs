@@ -69,6 +69,7 @@ namespace UnityEngine
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			c.m_GameObject = this;
 			m_Components.Add(c);
+			if (isPlaceholder) c.OnPlaceholder();
 			if (activeInHierarchy) Lifecycle.AwakeAndEnable(c);
 			return c;
 		}

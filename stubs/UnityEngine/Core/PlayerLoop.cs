@@ -91,23 +91,34 @@ namespace UnityEngine
 				}
 		}
 
-		/// <summary>Runs frames of deltaTime until the given seconds of game time have passed.</summary>
+		/// <summary>Runs frames of deltaTime until the given seconds of game time have passed. Frames keep
+		/// pace with the wall clock, as on a device, so that web requests and other real work finish.</summary>
 		public static void RunFor(float seconds, float deltaTime = 1f / 30)
 		{
-			float end = Time.time + seconds;
-			do Frame(deltaTime); while (Time.time < end - 1e-5f);
+			float start = Time.time, end = start + seconds;
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			do { Frame(deltaTime); Pace(clock, Time.time - start); } while (Time.time < end - 1e-5f);
 		}
 
-		/// <summary>Runs frames until cond() is true (checked before each frame); false if maxSeconds of game time passed first.</summary>
+		/// <summary>Runs frames until cond() is true (checked before each frame); false if maxSeconds of game
+		/// time passed first. Frames keep pace with the wall clock.</summary>
 		public static bool RunUntil(Func<bool> cond, float maxSeconds = 10f, float deltaTime = 1f / 30)
 		{
-			float end = Time.time + maxSeconds;
+			float start = Time.time, end = start + maxSeconds;
+			var clock = System.Diagnostics.Stopwatch.StartNew();
 			while (!cond())
 			{
 				if (Time.time >= end - 1e-5f) return false;
 				Frame(deltaTime);
+				Pace(clock, Time.time - start);
 			}
 			return true;
+		}
+
+		static void Pace(System.Diagnostics.Stopwatch clock, float gameSeconds)
+		{
+			int ahead = (int)(gameSeconds * 1000 - clock.ElapsedMilliseconds);
+			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
 		}
 
 		/// <summary>Destroys every object and clears the engine's static state (time, input, pending work,

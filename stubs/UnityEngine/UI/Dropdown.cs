@@ -65,6 +65,7 @@ namespace UnityEngine.UI
 		/// <summary>The list shown on a tap (inactive in the prefab); it has a Toggle item with a DropdownItem.</summary>
 		public RectTransform template { get { return m_Template; } set { m_Template = value; } }
 		public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
+		internal override void OnPlaceholder() { base.OnPlaceholder(); m_CaptionText = PlaceholderChild("Label").GetComponent<Text>(); }
 		public Image captionImage { get { return m_CaptionImage; } set { m_CaptionImage = value; RefreshShownValue(); } }
 		public List<OptionData> options { get { return m_Options.options; } set { m_Options.options = value; RefreshShownValue(); } }
 		public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }

@@ -32,6 +32,7 @@ namespace UnityEngine.UI
 		[NonSerialized] bool m_HasFocus;
 
 		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
+		internal override void OnPlaceholder() { base.OnPlaceholder(); m_TextComponent = PlaceholderChild("Text").GetComponent<Text>(); m_Placeholder = PlaceholderChild("Placeholder").GetComponent<Text>(); }
 		public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; UpdateLabel(); } }
 		public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
 		public bool readOnly { get { return m_ReadOnly; } set { m_ReadOnly = value; } }

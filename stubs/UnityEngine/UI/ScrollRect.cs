@@ -26,6 +26,7 @@ namespace UnityEngine.UI
 		[SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+		internal override void OnPlaceholder() { base.OnPlaceholder(); m_Viewport = PlaceholderChild("Viewport"); m_Content = PlaceholderChild("Viewport/Content"); }
 		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
 		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
 		public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }

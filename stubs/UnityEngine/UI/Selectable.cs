@@ -45,6 +45,7 @@ namespace UnityEngine.UI
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 		public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
 		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
+		internal override void OnPlaceholder() { base.OnPlaceholder(); m_TargetGraphic = gameObject.GetComponent<Image>(); }
 		/// <summary>The target graphic as an Image.</summary>
 		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
@@ -122,6 +123,7 @@ namespace UnityEngine.UI
 		public ToggleTransition toggleTransition = ToggleTransition.Fade;
 		public Graphic graphic;
 		public ToggleEvent onValueChanged = new ToggleEvent();
+		internal override void OnPlaceholder() { base.OnPlaceholder(); graphic = PlaceholderChild("Background/Checkmark").GetComponent<Image>(); }
 
 		[SerializeField] ToggleGroup m_Group;
 		[SerializeField] bool m_IsOn;

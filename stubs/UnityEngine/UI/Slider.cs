@@ -22,6 +22,7 @@ namespace UnityEngine.UI
 		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
 		public RectTransform fillRect { get { return m_FillRect; } set { m_FillRect = value; UpdateVisuals(); } }
+		internal override void OnPlaceholder() { base.OnPlaceholder(); m_FillRect = PlaceholderChild("Fill Area/Fill"); m_HandleRect = PlaceholderChild("Handle Slide Area/Handle"); }
 		public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; UpdateVisuals(); } }
 		public Direction direction { get { return m_Direction; } set { m_Direction = value; UpdateVisuals(); } }
 		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); UpdateVisuals(); } }
