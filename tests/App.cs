@@ -22,6 +22,14 @@ namespace Tests
             PlayerLoop.Reset();
             DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "app-" + Guid.NewGuid().ToString("N"));
             Application.persistentDataPath = DataPath;
+            // A fresh process has no signed-in user: drop the one an earlier App left.
+            typeof(UserMger).GetField("ins", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            Request.Cookie = null;
+            // Nor a current view or loaded bundles (MainView adds its atlases once per process).
+            ViewWrapper.curView = null;
+            ViewWrapper.atlasABPool.Clear();
+            ViewWrapper.viewsABPool.Clear();
+            ViewWrapper.itemsABPool.Clear();
             Config.LoadConfig("Config");
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -48,6 +56,28 @@ namespace Tests
                 TouchScreen.Execute(line, output);
             }
             return output.ToString();
+        }
+
+        /// <summary>
+        /// Signs in as LoginView does: waits for the start to end (closing the first start's intro),
+        /// opens the login screen from MainView's Mine tab (its "请登录" name), types the phone and password into its
+        /// fields, taps its login button and waits until UserMger is signed in and the screen has
+        /// gone back. Throws when that does not happen within 10 seconds.
+        /// </summary>
+        public void LogIn(string phone, string password)
+        {
+            PlayerLoop.RunUntil(() => (ViewWrapper.curView is MainView || GameObject.Find("MainBigPage") != null) && !UserMger.Ins.doing, 10f);
+            if (!(ViewWrapper.curView is MainView))
+                Lines("click UI/Views/MainBigPage/Close");
+            if (!PlayerLoop.RunUntil(() => ViewWrapper.curView is MainView, 10f))
+                throw new InvalidOperationException("LogIn: the start did not reach MainView");
+            Lines("click UI/Views/MainView/Bottom/navTabs/Mine", "wait 0.5", "click UI/Views/MainView/ViewPanel/MinePanel/Name");
+            if (!Reach<LoginView>())
+                throw new InvalidOperationException("LogIn: LoginView did not open");
+            Lines("type UI/Views/LoginView/user " + phone, "type UI/Views/LoginView/pass " + password,
+                "click UI/Views/LoginView/login");
+            if (!PlayerLoop.RunUntil(() => UserMger.Ins.isLogin && !(ViewWrapper.curView is LoginView), 10f))
+                throw new InvalidOperationException("LogIn: " + phone + " was not signed in");
         }
 
         public void Dispose()

@@ -125,7 +125,10 @@ namespace BralaDor
                 if (++count >= frames)
                 {
                     RemoveUpdate(hook);
-                    action();
+                    if (action != null)
+                    {
+                        action();
+                    }
                 }
             });
         }

@@ -94,7 +94,7 @@ namespace BralaDor
         /// Breadth first, so the shallowest match wins; then parent.Find(name), which on a blank
         /// placeholder makes the child.
         /// </summary>
-        private static Transform FindDeep(Transform parent, string name)
+        internal static Transform FindDeep(Transform parent, string name)
         {
             var queue = new Queue<Transform>();
             queue.Enqueue(parent);

@@ -35,23 +35,23 @@ namespace BralaDor
                     if (viewField != null)
                     {
                         optional = viewField.BreakLink;
-                        child = Find(root.transform, field.Name);
+                        child = UnityUtility.FindDeep(root.transform, field.Name);
                     }
                     else if (treeField != null)
                     {
                         if (string.IsNullOrEmpty(treeField.Path))
                         {
-                            child = Find(root.transform, field.Name);
+                            child = UnityUtility.FindDeep(root.transform, field.Name);
                         }
                         else
                         {
                             Transform branch = root.transform.Find(treeField.Path);
-                            child = branch != null ? Find(branch, field.Name) : null;
+                            child = branch != null ? UnityUtility.FindDeep(branch, field.Name) : null;
                         }
                     }
                     else if (mainField != null && mainField.FindByName)
                     {
-                        child = Find(root.transform, field.Name);
+                        child = UnityUtility.FindDeep(root.transform, field.Name);
                     }
                     else
                     {
@@ -97,27 +97,6 @@ namespace BralaDor
             }
         }
 
-        /// <summary>
-        /// The nearest descendant of parent named name (breadth first), else parent.Find(name),
-        /// which on a blank placeholder makes the child.
-        /// </summary>
-        private static Transform Find(Transform parent, string name)
-        {
-            var queue = new Queue<Transform>();
-            queue.Enqueue(parent);
-            while (queue.Count > 0)
-            {
-                foreach (Transform child in queue.Dequeue())
-                {
-                    if (child.name == name)
-                    {
-                        return child;
-                    }
-                    queue.Enqueue(child);
-                }
-            }
-            return parent.Find(name);
-        }
     }
 
     /// <summary>

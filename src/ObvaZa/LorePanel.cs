@@ -385,7 +385,7 @@ namespace ObvaZa {
         }
 
         private void SetLocalBanners() {
-            Button[] bannerBtn = ADPanel_Content.GetComponentsInChildren<Button>();
+            Button[] bannerBtn = ADPanel_Content.GetComponentsInChildren<Button>(true);
             var mySize = ViewWrapper.GetCurrentSize().x;
             // Each banner is made exactly one screen wide, so one banner fills the viewport and
             // page n sits at -width × n.

@@ -2394,6 +2394,9 @@ namespace ObvaZa
         {
             WebGet(BralaDor.Config.config.GetServerUrl("lorelib/getcomment/{0}/{1}/{2}?page={3}", artId, type, page, page), (data) =>
               {
+                  ArticleCommentInfos result = BralaDor.RabbitJson.ConvertJson<ArticleCommentInfos>(data);
+                  if (action != null)
+                      action(result);
               });
         }
         public void GetArticleComment2(int cid, int page, UnityAction<ArticleCommentInfos> action)

@@ -92,6 +92,10 @@ namespace ObvaZa
                 SaveUser();
                 Controller.Call<Routes>().GetPercentage(datas => percentage = datas);
                 SourceSqlDataMger.Instance.LoadSchoolData(null);
+                // A sign-in that ends after the screen went back (QQ, WeChat, a new account) redraws the main tab.
+                MainView main = ViewWrapper.Find<MainView>();
+                if (main != null && main.GetCurrentPanel() is MainPanel panel)
+                    panel.FlushData();
                 Finish(true);
             });
         }

@@ -40,6 +40,15 @@ namespace PlatformServer
             FilesDir = filesDir ?? Path.Combine(dir, "files");
             StartRoutes.Add(this);
             FileRoutes.Add(this);
+            AccountRoutes.Add(this);
+            ClassRoutes.Add(this);
+            SystemRoutes.Add(this);
+            MatchRoutes.Add(this);
+            ExamRoutes.Add(this);
+            ChatRoutes.Add(this);
+            LibraryRoutes.Add(this);
+            TaskRoutes.Add(this);
+            ScanRoutes.Add(this);
         }
 
         /// <summary>Adds a GET route under ServerPath, e.g. Get("userinfo/{uid}", c => ...).</summary>

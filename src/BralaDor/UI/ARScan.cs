@@ -1,4 +1,5 @@
 using EasyAR;
+using ObvaZa;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -6,7 +7,7 @@ namespace BralaDor
 {
     /// <summary>
     /// The AR scan item: shows the AR camera, hands text the camera reads (QR codes) to textback,
-    /// and raises callbcak once it is shown.
+    /// and raises callbcak once it is shown. In QR mode the codes are read by a QRScan inside it.
     /// </summary>
     public class ARScan : ViewItem
     {
@@ -15,13 +16,19 @@ namespace BralaDor
         public UnityAction<string> textback;
         public UnityAction callbcak;
 
+        readonly View parentView;
+        bool qrMode;
+        QRScan qr;
+
         public ARScan(View parentView)
         {
+            this.parentView = parentView;
         }
 
         protected override void Initialize(GameObject go)
         {
             base.Initialize(go);
+            ApplyQR();
             foreach (HelloARTarget target in go.GetComponentsInChildren<HelloARTarget>(true))
                 target.scan = this;
             foreach (ARCameraBaseBehaviour camera in go.GetComponentsInChildren<ARCameraBaseBehaviour>(true))
@@ -41,11 +48,45 @@ namespace BralaDor
                 callbcak();
         }
 
-        /// <summary>Turns reading QR codes through the AR camera on or off.</summary>
+        /// <summary>
+        /// Turns reading QR codes on or off; before the item is built the mode waits for it. On,
+        /// a QRScan reads the camera's frames; its URLs go to textback when a caller wants them.
+        /// </summary>
         public void OpenQR(bool state)
         {
+            qrMode = state;
+            if (ahp != null)
+                ApplyQR();
+        }
+
+        void ApplyQR()
+        {
             foreach (QRCodeScannerBaseBehaviour scanner in ahp.GetComponentsInChildren<QRCodeScannerBaseBehaviour>(true))
-                scanner.enabled = state;
+                scanner.enabled = qrMode;
+            if (qrMode && qr == null)
+            {
+                QRScan scan = new QRScan(parentView);
+                qr = scan;
+                scan.Created(ahp.transform, () =>
+                {
+                    scan.Show();
+                    if (textback != null)
+                        scan.callback += text => textback(text);
+                });
+            }
+            else if (!qrMode && qr != null)
+            {
+                qr.Destroy();
+                qr = null;
+            }
+        }
+
+        public override void Destroy()
+        {
+            if (qr != null)
+                qr.Destroy();
+            qr = null;
+            base.Destroy();
         }
     }
 }

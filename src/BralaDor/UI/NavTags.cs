@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace BralaDor
 {
@@ -43,11 +44,14 @@ namespace BralaDor
 
         void Bind()
         {
+            // One tag stays on: tapping the selected tag does not switch it off.
+            ToggleGroup group = GetComponent<ToggleGroup>() ?? gameObject.AddComponent<ToggleGroup>();
             for (int i = 0; i < _items.Length; i++)
             {
                 NavTagsItem item = _items[i];
                 item.index = i;
                 item.owner = this;
+                item.toggle.group = group;
                 if (bound.Add(item))
                     item.toggle.onValueChanged.AddListener(on => Changed(item, on));
             }

@@ -7,7 +7,8 @@ namespace BralaDor
 {
     /// <summary>
     /// Dropdown whose opened list takes the height set by SetHeight, whose options can carry a
-    /// badge (child "MSG"), and that raises onDropDown with the list each time it opens.
+    /// badge (child "MSG"), and that raises onDropDown with the list each time it opens. It is used
+    /// as a menu: picking the option already selected raises onValueChanged again.
     /// </summary>
     public class RabbitDropdown : Dropdown
     {
@@ -54,6 +55,17 @@ namespace BralaDor
             Transform msg = item.transform.Find("MSG");
             if (msg != null)
                 msg.gameObject.SetActive(badges.Contains(itemCount));
+            // A pick of the option already selected (its item tapped off and on again) raises
+            // onValueChanged too, so a menu's entries can be picked again.
+            int index = itemCount;
+            bool tappedOff = false;
+            item.toggle.onValueChanged.AddListener(on =>
+            {
+                if (!on)
+                    tappedOff = true;
+                else if (tappedOff && index == value)
+                    onValueChanged.Invoke(index);
+            });
             itemCount++;
             return item;
         }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 
 namespace UnityEngine
@@ -84,10 +85,74 @@ namespace UnityEngine
 			}
 			if (result == null && systemTypeInstance != typeof(TextAsset))
 				result = Placeholders.Make(systemTypeInstance, Path.GetFileName(path));
+			if (result is GameObject go) BuildPrefab(go, Path.Combine(Folder, path + ".prefab"));
 			if (result != null) s_Loaded[key] = result;
 			return result;
 		}
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_Done = true }; }
+
+		/// <summary>A prefab file, Resources/NAME.prefab, is the plainest form of a missing prefab, made under the
+		/// blank placeholder one line at a time (# starts a comment): "path" makes that child, in order;
+		/// "path = text" also sets its Text; "path : Type" adds the component Type (by class name);
+		/// "path : Type.member = other" sets that component's member to the object, or its component of the
+		/// member's type, at the path other; a member of another type is set to the value other (a number,
+		/// a name, or numbers "x,y,..." for a struct such as Rect). Paths are from the prefab's root (empty
+		/// for the root itself); Type may be a full name, and "GameObject" is the object itself (e.g. a template
+		/// made inactive: "path : GameObject.active = false"). Everything else stays blank.</summary>
+		static void BuildPrefab(GameObject go, string file)
+		{
+			if (!File.Exists(file)) return;
+			foreach (var raw in File.ReadAllLines(file))
+			{
+				string line = raw.Trim();
+				if (line.Length == 0 || line.StartsWith("#")) continue;
+				line = " " + line + " "; // the root's lines start with " : ", a reference to it ends with " = "
+				int colon = line.IndexOf(" : ", StringComparison.Ordinal), eq = line.IndexOf(" = ", StringComparison.Ordinal);
+				string path = line.Substring(0, colon >= 0 ? colon : eq >= 0 ? eq : line.Length).Trim();
+				var child = path.Length == 0 ? go.transform : go.transform.Find(path);
+				if (colon < 0)
+				{
+					if (eq >= 0) child.GetComponent<UI.Text>().text = line.Substring(eq + 3, line.Length - eq - 4);
+					continue;
+				}
+				string spec = (eq > colon ? line.Substring(colon + 3, eq - colon - 3) : line.Substring(colon + 3)).Trim();
+				int dot = eq > colon ? spec.LastIndexOf('.') : -1;
+				var componentType = ComponentType(dot >= 0 ? spec.Substring(0, dot) : spec);
+				object component = componentType == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(componentType);
+				if (dot < 0) continue;
+				var member = component.GetType().GetMember(spec.Substring(dot + 1), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)[0];
+				Type type = member is FieldInfo f ? f.FieldType : ((PropertyInfo)member).PropertyType;
+				string otherPath = line.Substring(eq + 3).Trim();
+				object value;
+				if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+				{
+					var other = otherPath.Length == 0 ? go.transform : go.transform.Find(otherPath);
+					value = type == typeof(GameObject) ? other.gameObject : (object)other.gameObject.GetComponent(type);
+				}
+				else value = Value(type, otherPath);
+				if (member is FieldInfo field) field.SetValue(component, value);
+				else ((PropertyInfo)member).SetValue(component, value);
+			}
+		}
+
+		/// <summary>The value text names: a string, number, bool or enum as written, a struct from its numbers.</summary>
+		static object Value(Type type, string text)
+		{
+			var culture = System.Globalization.CultureInfo.InvariantCulture;
+			if (type == typeof(string)) return text;
+			if (type.IsEnum) return Enum.Parse(type, text);
+			if (type.IsPrimitive) return Convert.ChangeType(text, type, culture);
+			var numbers = Array.ConvertAll(text.Split(','), n => (object)float.Parse(n, culture));
+			return Activator.CreateInstance(type, numbers);
+		}
+
+		static Type ComponentType(string name)
+		{
+			foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+				foreach (var type in assembly.GetTypes())
+					if ((type.Name == name || type.FullName == name) && (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))) return type;
+			throw new ArgumentException("prefab file: no component type " + name);
+		}
 	}
 
 	public class AssetBundleCreateRequest : AsyncOperation

@@ -22,6 +22,7 @@ namespace UnityEngine
 	/// few frames run so the UI reacts. PATH is the hierarchy path under the canvas (the first root object
 	/// with a Canvas), with or without the canvas's own name first, e.g. <c>UI/Views/LoginView/login</c>;
 	/// failing that, its last segment names the first active object of that name in hierarchy order.
+	/// A segment <c>NAME[N]</c> names the N-th (from 0) active child of that name, for rows cloned from one template.
 	/// A PATH with spaces is written in double quotes.
 	/// </summary>
 	public static class TouchScreen
@@ -142,15 +143,39 @@ namespace UnityEngine
 			var canvas = Canvas();
 			if (canvas == null) { output.WriteLine("no canvas"); return null; }
 			if (path.Length == 0) { output.WriteLine("expected PATH"); return null; }
-			Transform t = canvas.transform.FindNoCreate(path);
-			if ((t == null || !t.gameObject.activeInHierarchy) && path.StartsWith(canvas.name + "/"))
-				t = canvas.transform.FindNoCreate(path.Substring(canvas.name.Length + 1));
+			Transform t = ActivePath(canvas.transform, path.Split('/'), 0);
+			if (t == null && path.StartsWith(canvas.name + "/"))
+				t = ActivePath(canvas.transform, path.Substring(canvas.name.Length + 1).Split('/'), 0);
 			if (t == null && path == canvas.name) t = canvas.transform;
 			if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 			string last = path.Substring(path.LastIndexOf('/') + 1);
 			var found = FindActive(canvas.transform, last);
 			if (found == null) output.WriteLine("no active object " + path);
 			return found;
+		}
+
+		/// <summary>The first path of active objects named by parts from t down, so hidden templates of the
+		/// same name are passed over.</summary>
+		static Transform ActivePath(Transform t, string[] parts, int i)
+		{
+			if (i == parts.Length) return t;
+			string name = parts[i];
+			int open = name.LastIndexOf('['), n, nth = -1;
+			if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out n))
+			{
+				name = name.Substring(0, open);
+				nth = n;
+			}
+			for (int c = 0; c < t.childCount; c++)
+			{
+				var child = t.GetChild(c);
+				if (child.gameObject.name != name || !child.gameObject.activeInHierarchy) continue;
+				if (nth > 0) { nth--; continue; }
+				if (nth == 0) return ActivePath(child, parts, i + 1);
+				var found = ActivePath(child, parts, i + 1);
+				if (found != null) return found;
+			}
+			return null;
 		}
 
 		static GameObject FindActive(Transform t, string name)

@@ -65,7 +65,16 @@ namespace UnityEngine.UI
 		/// <summary>The list shown on a tap (inactive in the prefab); it has a Toggle item with a DropdownItem.</summary>
 		public RectTransform template { get { return m_Template; } set { m_Template = value; } }
 		public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
-		internal override void OnPlaceholder() { base.OnPlaceholder(); m_CaptionText = PlaceholderChild("Label").GetComponent<Text>(); }
+		internal override void OnPlaceholder()
+		{
+			base.OnPlaceholder();
+			m_CaptionText = PlaceholderChild("Label").GetComponent<Text>();
+			// As Unity's default dropdown: an inactive Template whose Item is a Toggle with an Item Label.
+			PlaceholderChild("Template/Viewport/Content/Item/Item Label").GetComponent<Text>();
+			PlaceholderChild("Template/Viewport/Content/Item").GetComponent<Toggle>();
+			m_Template = PlaceholderChild("Template");
+			m_Template.gameObject.SetActive(false);
+		}
 		public Image captionImage { get { return m_CaptionImage; } set { m_CaptionImage = value; RefreshShownValue(); } }
 		public List<OptionData> options { get { return m_Options.options; } set { m_Options.options = value; RefreshShownValue(); } }
 		public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }

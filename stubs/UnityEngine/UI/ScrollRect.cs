@@ -26,7 +26,16 @@ namespace UnityEngine.UI
 		[SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-		internal override void OnPlaceholder() { base.OnPlaceholder(); m_Viewport = PlaceholderChild("Viewport"); m_Content = PlaceholderChild("Viewport/Content"); }
+		internal override void OnPlaceholder()
+		{
+			// As Unity's default Scroll View: the content is anchored to the viewport's top and pivots there.
+			base.OnPlaceholder();
+			m_Viewport = PlaceholderChild("Viewport");
+			m_Content = PlaceholderChild("Viewport/Content");
+			m_Content.anchorMin = new Vector2(0, 1);
+			m_Content.anchorMax = new Vector2(1, 1);
+			m_Content.pivot = new Vector2(0.5f, 1);
+		}
 		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
 		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
 		public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }

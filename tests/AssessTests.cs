@@ -1,0 +1,129 @@
+using System.Linq;
+using BralaDor;
+using Newtonsoft.Json.Linq;
+using ObvaZa;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Tests
+{
+    /// <summary>The assessment of a lore point in a task (AssessView, AssessPanel, AssessScoreModal) and the wrong answers it keeps (WrongAssessView).</summary>
+    public class AssessTests
+    {
+        readonly ITestOutputHelper output;
+        public AssessTests(ITestOutputHelper output) { this.output = output; }
+
+        /// <summary>Task 8 of teacher 1 (type 2: the quiz is the whole lore point) on Slab formwork, sent to student 2.</summary>
+        static void Seed(PlatformServer.Server s)
+        {
+            s.Store.Add("tasks", JObject.Parse(@"{""ID"": 8, ""TaskID"": 8, ""Tid"": 1, ""TeacherName"": ""Li Ming"", ""TaskName"": ""Slab quiz"", ""TaskType"": 2,
+                ""DataSourceID"": 1, ""LorePointIDs"": [1001], ""StartTime"": """", ""EndTime"": """", ""CreateTime"": ""2024-10-01 09:00:00""}"));
+            s.Store.Add("usertasks", new JObject { ["TaskID"] = 8, ["Cid"] = 11, ["Uid"] = 2 });
+        }
+
+        /// <summary>Signs the student in and opens the quiz of Slab formwork in task 8 as the task's lore page does for a type 2 task.</summary>
+        static void OpenQuiz(App app)
+        {
+            app.LogIn("13900000002", "student123");
+            var task = RabbitJson.ConvertJson<TaskInfo>(app.Server.Store.FindById("tasks", 8).ToString());
+            task.Cid = 11;
+            var rates = new PercentageInfo { array = RabbitJson.ConvertJson<PercentageInfo[]>(new JArray(app.Server.Store.Table("percentages")).ToString()) };
+            rates.Apply(task.TaskType);
+            var source = new SourceInfo { tid = 1001, select = SelectSourceType.TaskLore };
+            ViewWrapper.Show(typeof(AssessView), DataModel.CreateDatas(new LayerInfo { Name = "Formwork", SmallName = "Slab formwork" }, source, task, rates));
+            Assert.True(app.Reach<AssessView>());
+            PlayerLoop.RunFor(1);
+        }
+
+        /// <summary>
+        /// Taps the active option whose label reads text (the questions are clones of one template,
+        /// so a path cannot tell them apart). As Unity's event system does for a tap, an exception
+        /// of a handler is logged: a multiple choice option's handler reads its null group.
+        /// </summary>
+        static void Pick(string text)
+        {
+            var label = Object.FindObjectsOfType<Text>().First(t => t.text == text && t.gameObject.activeInHierarchy);
+            try { label.GetComponentInParent<Toggle>().isOn = true; }
+            catch (System.NullReferenceException e) { Debug.LogException(e); }
+            PlayerLoop.Frame();
+        }
+
+        const string Submit = "click UI/Views/AssessView/Content/AssessPanel/Contents/Viewport/Content/Subject/submit/Button";
+
+        [Fact]
+        public void StudentTakesTheQuizOfALorePointAndTheScoreIsKept()
+        {
+            using (var app = new App(Seed))
+            {
+                OpenQuiz(app);
+                // Question 3 (single, A right) answered right, question 4 (multi, A and C right) with A only: half of 10.
+                Pick("A.Props and bearers");
+                Pick("A.Clean");
+                string dump = app.Lines(Submit, "wait 2", "dump");
+                Assert.Contains("totalScore  text=\"<size=60>5.0</size>", dump);
+                Assert.Contains("总分10 准确率50%", dump);
+                var kept = app.Server.Store.Table("sourcescores").Single(r => (int)r["TaskID"] == 8 && (int)r["Uid"] == 2);
+                Assert.Equal(5f, (float)kept["Score"]);
+                Assert.Equal(7, (int)kept["SourceTypeID"]);
+                Assert.Equal(new[] { 0 }, kept["Answers"].First(a => (int)a["AssessID"] == 4)["Numbers"].ToObject<int[]>());
+            }
+        }
+
+        [Fact]
+        public void AWrongAnswerGoesToTheWrongBookWhereItIsAnsweredAgain()
+        {
+            using (var app = new App(Seed))
+            {
+                OpenQuiz(app);
+                Pick("A.Props and bearers");
+                Pick("A.Clean");
+                app.Lines(Submit, "wait 2", "click UI/AssessScoreModal/Close", "wait 1", "back", "wait 2");
+                Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is MainView, 10f));
+                app.Lines("click UI/Views/MainView/Bottom/navTabs/Mine", "wait 1", "click WrongBtn", "wait 1");
+                Assert.True(app.Reach<WrongbookView>());
+                app.Lines("click UI/Views/WrongbookView/scrollRect/Viewport/Content/CourseItem", "wait 1");
+                Assert.True(app.Reach<WrongAssessView>());
+                Pick("A.Clean");
+                Pick("C.Oiled");
+                string dump = app.Lines("click UI/Views/WrongAssessView/Contents/Viewport/Content/SubjectItem/submit", "dump");
+                output.WriteLine(dump);
+                Assert.DoesNotContain("Props and bearers", dump);
+                Assert.Contains("我的答案：A,C</color>     <color=#3E963F>正确答案：A,C", dump);
+                Assert.Contains("StateFalse  isOn=true", dump);
+            }
+        }
+
+        [Fact]
+        public void ALowerQuizScoreThanTheKeptOneIsShownButNotSent()
+        {
+            using (var app = new App(s =>
+            {
+                Seed(s);
+                s.Store.Add("sourcescores", JObject.Parse(@"{""Uid"": 2, ""TaskID"": 8, ""LorePointID"": 1001, ""SourceTypeID"": 7, ""Score"": 10}"));
+            }))
+            {
+                OpenQuiz(app);
+                Pick("B.The rebar");
+                string dump = app.Lines(Submit, "wait 2", "dump");
+                Assert.Contains("总分10 准确率0%", dump);
+                Assert.Equal(10f, (float)app.Server.Store.Table("sourcescores").Single()["Score"]);
+            }
+        }
+
+        [Fact]
+        public void AQuizOfATaskNotSentToTheStudentIsRefused()
+        {
+            using (var app = new App(Seed))
+            {
+                app.Server.Store.Table("usertasks").Clear();
+                OpenQuiz(app);
+                Pick("A.Props and bearers");
+                string dump = app.Lines(Submit, "wait 2", "dump");
+                Assert.Contains("提交失败，请重试。", dump);
+                Assert.Empty(app.Server.Store.Table("sourcescores"));
+            }
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System.Linq;
+using BralaDor;
+using Newtonsoft.Json.Linq;
+using ObvaZa;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Tests
+{
+    public class ExamTests
+    {
+        readonly ITestOutputHelper output;
+        public ExamTests(ITestOutputHelper output) { this.output = output; }
+
+        /// <summary>An examination task of teacher 1 with bank questions 1 (single, 10) and 4 (multi, 20), no time limit.</summary>
+        static void SeedExam(PlatformServer.Server s)
+        {
+            s.Store.Add("tasks", JObject.Parse(@"{""ID"": 50, ""TaskID"": 50, ""TaskType"": 6, ""DataSourceID"": 1, ""TaskName"": ""Formwork quiz"",
+                ""Tid"": 1, ""Cid"": 11, ""ClassName"": ""Class 11"", ""TeacherName"": ""Li Ming"", ""StartTime"": """", ""EndTime"": """",
+                ""CreateTime"": ""2024-10-01 09:00:00"", ""TotalScore"": 30, ""LorePointIDs"": [41, 1001],
+                ""AssessInfos"": [{""AssessID"": 1, ""TypeID"": 1, ""LoreID"": 41, ""Score"": 10}, {""AssessID"": 4, ""TypeID"": 2, ""LoreID"": 1001, ""Score"": 20}]}"));
+            s.Store.Add("usertasks", new JObject { ["TaskID"] = 50, ["Cid"] = 11, ["Uid"] = 2 });
+        }
+
+        static TaskInfo Task50(App app)
+        {
+            return BralaDor.RabbitJson.ConvertJson<TaskInfo>(app.Server.Store.Table("tasks").First(t => (int)t["TaskID"] == 50).ToString());
+        }
+
+        /// <summary>Signs the student in and opens the exam as TaskItem does, then its answer view with Start.</summary>
+        static void OpenExam(App app)
+        {
+            app.LogIn("13900000002", "student123");
+            ViewWrapper.Show(typeof(ExaminationDetails), DataModel.CreateDatas(Task50(app)));
+            Assert.True(app.Reach<ExaminationDetails>());
+            app.Lines("click UI/Views/ExaminationDetails/Start", "wait 3");
+            Assert.True(app.Reach<ExaminationAnswerView>());
+        }
+
+        const string FirstOptionOfFirstQuestion = "toggle UI/Views/ExaminationAnswerView/Contents/Viewport/Content/Subject/content/options/0";
+        const string Commit = "click UI/Views/ExaminationAnswerView/Bottom/Content/CommitButton";
+
+        [Fact]
+        public void AStudentAnswersAnExamAndGetsTheScoreOfTheRightAnswers()
+        {
+            using (var app = new App(SeedExam))
+            {
+                OpenExam(app);
+                string dump = app.Lines(FirstOptionOfFirstQuestion, Commit, "wait 1", "click UI/ImageModal/sure", "wait 2", "dump");
+                output.WriteLine(dump);
+                // Question 1 (10) answered right, question 4 (20) left open: 10 of 30.
+                Assert.Contains("totalScore  text=\"<size=60>10.0</size>", dump);
+                Assert.Contains("总分30", dump);
+                var kept = app.Server.Store.Table("testresults").Single(r => (int)r["TaskID"] == 50 && (int)r["Uid"] == 2);
+                Assert.Equal(10f, (float)kept["TotalScore"]);
+                Assert.Equal(new[] { 0 }, kept["assess"].First(a => (int)a["AssessID"] == 1)["Numbers"].ToObject<int[]>());
+            }
+        }
+
+        [Fact]
+        public void ALowerScoreThanTheKeptOneIsShownButNotSent()
+        {
+            using (var app = new App(s =>
+            {
+                SeedExam(s);
+                s.Store.Add("testresults", JObject.Parse(@"{""TaskID"": 50, ""Uid"": 2, ""UseTime"": 60, ""TotalScore"": 30, ""assess"": []}"));
+            }))
+            {
+                OpenExam(app);
+                string dump = app.Lines(Commit, "wait 1", "click UI/ImageModal/sure", "wait 2", "dump");
+                Assert.Contains("ExaminationScoreModal", dump);
+                Assert.Equal(30f, (float)app.Server.Store.Table("testresults").Single(r => (int)r["TaskID"] == 50)["TotalScore"]);
+            }
+        }
+
+        [Fact]
+        public void AnAnswerToATaskTheServerNoLongerHasIsRefused()
+        {
+            using (var app = new App(SeedExam))
+            {
+                OpenExam(app);
+                app.Server.Store.Table("tasks").RemoveAll(t => (int)t["TaskID"] == 50);
+                string dump = app.Lines(FirstOptionOfFirstQuestion, Commit, "wait 1", "click UI/ImageModal/sure", "wait 2", "dump");
+                Assert.Contains("提交失败，请重试。", dump);
+                Assert.Empty(app.Server.Store.Table("testresults"));
+            }
+        }
+    }
+}

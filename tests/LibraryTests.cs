@@ -1,0 +1,206 @@
+using System.Linq;
+using BralaDor;
+using ObvaZa;
+using UnityEngine;
+using UnityEngine.UI;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    public class LibraryTests
+    {
+        const string Movies = "UI/Views/SourceLibView/Panels/Movie/MoviePanel/Viewport/Content/";
+
+        /// <summary>Signs the student in and opens the source library (on its article tab) from the home title's search button, then the tab.</summary>
+        static App Tab(string tab, System.Action<PlatformServer.Server> seed = null)
+        {
+            var app = new App(seed);
+            app.LogIn("13900000002", "student123");
+            app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click UI/Title/Custom_Center/SearchBtn", "wait 1");
+            if (tab != "Article")
+                app.Lines("toggle UI/Views/SourceLibView/NavTags/" + tab, "wait 1");
+            return app;
+        }
+
+        static App MovieTab()
+        {
+            return Tab("Movie");
+        }
+
+        /// <summary>The text of the field in each of the tab's three pooled rows, null for a row not in use.</summary>
+        static string[] Rows(string tab, string field = "TitleName")
+        {
+            var content = GameObject.Find("SourceLibView").transform.Find("Panels/" + tab + "/" + tab + "Panel/Viewport/Content");
+            return Enumerable.Range(0, 3).Select(i => content.Find("Row" + i)).Select(t => t.gameObject.activeSelf ? t.Find(field).GetComponent<Text>().text : null).ToArray();
+        }
+
+        static string Row(int i)
+        {
+            return Rows("Movie")[i];
+        }
+
+        static void Search(App app, string text)
+        {
+            app.Lines("type UI/Views/SourceLibView/SourceSearch " + text, "click UI/Views/SourceLibView/SourceSearchBtn", "wait 1");
+        }
+
+        [Fact]
+        public void TheArticleTabListsTheStoredArticlesAndSearchesThem()
+        {
+            using (var app = Tab("Article"))
+            {
+                Assert.Equal(new[] { "Bracing column forms", "Slab props spacing", "Striking slab forms" }, Rows("Article", "InfoText"));
+                Search(app, "Striking");
+                Assert.Equal(new[] { "Striking slab forms", null, null }, Rows("Article", "InfoText"));
+            }
+        }
+
+        [Fact]
+        public void TheLabelTabListsTheStoredLabelsAndSearchesThem()
+        {
+            using (var app = Tab("Label"))
+            {
+                Assert.Equal(new[] { "Slab formwork drawings", "Column formwork drawings", null }, Rows("Label"));
+                Search(app, "Column");
+                Assert.Equal(new[] { "Column formwork drawings", null, null }, Rows("Label"));
+            }
+        }
+
+        /// <summary>An other source without files (so without extensions) is left out of the list.</summary>
+        [Fact]
+        public void TheOtherTabListsTheStoredFilesButNoneWithoutFiles()
+        {
+            using (var app = Tab("Other", s => s.Store.Add("sources", new JObject { ["id"] = 7, ["type"] = 3, ["stid"] = 5, ["tid"] = 41, ["sourceName"] = "Empty other", ["createtime"] = "2024-09-07 10:00:00", ["zikan"] = "2024-09-07 10:00:00", ["file"] = new JArray() })))
+            {
+                Assert.Equal(new[] { "Formwork checklist", null, null }, Rows("Other"));
+                Search(app, "check");
+                Assert.Equal(new[] { "Formwork checklist", null, null }, Rows("Other"));
+            }
+        }
+
+        /// <summary>
+        /// With 13 articles the first page shows 10; scrolling to the end loads the last 3, and
+        /// scrolling to the end again adds nothing.
+        /// </summary>
+        [Fact]
+        public void ScrollingToTheEndLoadsTheNextPageUntilTheLast()
+        {
+            System.Action<PlatformServer.Server> more = s =>
+            {
+                for (int i = 4; i <= 13; i++)
+                    s.Store.Add("lorearticles", new JObject { ["ArtID"] = i, ["LoreID"] = 41, ["Title"] = "Article " + i, ["MD5"] = "art" + i, ["Type"] = ".html" });
+            };
+            using (var app = Tab("Article", more))
+            {
+                var list = GameObject.Find("SourceLibView").transform.Find("Panels/Article/ArticlePanel").GetComponent<RabbitScrollRect>();
+                System.Func<float> height = () => list.content.sizeDelta.y;
+                float page = height();
+                for (int i = 0; i < 2; i++)
+                {
+                    list.verticalNormalizedPosition = 0;
+                    app.Lines("wait 1");
+                }
+                Assert.Equal(new[] { "Article 11", "Article 12", "Article 13" }, Rows("Article", "InfoText"));
+                Assert.Equal(page * 13 / 10, height(), 1);
+            }
+        }
+
+        [Fact]
+        public void TheMovieTabListsTheStoredMoviesNewestFirstAndSearchesThem()
+        {
+            using (var app = MovieTab())
+            {
+                Assert.Equal(new[] { "Pouring a slab", "Slab formwork", "Column formwork" }, new[] { Row(0), Row(1), Row(2) });
+                app.Lines("type UI/Views/SourceLibView/SourceSearch Slab", "click UI/Views/SourceLibView/SourceSearchBtn", "wait 1");
+                Assert.Equal(new[] { "Slab formwork", null, null }, new[] { Row(0), Row(1), Row(2) });
+            }
+        }
+
+        /// <summary>
+        /// Opening a movie opens its lore point: 41 is free and 1001 bought by the student's
+        /// school, so both play unlimited; 1002 is neither and stays limited.
+        /// </summary>
+        [Theory]
+        [InlineData(2, true)]
+        [InlineData(1, true)]
+        [InlineData(0, false)]
+        public void AMoviesLorePointIsOpenOnlyWhenFreeOrBought(int row, bool open)
+        {
+            using (var app = MovieTab())
+            {
+                app.Lines("click " + Movies + "Row" + row + "/InfoText");
+                Assert.True(app.Reach<LorelibView>());
+                Assert.Equal(open, ViewWrapper.curView.data.GetData<SourceInfo>().Limited);
+            }
+        }
+
+        /// <summary>
+        /// Home → 土建施工类 → Concrete Works, download mode, tick lore point 1001 (Slab formwork), download: the lore
+        /// is saved in the user's folder and its movie, as served, in the movie pool (with the
+        /// 100 bytes Encrpty inserts).
+        /// </summary>
+        [Fact]
+        public void ALorePointsMovieIsDownloadedForOfflineUse()
+        {
+            using (var app = new App())
+            {
+                app.LogIn("13900000002", "student123");
+                const string Node = "UI/Views/SourceCollapseView/ViewPanel/Viewport/Content/Type/Items/1001/SelectToggle";
+                app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click UI/Views/MainView/ViewPanel/LorePanel/TotalClassItem3", "wait 1",
+                    "click UI/Views/TwoLevelView/Grid/Item", "wait 2",
+                    "toggle UI/Views/SourceCollapseView/ViewPanel/Viewport/Content/Type/toggle", "wait 1",
+                    "toggle UI/Views/SourceCollapseView/LoadToggle", "toggle " + Node, "click UI/Views/SourceCollapseView/LoadMovieButton");
+                Assert.True(app.Reach<LoadMovieView>());
+                string movie = System.IO.Path.Combine(app.Server.FilesDir, "source", "6dcab3c6497195be65ec777f874d83ea.mp4");
+                string pooled = app.DataPath + "/PersonalData/MoviePool/6dcab3c6497195be65ec777f874d83ea.rtvideo";
+                Assert.True(PlayerLoop.RunUntil(() => System.IO.File.Exists(pooled), 10f));
+                Assert.Equal(System.IO.File.ReadAllBytes(movie), PublicController.Decrpty(pooled));
+                Assert.True(System.IO.File.Exists(app.DataPath + "/PersonalData/2/LoadedLores/lore_1001"));
+
+                // Mine → 已下载知识点 lists it; tapping it opens the lore point.
+                app.Lines("back", "wait 1", "back", "wait 1", "back", "wait 1");
+                Assert.IsType<MainView>(ViewWrapper.curView);
+                string dump = app.Lines("click UI/Views/MainView/Bottom/navTabs/Mine", "wait 1", "click UI/Views/MainView/ViewPanel/MinePanel/div3/OwnedLore", "wait 1", "dump");
+                Assert.Contains("NameLabel  text=\"Slab formwork\"", dump);
+                app.Lines("click LoreButton");
+                Assert.True(app.Reach<LorelibView>());
+                var lore = ViewWrapper.curView.data.GetData<SourceInfo>();
+                Assert.Equal(new { select = SelectSourceType.NormalLore, tid = 1001 }, new { lore.select, lore.tid });
+            }
+        }
+
+        /// <summary>With nothing downloaded, 已下载知识点 says so.</summary>
+        [Fact]
+        public void OwnedLoresSaysWhenNothingIsDownloaded()
+        {
+            using (var app = new App())
+            {
+                app.LogIn("13900000002", "student123");
+                string dump = app.Lines("click UI/Views/MainView/Bottom/navTabs/Mine", "wait 1", "click UI/Views/MainView/ViewPanel/MinePanel/div3/OwnedLore", "wait 1", "dump");
+                Assert.Contains("您还没有缓存知识点，快去添加吧！", dump);
+            }
+        }
+
+        /// <summary>
+        /// A label opens its lore point (41) with its drawings; tapping a drawing shows it in the
+        /// image viewer, and Close closes the viewer.
+        /// </summary>
+        [Fact]
+        public void ALabelsDrawingIsViewedFullScreen()
+        {
+            using (var app = Tab("Label"))
+            {
+                app.Lines("click UI/Views/SourceLibView/Panels/Label/LabelPanel/Viewport/Content/Row1/InfoText");
+                Assert.True(app.Reach<LorelibView>());
+                app.Lines("wait 2", "click FitterImageItem", "wait 1");
+                var drawing = GameObject.Find("FitterImageItem").GetComponent<Image>().sprite;
+                var shown = GameObject.Find("TextureModal").transform.Find("Viewport/Content/MainTexture").GetComponent<Image>().sprite;
+                Assert.NotNull(drawing);
+                Assert.Same(drawing, shown);
+                app.Lines("click UI/Views/LorelibView/TextureModal/Close", "wait 1");
+                Assert.Null(GameObject.Find("TextureModal"));
+            }
+        }
+    }
+}

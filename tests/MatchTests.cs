@@ -1,0 +1,114 @@
+using System.Linq;
+using BralaDor;
+using ObvaZa;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Competitions, the production and major show, and individualization (issue 19).</summary>
+    public class MatchTests
+    {
+        static App Student(System.Action<PlatformServer.Server> more = null)
+        {
+            var app = new App(more);
+            app.LogIn("13900000002", "student123");
+            app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click Banner0", "wait 2");
+            Assert.True(app.Reach<MatchView>());
+            return app;
+        }
+
+        const string Task = "UI/Views/MatchTaskView/Center/PublicTaskItem";
+
+        [Fact]
+        public void AStudentOpensTheMatchAndEntersATask()
+        {
+            using (var app = Student())
+            {
+                string dump = app.Lines("dump");
+                Assert.Contains("MatchBtn  text=\"Formwork Knowledge Cup 2024\"", dump);
+                Assert.Contains("TitleTxt  text=\"Pouring order on site\"", dump); // the most liked first
+                app.Lines("click MatchBtn", "wait 2");
+                Assert.True(app.Reach<MatchTaskView>());
+                Assert.Contains("IsStart  text=\"竞赛进行中\"", app.Lines("dump"));
+                app.Lines("click " + Task, "wait 2");
+                Assert.Contains(app.Server.Store.Table("matchusers"), r => (int)r["Uid"] == 2 && (int)r["TaskID"] == 2);
+                Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is CopyExaminationAnswerView, 10f));
+            }
+        }
+
+        [Fact]
+        public void OnlySignedUpUsersEnterAndEachAnswersOnce()
+        {
+            using (var app = Student(s => s.Store.Table("blockusers").Clear()))
+            {
+                app.Lines("click MatchBtn", "wait 2", "click " + Task, "wait 1");
+                Assert.Contains("Body  text=\"您未报名参加此次毕设大赛！暂无权限进入该场考试\"", app.Lines("dump"));
+                Assert.DoesNotContain(app.Server.Store.Table("matchusers"), r => (int)r["Uid"] == 2);
+            }
+            using (var app = new App())
+            {
+                app.LogIn("13900000001", "teacher123"); // has a score in task 2
+                app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click Banner0", "wait 2", "click MatchBtn", "wait 2", "click " + Task, "wait 1");
+                Assert.Contains("Body  text=\"您已完成本次竞赛作答，请耐心等待公布成绩！\"", app.Lines("dump"));
+            }
+        }
+
+        [Fact]
+        public void AScoreIsKeptOnceAndTheRankIsBestFirst()
+        {
+            using (var app = new App())
+            {
+                app.LogIn("13900000002", "student123");
+                ResultData first = null, second = null;
+                MatchRankInfo[] rank = null;
+                var routes = Controller.Call<Routes>();
+                routes.SetMatchTaskResult(new MatchScoreInfo { TaskID = 2, Uid = 2, Score = 91.6f, UseTime = 1200 }, r =>
+                {
+                    first = r;
+                    routes.SetMatchTaskResult(new MatchScoreInfo { TaskID = 2, Uid = 2, Score = 100, UseTime = 60 }, r2 =>
+                    {
+                        second = r2;
+                        routes.ShowMatchRank(1, 2, d => rank = d);
+                    });
+                });
+                Assert.True(PlayerLoop.RunUntil(() => rank != null, 10f));
+                Assert.True(first.Success());
+                Assert.Equal(ServerErrorCode.DuplicationData, second.GetErrorCode());
+                Assert.Equal(new[] { 2, 1 }, rank.Select(r => r.Uid));
+                Assert.Equal(92, rank[0].Score);
+            }
+        }
+
+        [Fact]
+        public void TheMajorShowListsArticlesNewestFirstAndKeepsALike()
+        {
+            using (var app = Student())
+            {
+                app.Lines("click ShowBtn", "wait 2");
+                Assert.True(app.Reach<MajorShowView>());
+                string dump = app.Lines("dump");
+                Assert.True(dump.IndexOf("My first slab model") < dump.IndexOf("Pouring order on site"));
+                app.Lines("toggle UI/Views/MajorShowView/ViewPanel/Viewport/Content/Body/MajorShowItem/LikeToggle");
+                Assert.Contains("LikeTxt  text=\"3\"", app.Lines("dump"));
+                app.Lines("back", "wait 2"); // the like is sent when the card goes
+                Assert.Contains(app.Server.Store.Table("articlegoods"), r => (int)r["ArtID"] == 502 && (int)r["Uid"] == 2);
+            }
+        }
+
+        [Fact]
+        public void TheProductionShowListsDesignsNewestFirstAndKeepsALike()
+        {
+            using (var app = Student())
+            {
+                app.Lines("click InteractionBtn", "wait 3");
+                Assert.True(app.Reach<ProductionShowView>());
+                string dump = app.Lines("dump");
+                Assert.True(dump.IndexOf("Our team's slab model.") < dump.IndexOf("Timber formwork for a round column."));
+                app.Lines("toggle UI/Views/ProductionShowView/ViewPanel/Viewport/Content/ProducItem/LikeToggle", "back", "wait 2");
+                Assert.Contains(app.Server.Store.Table("designgoods"), r => (int)r["Did"] == 2 && (int)r["Uid"] == 2);
+                Assert.Equal(2, (int)app.Server.Store.FindById("designs", 2)["Good"]);
+            }
+        }
+    }
+}
