@@ -62,15 +62,16 @@ namespace ObvaZa
     }
 
     /// <summary>
-    /// How a task row behaves.
+    /// How a task row behaves. TaskPanel and NewTaskPanel name the sent card Send and the answered
+    /// one Ok; TaskItem lays them out as Unintertactable and Details.
     /// </summary>
     public enum TaskItemType
     {
-        Ok,
-        Send,
         NotSend,
         Details,
         Unintertactable,
+        Ok = Details,
+        Send = Unintertactable,
     }
 
     public enum TopicItemType
