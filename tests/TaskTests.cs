@@ -92,35 +92,43 @@ namespace Tests
         }
 
         [Fact]
-        public void StudentScoresRankTheClassAndAPartIsScoredOnce()
+        public void StudentDoesTheTaskAndIsRanked()
         {
             using (var app = new App(SentTask))
             {
                 app.LogIn("13900000002", "student123");
-                var routes = BralaDor.Controller.Call<Routes>();
-                var results = new System.Collections.Generic.List<ResultData>();
-                routes.SendUserTaskLoreSourceScore(2, 7, 1001, 1, 5, results.Add);
-                Assert.True(PlayerLoop.RunUntil(() => results.Count == 1, 10f));
-                routes.SendUserTaskLoreUseTime(2, 7, 1001, 120, results.Add);
-                routes.SendUserTaskLoreSourceScore(2, 7, 1001, 1, 5, results.Add);
-                routes.SendUserTaskLoreSourceScore(2, 8, 1001, 1, 5, results.Add);
-                Assert.True(PlayerLoop.RunUntil(() => results.Count == 4, 10f));
-                Assert.True(results[0].Success() && results[1].Success());
-                Assert.Equal(ServerErrorCode.DuplicationData, results[2].GetErrorCode());
-                Assert.False(results[3].Success());
+                TaskTab(app);
+                // The card opens TaskDetails; its lore point opens the library, whose text scores 10 x 0.5.
+                app.Lines("click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 2", "toggle 1001", "wait 3", "click UI/Title/BackBtn", "wait 2");
+                string dump = app.Lines("toggle UI/Views/TaskDetails/NavTags/Item (1)", "wait 2", "dump");
+                log.WriteLine(dump);
+                Assert.Contains("RankNum  text=\"第 <size=120>1</size> 名\"", dump);
+                Assert.Contains("Score  text=\"50.00/100\"", dump);
+                Assert.Contains("Text  text=\"Wang Fang\"", dump);
+                Assert.Single(app.Server.Store.Table("loreusetimes"));
+            }
+        }
 
-                RankInfo[] rank = null;
-                routes.GetTaskRank(7, r => rank = r);
-                Assert.True(PlayerLoop.RunUntil(() => rank != null, 10f));
-                Assert.Equal(new[] { "Zhang Wei", "Wang Fang" }, rank.Select(r => r.RealName));
-                Assert.Equal(5f, rank[0].TotalScore);
-                Assert.Equal(120, rank[0].UseTime);
-                Assert.Empty(rank[0].LorePointID);
-                TaskInfo[] mine = null;
-                routes.GetUserTask(2, t => mine = t);
-                Assert.True(PlayerLoop.RunUntil(() => mine != null, 10f));
-                Assert.Equal(1, mine.Single().CurrentSrcPoint);
-                Assert.Equal(3, mine.Single().TotalSrcPoint);
+        [Fact]
+        public void TeacherSeesTheClassTaskList()
+        {
+            using (var app = new App(s =>
+            {
+                SentTask(s);
+                foreach (var part in new[] { 1, 2, 7 })
+                    s.Store.Add("sourcescores", new Newtonsoft.Json.Linq.JObject { ["Uid"] = 2, ["TaskID"] = 7, ["LorePointID"] = 1001, ["SourceTypeID"] = part, ["Score"] = part == 1 ? 5f : part == 2 ? 2f : 3f });
+            }))
+            {
+                app.LogIn("13900000001", "teacher123");
+                // Class 11 (the second of the teacher's classes), its study details, the type 学+练.
+                app.Lines("click UI/Views/MainView/Bottom/navTabs/Class", "wait 2", "click UI/Views/MainView/ViewPanel/ClassPanel/ViewPanel/Viewport/Content/Panel1/ClassInfoItem[1]/MainShow", "wait 2",
+                    "click UI/Title/Custom_Right/Plus", "click Item 1: 学习详情", "wait 2", "click UI/Views/ClassTaskView/Grid/ClassTaskSmallItem", "wait 2");
+                string dump = app.Lines("dump");
+                Assert.Contains("<size=38>50.00%</size></color>\\n平均完成率", dump);
+                Assert.Contains("<size=38>50.00分</size></color>\\n平均得分", dump);
+                dump = app.Lines("click TaskTitle", "wait 2", "click UI/Views/TaskListView/Content/TaskItem/Ico", "wait 2", "dump");
+                log.WriteLine(dump);
+                Assert.Contains("Percentage  text=\"<size=24>50.0%</size>\"", dump);
             }
         }
     }

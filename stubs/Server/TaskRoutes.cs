@@ -27,6 +27,7 @@ namespace PlatformServer
             s.Post("addusertask", AddUserTask, auth: true);
             s.Get("gettask-{tid}-{type}/{page}", TeacherTaskPage, auth: true);
             s.Get("gettask-{tid}", c => TeacherTasks(c, c.Int("tid")).Select(t => TeacherView(c, t)), auth: true);
+            s.Get("gettotaltask", TotalTasks, auth: true);
             s.Get("getusertask-{uid}", c => StudentTasks(c, c.Int("uid")), auth: true);
             s.Get("getusertaskinfo-{uid}", c => StudentTasks(c, c.Int("uid")), auth: true);
             s.Get("getusertaskdata-{uid}/{taskid}", c => StudentTasks(c, c.Int("uid")).Where(t => (int)t["TaskID"] == c.Int("taskid")), auth: true);
@@ -224,6 +225,15 @@ namespace PlatformServer
             view["ClassName"] = string.Join(",", receivers.Select(r => (int)r["Cid"]).Distinct()
                 .Select(cid => (string)FindClass(c, cid)?["ClassName"]).Where(n => n != null));
             return view;
+        }
+
+        /// <summary>The tasks the session user made or that went to a class they teach, as their teacher sees them.</summary>
+        static object TotalTasks(Call c)
+        {
+            int me = (int)c.User["ID"];
+            var classes = TeacherClasses(c, me).Select(r => (int)r["Cid"]).ToList();
+            var sent = c.Store.Table("usertasks").Where(r => classes.Contains((int)r["Cid"])).Select(r => (int)r["TaskID"]).ToList();
+            return c.Store.Table("tasks").Where(t => (int)t["Tid"] == me || sent.Contains((int)t["TaskID"])).Select(t => TeacherView(c, t));
         }
 
         /// <summary>MultiTaskInfo of the teacher's tasks sent (type 1) or not yet sent (type 0), 10 a page from page 1.</summary>
