@@ -29,6 +29,14 @@ namespace Tests
                 s.Store.Add("usertasks", new Newtonsoft.Json.Linq.JObject { ["TaskID"] = 7, ["Cid"] = 11, ["Uid"] = uid });
         }
 
+        /// <summary>SentTask, with student 2 done with every part of lore point 1001 (text 5, movie 2, quiz 3).</summary>
+        static void DoneTask(PlatformServer.Server s)
+        {
+            SentTask(s);
+            foreach (var part in new[] { 1, 2, 7 })
+                s.Store.Add("sourcescores", new Newtonsoft.Json.Linq.JObject { ["Uid"] = 2, ["TaskID"] = 7, ["LorePointID"] = 1001, ["SourceTypeID"] = part, ["Score"] = part == 1 ? 5f : part == 2 ? 2f : 3f });
+        }
+
         [Fact]
         public void TeacherMakesATaskAndSendsItToAClass()
         {
@@ -112,12 +120,7 @@ namespace Tests
         [Fact]
         public void TeacherSeesTheClassTaskList()
         {
-            using (var app = new App(s =>
-            {
-                SentTask(s);
-                foreach (var part in new[] { 1, 2, 7 })
-                    s.Store.Add("sourcescores", new Newtonsoft.Json.Linq.JObject { ["Uid"] = 2, ["TaskID"] = 7, ["LorePointID"] = 1001, ["SourceTypeID"] = part, ["Score"] = part == 1 ? 5f : part == 2 ? 2f : 3f });
-            }))
+            using (var app = new App(DoneTask))
             {
                 app.LogIn("13900000001", "teacher123");
                 // Class 11 (the second of the teacher's classes), its study details, the type 学+练.
@@ -129,6 +132,25 @@ namespace Tests
                 dump = app.Lines("click TaskTitle", "wait 2", "click UI/Views/TaskListView/Content/TaskItem/Ico", "wait 2", "dump");
                 log.WriteLine(dump);
                 Assert.Contains("Percentage  text=\"<size=24>50.0%</size>\"", dump);
+            }
+        }
+
+        [Fact]
+        public void TeacherSeesTheTaskDetails()
+        {
+            using (var app = new App(DoneTask))
+            {
+                app.LogIn("13900000001", "teacher123");
+                TaskTab(app);
+                string dump = app.Lines("click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 3", "dump");
+                log.WriteLine(dump);
+                Assert.True(ViewWrapper.curView is TeacherTaskView);
+                // Sent to 2, one done: the class completes 50%, its best score is 100 and its average 50.
+                Assert.Contains("SendNum  text=\"2人\"", dump);
+                Assert.Contains("CompleteNum  text=\"1人\"", dump);
+                Assert.Contains("Title  text=\"50%\"", dump);
+                Assert.Contains("HighestTitle  text=\"100\"", dump);
+                Assert.Contains("EqualTitle  text=\"50\"", dump);
             }
         }
     }

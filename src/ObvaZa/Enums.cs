@@ -63,14 +63,15 @@ namespace ObvaZa
 
     /// <summary>
     /// How a task row behaves. TaskPanel and NewTaskPanel name the sent card Send and the answered
-    /// one Ok; TaskItem lays them out as Unintertactable and Details.
+    /// one Ok; TaskItem lays them out as Unintertactable and NotSend (the only teacher layout
+    /// whose tap opens the task, TeacherTaskView).
     /// </summary>
     public enum TaskItemType
     {
         NotSend,
         Details,
         Unintertactable,
-        Ok = Details,
+        Ok = NotSend,
         Send = Unintertactable,
     }
 
