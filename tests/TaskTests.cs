@@ -153,5 +153,37 @@ namespace Tests
                 Assert.Contains("EqualTitle  text=\"50\"", dump);
             }
         }
+
+        [Fact]
+        public void StudentFindsTheTaskMovieInTheLearningRecord()
+        {
+            using (var app = new App(SentTask))
+            {
+                app.LogIn("13900000002", "student123");
+                TaskTab(app);
+                // The task's lore point shows its movie, which the library keeps in the record.
+                app.Lines("click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 2", "toggle 1001", "wait 3",
+                    "click UI/Title/BackBtn", "wait 1", "click UI/Title/BackBtn", "wait 1", "toggle UI/Views/MainView/Bottom/navTabs/Mine", "wait 1");
+                string dump = app.Lines("click UI/Views/MainView/ViewPanel/MinePanel/div3/LearnRemenber", "wait 2", "dump");
+                Assert.True(ViewWrapper.curView is LearnRemenber);
+                Assert.Contains("TitleName  text=\"Slab formwork\"", dump);
+            }
+        }
+
+        [Fact]
+        public void TeacherDeletesTheTask()
+        {
+            using (var app = new App(DoneTask))
+            {
+                app.LogIn("13900000001", "teacher123");
+                TaskTab(app);
+                // TeacherTaskView's title menu deletes it after the modal's confirmation.
+                app.Lines("click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 3", "click UI/Title/Custom_Right/Plus", "click Item 0: 删除任务", "wait 1");
+                Assert.Contains("请确认删除任务！", app.Lines("dump"));
+                app.Lines("click sure", "wait 2");
+                Assert.Empty(app.Server.Store.Table("tasks"));
+                Assert.Empty(app.Server.Store.Table("sourcescores"));
+            }
+        }
     }
 }
