@@ -37,24 +37,37 @@ namespace Tests
                 s.Store.Add("sourcescores", new Newtonsoft.Json.Linq.JObject { ["Uid"] = 2, ["TaskID"] = 7, ["LorePointID"] = 1001, ["SourceTypeID"] = part, ["Score"] = part == 1 ? 5f : part == 2 ? 2f : 3f });
         }
 
+        /// <summary>
+        /// Signs the teacher in and opens MakeTask from the empty Task tab's "create" link: TaskView
+        /// (the task types from the server), the course, the second lore point (Slab formwork; the
+        /// first is paid) and the second class (Formwork 2024) opened.
+        /// </summary>
+        static void OpenMakeTask(App app)
+        {
+            app.LogIn("13900000001", "teacher123");
+            TaskTab(app);
+            app.Lines("click Text", "wait 1");
+            Assert.Contains("学+练", app.Lines("dump"));
+            app.Lines("click UI/Views/TaskView/Next", "wait 1",
+                "toggle UI/Views/SelectCourse/TotalClassPanel/ModalBody/Padding/Grid/CheckBox", "click UI/Views/SelectCourse/Next", "wait 1",
+                "toggle UI/Views/SelectLorePoint/RightPanel/Viewport/Content/CheckBox[1]", "click UI/Views/SelectLorePoint/Next", "wait 1",
+                "toggle UI/Views/MakeTask/Collapse/Item[1]/toggle");
+        }
+
+        static void NameTask(App app)
+        {
+            app.Lines("type UI/Views/MakeTask/TaskName Slab formwork week 1", "type UI/Views/MakeTask/TaskContent Read and practise",
+                "type UI/Views/MakeTask/courseName Concrete Works", "toggle UI/Views/MakeTask/noTime");
+        }
+
         [Fact]
         public void TeacherMakesATaskAndSendsItToAClass()
         {
             using (var app = new App())
             {
-                app.LogIn("13900000001", "teacher123");
-                TaskTab(app);
-                // The empty list offers "create" in its table; TaskView lists the task types from the server.
-                app.Lines("click Text", "wait 1");
-                Assert.Contains("学+练", app.Lines("dump"));
-                app.Lines("click UI/Views/TaskView/Next", "wait 1",
-                    "toggle UI/Views/SelectCourse/TotalClassPanel/ModalBody/Padding/Grid/CheckBox", "click UI/Views/SelectCourse/Next", "wait 1");
-                // The second lore point (Slab formwork; the first is paid) and the second class (Formwork 2024).
-                app.Lines("toggle UI/Views/SelectLorePoint/RightPanel/Viewport/Content/CheckBox[1]", "click UI/Views/SelectLorePoint/Next", "wait 1",
-                    "toggle UI/Views/MakeTask/Collapse/Item[1]/toggle");
-                app.Lines("toggle UI/Views/MakeTask/RightPanel/Viewport/Content/11_2", "toggle UI/Views/MakeTask/RightPanel/Viewport/Content/11_31",
-                    "type UI/Views/MakeTask/TaskName Slab formwork week 1", "type UI/Views/MakeTask/TaskContent Read and practise",
-                    "type UI/Views/MakeTask/courseName Concrete Works", "toggle UI/Views/MakeTask/noTime");
+                OpenMakeTask(app);
+                app.Lines("toggle UI/Views/MakeTask/RightPanel/Viewport/Content/11_2", "toggle UI/Views/MakeTask/RightPanel/Viewport/Content/11_31");
+                NameTask(app);
                 string dump = app.Lines("click UI/Views/MakeTask/SaveAndSend", "wait 2", "dump");
                 log.WriteLine(dump);
                 Assert.True(ViewWrapper.curView is MainView);
@@ -71,13 +84,7 @@ namespace Tests
         {
             using (var app = new App())
             {
-                app.LogIn("13900000001", "teacher123");
-                TaskTab(app);
-                app.Lines("click Text", "wait 1", "click UI/Views/TaskView/Next", "wait 1",
-                    "toggle UI/Views/SelectCourse/TotalClassPanel/ModalBody/Padding/Grid/CheckBox", "click UI/Views/SelectCourse/Next", "wait 1");
-                // The second lore point (Slab formwork; the first is paid) and the second class (Formwork 2024).
-                app.Lines("toggle UI/Views/SelectLorePoint/RightPanel/Viewport/Content/CheckBox[1]", "click UI/Views/SelectLorePoint/Next", "wait 1",
-                    "toggle UI/Views/MakeTask/Collapse/Item[1]/toggle");
+                OpenMakeTask(app);
                 string dump = app.Lines("toggle UI/Views/MakeTask/RightPanel/Viewport/Content/11_2", "toggle UI/Views/MakeTask/noTime",
                     "click UI/Views/MakeTask/SaveAndSend", "wait 1", "dump");
                 Assert.Contains("请填写完整的信息.", dump);
@@ -183,6 +190,24 @@ namespace Tests
                 app.Lines("click sure", "wait 2");
                 Assert.Empty(app.Server.Store.Table("tasks"));
                 Assert.Empty(app.Server.Store.Table("sourcescores"));
+            }
+        }
+
+        [Fact]
+        public void TeacherSavesATaskWithoutSendingIt()
+        {
+            using (var app = new App())
+            {
+                OpenMakeTask(app);
+                NameTask(app);
+                // "Saved; stay on this page?" No: back to the Task tab's not-sent list.
+                app.Lines("click UI/Views/MakeTask/Save", "wait 1", "click cancel", "wait 2");
+                string dump = app.Lines("dump");
+                log.WriteLine(dump);
+                Assert.Contains("NotSent  isOn=true", dump);
+                Assert.Contains("Task  text=\"Slab formwork week 1\"", dump);
+                Assert.Single(app.Server.Store.Table("tasks"));
+                Assert.Empty(app.Server.Store.Table("usertasks"));
             }
         }
     }
