@@ -113,13 +113,16 @@ namespace Tests
             {
                 app.LogIn("13900000002", "student123");
                 TaskTab(app);
-                // The card opens TaskDetails; its lore point opens the library, whose text scores 10 x 0.5.
-                app.Lines("click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 2", "toggle 1001", "wait 3", "click UI/Title/BackBtn", "wait 2");
+                // The card opens TaskDetails; its lore point opens the library, whose text scores 10 x 0.5
+                // once: opened again, the part already scored is not sent again.
+                app.Lines("click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 2", "toggle 1001", "wait 3", "click UI/Title/BackBtn", "wait 2",
+                    "toggle 1001", "wait 3", "click UI/Title/BackBtn", "wait 2");
                 string dump = app.Lines("toggle UI/Views/TaskDetails/NavTags/Item (1)", "wait 2", "dump");
                 log.WriteLine(dump);
                 Assert.Contains("RankNum  text=\"第 <size=120>1</size> 名\"", dump);
                 Assert.Contains("Score  text=\"50.00/100\"", dump);
                 Assert.Contains("Text  text=\"Wang Fang\"", dump);
+                Assert.Single(app.Server.Store.Table("sourcescores"));
                 Assert.Single(app.Server.Store.Table("loreusetimes"));
             }
         }
