@@ -213,5 +213,25 @@ namespace Tests
                 Assert.Empty(app.Server.Store.Table("usertasks"));
             }
         }
+
+        [Fact]
+        public void StudentSearchesTheTasksByName()
+        {
+            using (var app = new App(s =>
+            {
+                SentTask(s);
+                s.Store.Add("tasks", Newtonsoft.Json.Linq.JObject.Parse(@"{""ID"": 9, ""TaskID"": 9, ""Tid"": 1, ""TeacherName"": ""Li Ming"", ""TaskName"": ""Slab quiz"", ""TaskType"": 2,
+                    ""DataSourceID"": 1, ""LorePointIDs"": [1001], ""StartTime"": """", ""EndTime"": """", ""CreateTime"": ""2024-10-02 09:00:00""}"));
+                s.Store.Add("usertasks", new Newtonsoft.Json.Linq.JObject { ["TaskID"] = 9, ["Cid"] = 11, ["Uid"] = 2 });
+            }))
+            {
+                app.LogIn("13900000002", "student123");
+                TaskTab(app);
+                Assert.Contains("Task  text=\"Slab quiz\"", app.Lines("dump"));
+                string dump = app.Lines("type UI/Views/MainView/ViewPanel/TaskPanel/SourceSearch week", "click UI/Views/MainView/ViewPanel/TaskPanel/SourceSearchBtn", "wait 1", "dump");
+                Assert.Contains("Task  text=\"Slab formwork week 1\"", dump);
+                Assert.DoesNotContain("Slab quiz", dump);
+            }
+        }
     }
 }
