@@ -233,5 +233,27 @@ namespace Tests
                 Assert.DoesNotContain("Slab quiz", dump);
             }
         }
+
+        [Fact]
+        public void TeacherFiltersTheSentTasksByClass()
+        {
+            using (var app = new App(s =>
+            {
+                SentTask(s);
+                s.Store.Add("tasks", Newtonsoft.Json.Linq.JObject.Parse(@"{""ID"": 8, ""TaskID"": 8, ""Tid"": 1, ""TeacherName"": ""Li Ming"", ""TaskName"": ""Slab quiz"", ""TaskType"": 2,
+                    ""DataSourceID"": 1, ""LorePointIDs"": [1001], ""StartTime"": """", ""EndTime"": """", ""CreateTime"": ""2024-10-02 09:00:00""}"));
+                s.Store.Add("usertasks", new Newtonsoft.Json.Linq.JObject { ["TaskID"] = 8, ["Cid"] = 901, ["Uid"] = 2 });
+            }))
+            {
+                app.LogIn("13900000001", "teacher123");
+                TaskTab(app);
+                // The side panel's class Formwork 2024-1 (901) keeps the task sent to it.
+                string dump = app.Lines("toggle UI/Views/MainView/ViewPanel/TaskPanel/SelectToggle", "toggle UI/Views/MainView/ViewPanel/TaskPanel/Filters/Class/ClassItems/901",
+                    "click UI/Views/MainView/ViewPanel/TaskPanel/Sure", "wait 1", "dump");
+                log.WriteLine(dump);
+                Assert.Contains("Task  text=\"Slab quiz\"", dump);
+                Assert.DoesNotContain("Slab formwork week 1", dump);
+            }
+        }
     }
 }

@@ -48,6 +48,8 @@ namespace PlatformServer
                 .Select(id => new JObject { ["GradeID"] = id, ["GradeName"] = c.Store.FindById("grades", id)?["Name"] }), auth: true);
             s.Get("gettaskfiltercourse/{type}/{uid}", c => Courses(c, c.Int("type") == 2 ? TeacherTasks(c, c.Int("uid")) : StudentTasks(c, c.Int("uid"))), auth: true);
             s.Get("getnottaskfiltercourse-{tid}", c => Courses(c, TeacherTasks(c, c.Int("tid")).Where(t => Receivers(c, (int)t["TaskID"]).Count == 0)), auth: true);
+            s.Post("gettaskfiltersearch", c => FilterTasks(c, true), auth: true);
+            s.Post("getnottaskfiltersearch", c => FilterTasks(c, false), auth: true);
             s.Get("getclasstaskinfo-{cid}", c => ClassTasks(c, c.Int("cid"), 0), auth: true);
             s.Get("getclasstasktypeinfo-{cid}-{type}", c => ClassTasks(c, c.Int("cid"), c.Int("type")), auth: true);
         }
@@ -470,6 +472,52 @@ namespace PlatformServer
             var ids = c.Store.Table("usertasks").Where(r => (int)r["Cid"] == cid).Select(r => (int)r["TaskID"]).Distinct();
             return ids.Select(id => FindTask(c, id)).Where(t => t != null && (type == 0 || (int)t["TaskType"] == type))
                 .Select(t => new JObject { ["TaskID"] = t["TaskID"], ["TaskType"] = t["TaskType"], ["LoreNumber"] = Lores(t).Count });
+        }
+
+        /// <summary>A filter time: "yyyy-MM-dd HH:mm", or the date picker's "yyyy-MM-dd" with "00:00" / "24:00" written straight after it.</summary>
+        static DateTime? FilterTime(string text)
+        {
+            DateTime d;
+            if (string.IsNullOrEmpty(text))
+                return null;
+            if (text.Length == 15 && text[10] != ' ')
+                return DateTime.TryParse(text.Substring(0, 10), CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? d.AddHours(text.Substring(10) == "24:00" ? 24 : 0) : (DateTime?)null;
+            return DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? d : (DateTime?)null;
+        }
+
+        /// <summary>
+        /// Form uid (the session user), type (1 student, 2 teacher), classids, gradeid, majorids,
+        /// courseids, tasktypes, starttime, endtime: the student's tasks, or the teacher's sent ones
+        /// (sent false: not yet sent), that match every filter given; a class, grade or major
+        /// matches a task sent to such a class, a time the task's CreateTime.
+        /// </summary>
+        static object FilterTasks(Call c, bool sent)
+        {
+            int me = (int)c.User["ID"];
+            if (c.Int("uid") != me)
+                return new JArray();
+            bool student = sent && c.Str("type") == "1";
+            var tasks = student ? StudentTasks(c, me).ToList()
+                : TeacherTasks(c, me).Where(t => Receivers(c, (int)t["TaskID"]).Count > 0 == sent).Select(t => TeacherView(c, t)).ToList();
+            var classes = Ids(c.Str("classids"));
+            var majors = Ids(c.Str("majorids"));
+            var courses = Ids(c.Str("courseids"));
+            var types = Ids(c.Str("tasktypes"));
+            int grade = c.Int("gradeid");
+            DateTime? from = FilterTime(c.Str("starttime")), to = FilterTime(c.Str("endtime"));
+            return tasks.Where(t =>
+            {
+                var cids = student ? new List<int> { (int)t["Cid"] } : Receivers(c, (int)t["TaskID"]).Select(r => (int)r["Cid"]).ToList();
+                var sentTo = cids.Select(cid => FindClass(c, cid)).Where(r => r != null).ToList();
+                DateTime made;
+                DateTime.TryParse((string)t["CreateTime"], CultureInfo.InvariantCulture, DateTimeStyles.None, out made);
+                return (classes.Count == 0 || cids.Any(classes.Contains))
+                    && (grade == 0 || sentTo.Any(r => (int)r["GradeID"] == grade))
+                    && (majors.Count == 0 || sentTo.Any(r => majors.Contains((int)r["MajorID"])))
+                    && (courses.Count == 0 || courses.Contains((int?)t["CourseID"] ?? 0))
+                    && (types.Count == 0 || types.Contains((int)t["TaskType"]))
+                    && (from == null || made >= from) && (to == null || made <= to);
+            });
         }
     }
 }
