@@ -62,9 +62,10 @@ namespace ObvaZa
     }
 
     /// <summary>
-    /// How a task row behaves. TaskPanel and NewTaskPanel name the sent card Send and the answered
-    /// one Ok; TaskItem lays them out as Unintertactable and NotSend (the only teacher layout
-    /// whose tap opens the task, TeacherTaskView).
+    /// How a task row behaves. TaskPanel names the teacher's sent card Ok and the rest Send (a
+    /// student's card, a teacher's card not sent yet). TaskItem lays both out as NotSend, the
+    /// only teacher layout whose tap opens the task (the editor and TeacherTaskView); a student's
+    /// opens TaskDetails. Details is the class task list's card.
     /// </summary>
     public enum TaskItemType
     {
@@ -72,7 +73,7 @@ namespace ObvaZa
         Details,
         Unintertactable,
         Ok = NotSend,
-        Send = Unintertactable,
+        Send = NotSend,
     }
 
     public enum TopicItemType
