@@ -12,16 +12,23 @@ namespace Tests
     {
         const string Movies = "UI/Views/SourceLibView/Panels/Movie/MoviePanel/Viewport/Content/";
 
-        /// <summary>Signs the student in and opens the source library (on its article tab) from the home title's search button, then the tab.</summary>
-        static App Tab(string tab, System.Action<PlatformServer.Server> seed = null)
+        /// <summary>Signs the student in (unless signedOut) and opens the source library (on its article tab) from the home title's search button, then the tab.</summary>
+        static App Tab(string tab, System.Action<PlatformServer.Server> seed = null, bool signedOut = false)
         {
             var app = new App(seed);
-            app.LogIn("13900000002", "student123");
+            if (!signedOut)
+                app.LogIn("13900000002", "student123");
+            else
+                app.Lines("wait 2", "click UI/Views/MainBigPage/Close", "wait 1");
             app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click UI/Title/Custom_Center/SearchBtn", "wait 1");
             if (tab != "Article")
                 app.Lines("toggle UI/Views/SourceLibView/NavTags/" + tab, "wait 1");
             return app;
         }
+
+        /// <summary>Home → 土建施工类 → Concrete Works, its first chapter (Formwork) unfolded.</summary>
+        static readonly string[] Collapse = { "click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click UI/Views/MainView/ViewPanel/LorePanel/TotalClassItem3", "wait 1",
+            "click UI/Views/TwoLevelView/Grid/Item", "wait 2", "toggle UI/Views/SourceCollapseView/ViewPanel/Viewport/Content/Type/toggle", "wait 1" };
 
         static App MovieTab()
         {
@@ -118,20 +125,71 @@ namespace Tests
         }
 
         /// <summary>
-        /// Opening a movie opens its lore point: 41 is free and 1001 bought by the student's
-        /// school, so both play unlimited; 1002 is neither and stays limited.
+        /// Opening a movie opens its lore point and plays it with the length of the served file:
+        /// 41 is free and 1001 bought by the student's school, so both play unlimited; 1002 is
+        /// neither and stays limited.
         /// </summary>
         [Theory]
-        [InlineData(2, true)]
-        [InlineData(1, true)]
-        [InlineData(0, false)]
-        public void AMoviesLorePointIsOpenOnlyWhenFreeOrBought(int row, bool open)
+        [InlineData(2, true, "00:12")]
+        [InlineData(1, true, "00:20")]
+        [InlineData(0, false, "00:30")]
+        public void AMoviePlaysAndItsLorePointIsOpenOnlyWhenFreeOrBought(int row, bool open, string length)
         {
             using (var app = MovieTab())
             {
                 app.Lines("click " + Movies + "Row" + row + "/InfoText");
                 Assert.True(app.Reach<LorelibView>());
                 Assert.Equal(open, ViewWrapper.curView.data.GetData<SourceInfo>().Limited);
+                Assert.Contains("TimeLong  text=\"时长 : " + length + "\"", app.Lines("wait 2", "dump"));
+            }
+        }
+
+        /// <summary>Signed out, the first movie opens as a preview; the second asks for a login.</summary>
+        [Fact]
+        public void SignedOutUsersGetOnePreview()
+        {
+            using (var app = Tab("Movie", null, true))
+            {
+                app.Lines("click " + Movies + "Row2/InfoText");
+                Assert.True(app.Reach<LorelibView>());
+                string dump = app.Lines("back", "wait 1", "click " + Movies + "Row1/InfoText", "wait 1", "dump");
+                Assert.Contains("如需查看更多资源请先登录。", dump);
+                Assert.True(app.Reach<LoginView>());
+            }
+        }
+
+        /// <summary>
+        /// An article opens as its page; the page's video link plays the movie it names full
+        /// screen (landscape, no title bar).
+        /// </summary>
+        [Fact]
+        public void AnArticlesVideoLinkPlaysTheMovieFullScreen()
+        {
+            using (var app = Tab("Article"))
+            {
+                app.Lines("click UI/Views/SourceLibView/Panels/Article/ArticlePanel/Viewport/Content/Row2/InfoText", "wait 1");
+                Assert.True(app.Reach<ShowWebView>());
+                var web = Object.FindObjectOfType<UniWebView>();
+                Assert.EndsWith("/platform/lorelib/article/3", web.Url);
+                string md5 = (string)app.Server.Store.Table("sources").First(r => (int)r["id"] == 1)["file"][0]["MD5"];
+                web.SendPageMessage("uniwebview://video=/upload/" + md5 + ".mp4&0");
+                Assert.True(app.Reach<MovieView>());
+                app.Lines("wait 1");
+                Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
+                Assert.False(ViewWrapper.Title.ahp.activeSelf);
+            }
+        }
+
+        /// <summary>Download with no lore point ticked says so and opens nothing.</summary>
+        [Fact]
+        public void DownloadWithNothingTickedSaysSo()
+        {
+            using (var app = new App())
+            {
+                app.LogIn("13900000002", "student123");
+                string dump = app.Lines(Collapse.Concat(new[] { "toggle UI/Views/SourceCollapseView/LoadToggle", "click UI/Views/SourceCollapseView/LoadMovieButton", "wait 1", "dump" }).ToArray());
+                Assert.Contains("未选择所需要下载知识点", dump);
+                Assert.IsType<SourceCollapseView>(ViewWrapper.curView);
             }
         }
 
@@ -147,10 +205,8 @@ namespace Tests
             {
                 app.LogIn("13900000002", "student123");
                 const string Node = "UI/Views/SourceCollapseView/ViewPanel/Viewport/Content/Type/Items/1001/SelectToggle";
-                app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click UI/Views/MainView/ViewPanel/LorePanel/TotalClassItem3", "wait 1",
-                    "click UI/Views/TwoLevelView/Grid/Item", "wait 2",
-                    "toggle UI/Views/SourceCollapseView/ViewPanel/Viewport/Content/Type/toggle", "wait 1",
-                    "toggle UI/Views/SourceCollapseView/LoadToggle", "toggle " + Node, "click UI/Views/SourceCollapseView/LoadMovieButton");
+                app.Lines(Collapse);
+                app.Lines("toggle UI/Views/SourceCollapseView/LoadToggle", "toggle " + Node, "click UI/Views/SourceCollapseView/LoadMovieButton");
                 Assert.True(app.Reach<LoadMovieView>());
                 string movie = System.IO.Path.Combine(app.Server.FilesDir, "source", "6dcab3c6497195be65ec777f874d83ea.mp4");
                 string pooled = app.DataPath + "/PersonalData/MoviePool/6dcab3c6497195be65ec777f874d83ea.rtvideo";
