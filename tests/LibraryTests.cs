@@ -180,6 +180,27 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// The article page's model link opens the looker on model 951: its catalogue's chapters
+        /// are listed, and a chapter shows its introduction.
+        /// </summary>
+        [Fact]
+        public void AnArticlesModelLinkOpensTheLookerWithItsChapters()
+        {
+            using (var app = Tab("Article"))
+            {
+                app.Lines("click UI/Views/SourceLibView/Panels/Article/ArticlePanel/Viewport/Content/Row0/InfoText", "wait 1");
+                Assert.True(app.Reach<ShowWebView>());
+                Object.FindObjectOfType<UniWebView>().SendPageMessage("uniwebview://ModelViewer");
+                Assert.True(app.Reach<LookerView>());
+                string dump = app.Lines("wait 2", "dump");
+                Assert.Contains("Label  text=\"Treads\"", dump);
+                Assert.True(PlayerLoop.RunUntil(() => Camera.main.GetComponent<ModelFocus>() != null, 10f));
+                app.Lines("toggle UI/Views/LookerView/RightContent/ModelToggle[1]", "wait 2");
+                Assert.Equal("Stringers carry the treads.", GameObject.Find("Draw").GetComponent<TEXDraw>().text);
+            }
+        }
+
         /// <summary>Download with no lore point ticked says so and opens nothing.</summary>
         [Fact]
         public void DownloadWithNothingTickedSaysSo()

@@ -115,6 +115,8 @@ namespace ObvaZa
 			Screen.orientation = ScreenOrientation.LandscapeLeft;
 
 			cam = Camera.main.GetComponent<CameraController> ();
+			if (cam == null)
+				cam = Camera.main.gameObject.AddComponent<CameraController> ();
 			// Clears the flag that the Reset button sets, so each reset request lasts only until
 			// the camera raises action.
 			cam.action += ()=>{cam.reset = false;};

@@ -34,11 +34,23 @@ namespace PlatformServer
             s.Get("lessonpre/getcourselore/{course}", c => Menu(c, "mylore"));
             s.Get("lessonpre/getlorearticle/{lore}/{type}", c => Articles(c).Where(a => (int)a["LoreID"] == c.Int("lore")));
             s.Get("lessonpre/getuseropelog/art", c => Articles(c).Where(a => (int)a["CURUID"] == (int)c.User["ID"]), auth: true);
+            s.Routes.Add("GET", s.Config.ServerPath + "storage/walkclass/XML/{*file}", LookerFile).RunOnHead = true;
+        }
+
+        /// <summary>The looker's Catalogue.xml, maintree and chapters' Introduce.xml (GetServerXMLUrl), kept in FilesDir/xml.</summary>
+        static object LookerFile(Call c)
+        {
+            string root = Path.GetFullPath(Path.Combine(c.Server.FilesDir, "xml"));
+            string path = Path.GetFullPath(Path.Combine(root, c.Str("file")));
+            if (!path.StartsWith(root + Path.DirectorySeparatorChar) || !File.Exists(path))
+                return Answer.Status(404, "{\"message\":\"Not Found\"}");
+            return Answer.Bytes(File.ReadAllBytes(path), "application/octet-stream");
         }
 
         /// <summary>
-        /// Loads the seed's tables into the store and makes each source file: "seconds" gives an
-        /// MP4 of that length, "text" a file of that text. MD5 and SourceID are filled in.
+        /// Loads the seed's tables into the store, writes each row of "libraryfiles" (path under FilesDir,
+        /// text) and makes each source file: "seconds" gives an MP4 of that length, "text" a file
+        /// of that text. MD5 and SourceID are filled in.
         /// </summary>
         static void Seed(Server s, string path)
         {
@@ -49,6 +61,12 @@ namespace PlatformServer
                 if (p.Value is JArray arr)
                     foreach (JObject row in arr.OfType<JObject>())
                         s.Store.Add(p.Name, row);
+            foreach (var file in s.Store.Table("libraryfiles"))
+            {
+                string name = Path.Combine(s.FilesDir, (string)file["path"]);
+                Directory.CreateDirectory(Path.GetDirectoryName(name));
+                File.WriteAllText(name, (string)file["text"]);
+            }
             string dir = Path.Combine(s.FilesDir, "source");
             Directory.CreateDirectory(dir);
             foreach (var source in s.Store.Table("sources"))
