@@ -68,7 +68,7 @@ namespace Tests
         {
             using (var app = Tab("Label"))
             {
-                Assert.Equal(new[] { "Slab formwork drawings", "Column formwork drawings", null }, Rows("Label"));
+                Assert.Equal(new[] { "Slab formwork drawings", "Column formwork drawings", "多塔作业" }, Rows("Label"));
                 Search(app, "Column");
                 Assert.Equal(new[] { "Column formwork drawings", null, null }, Rows("Label"));
             }
@@ -198,6 +198,22 @@ namespace Tests
                 Assert.True(PlayerLoop.RunUntil(() => Camera.main.GetComponent<ModelFocus>() != null, 10f));
                 app.Lines("toggle UI/Views/LookerView/RightContent/ModelToggle[1]", "wait 2");
                 Assert.Equal("Stringers carry the treads.", GameObject.Find("Draw").GetComponent<TEXDraw>().text);
+            }
+        }
+
+        /// <summary>The home page's third label (多塔作业, lore point 166) opens with its drawing and text.</summary>
+        [Fact]
+        public void AHomeLabelOpensItsLorePoint()
+        {
+            using (var app = new App())
+            {
+                app.LogIn("13900000002", "student123");
+                app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click ImageInfoItem3Btn");
+                Assert.True(app.Reach<LorelibView>());
+                // The words panel lays its text out with no-break spaces.
+                string dump = app.Lines("wait 2", "dump").Replace('\u00a0', ' ');
+                Assert.Contains("Content  text=\"Working zones of several tower cranes.\"", dump);
+                Assert.Contains("FitterImageItem", dump);
             }
         }
 
