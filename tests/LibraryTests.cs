@@ -30,9 +30,13 @@ namespace Tests
         static readonly string[] Collapse = { "click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click UI/Views/MainView/ViewPanel/LorePanel/TotalClassItem3", "wait 1",
             "click UI/Views/TwoLevelView/Grid/Item", "wait 2", "toggle UI/Views/SourceCollapseView/ViewPanel/Viewport/Content/Type/toggle", "wait 1" };
 
+        /// <summary>Signs the student in and opens the source library's movie tab from the home page's movie "More".</summary>
         static App MovieTab()
         {
-            return Tab("Movie");
+            var app = new App();
+            app.LogIn("13900000002", "student123");
+            app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click UI/Views/MainView/ViewPanel/LorePanel/MoviePanel/More", "wait 1");
+            return app;
         }
 
         /// <summary>The text of the field in each of the tab's three pooled rows, null for a row not in use.</summary>
@@ -217,7 +221,10 @@ namespace Tests
             }
         }
 
-        /// <summary>Download with no lore point ticked says so and opens nothing.</summary>
+        /// <summary>
+        /// Download with no lore point ticked says so and opens nothing; the download list with
+        /// nothing downloading says so too.
+        /// </summary>
         [Fact]
         public void DownloadWithNothingTickedSaysSo()
         {
@@ -227,6 +234,9 @@ namespace Tests
                 string dump = app.Lines(Collapse.Concat(new[] { "toggle UI/Views/SourceCollapseView/LoadToggle", "click UI/Views/SourceCollapseView/LoadMovieButton", "wait 1", "dump" }).ToArray());
                 Assert.Contains("未选择所需要下载知识点", dump);
                 Assert.IsType<SourceCollapseView>(ViewWrapper.curView);
+                dump = app.Lines("click UI/Views/SourceCollapseView/LookLoadBtn", "wait 1", "dump");
+                Assert.IsType<LoadMovieView>(ViewWrapper.curView);
+                Assert.Contains("当前没有正在缓存的知识点！", dump);
             }
         }
 
