@@ -46,11 +46,6 @@ namespace Tests
             return Enumerable.Range(0, 3).Select(i => content.Find("Row" + i)).Select(t => t.gameObject.activeSelf ? t.Find(field).GetComponent<Text>().text : null).ToArray();
         }
 
-        static string Row(int i)
-        {
-            return Rows("Movie")[i];
-        }
-
         static void Search(App app, string text)
         {
             app.Lines("type UI/Views/SourceLibView/SourceSearch " + text, "click UI/Views/SourceLibView/SourceSearchBtn", "wait 1");
@@ -122,9 +117,9 @@ namespace Tests
         {
             using (var app = MovieTab())
             {
-                Assert.Equal(new[] { "Pouring a slab", "Slab formwork", "Column formwork" }, new[] { Row(0), Row(1), Row(2) });
-                app.Lines("type UI/Views/SourceLibView/SourceSearch Slab", "click UI/Views/SourceLibView/SourceSearchBtn", "wait 1");
-                Assert.Equal(new[] { "Slab formwork", null, null }, new[] { Row(0), Row(1), Row(2) });
+                Assert.Equal(new[] { "Pouring a slab", "Slab formwork", "Column formwork" }, Rows("Movie"));
+                Search(app, "Slab");
+                Assert.Equal(new[] { "Slab formwork", null, null }, Rows("Movie"));
             }
         }
 
