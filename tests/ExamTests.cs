@@ -24,16 +24,11 @@ namespace Tests
             s.Store.Add("usertasks", new JObject { ["TaskID"] = 50, ["Cid"] = 11, ["Uid"] = 2 });
         }
 
-        static TaskInfo Task50(App app)
-        {
-            return BralaDor.RabbitJson.ConvertJson<TaskInfo>(app.Server.Store.Table("tasks").First(t => (int)t["TaskID"] == 50).ToString());
-        }
-
-        /// <summary>Signs the student in and opens the exam as TaskItem does, then its answer view with Start.</summary>
+        /// <summary>Signs the student in, taps the exam's card on the Task tab, then Start in its details.</summary>
         static void OpenExam(App app)
         {
             app.LogIn("13900000002", "student123");
-            ViewWrapper.Show(typeof(ExaminationDetails), DataModel.CreateDatas(Task50(app)));
+            app.Lines("click UI/Views/MainView/Bottom/navTabs/Task", "wait 1", "click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 1");
             Assert.True(app.Reach<ExaminationDetails>());
             app.Lines("click UI/Views/ExaminationDetails/Start", "wait 3");
             Assert.True(app.Reach<ExaminationAnswerView>());
@@ -56,6 +51,10 @@ namespace Tests
                 var kept = app.Server.Store.Table("testresults").Single(r => (int)r["TaskID"] == 50 && (int)r["Uid"] == 2);
                 Assert.Equal(10f, (float)kept["TotalScore"]);
                 Assert.Equal(new[] { 0 }, kept["assess"].First(a => (int)a["AssessID"] == 1)["Numbers"].ToObject<int[]>());
+                // Back on the Task tab, the card has moved to the done tasks with the kept score.
+                app.Lines("click UI/ExaminationScoreModal/Close", "wait 1", "back", "wait 1", "back", "wait 2");
+                Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is MainView, 10f));
+                Assert.Contains("Percentage  text=\"10.0\"", app.Lines("click UI/Views/MainView/ViewPanel/TaskPanel/NavTags/NotSent", "dump"));
             }
         }
 
