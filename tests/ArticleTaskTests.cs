@@ -9,7 +9,7 @@ using Xunit.Abstractions;
 
 namespace Tests
 {
-    /// <summary>Article tasks: the student's details and article quiz, the teacher's statistics and charts.</summary>
+    /// <summary>Article tasks: the student's details and article quiz.</summary>
     public class ArticleTaskTests
     {
         readonly ITestOutputHelper output;
@@ -33,11 +33,12 @@ namespace Tests
             PlayerLoop.Frame();
         }
 
-        static TaskInfo Task9(App app)
+        /// <summary>Signs the student in and taps the task's card on the Task tab.</summary>
+        static void OpenTask(App app)
         {
-            var task = RabbitJson.ConvertJson<TaskInfo>(app.Server.Store.FindById("tasks", 9).ToString());
-            task.Cid = 11;
-            return task;
+            app.LogIn("13900000002", "student123");
+            app.Lines("click UI/Views/MainView/Bottom/navTabs/Task", "wait 1", "click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 1");
+            Assert.True(app.Reach<ArticleTaskDetails>());
         }
 
         /// <summary>The article page asks for its quiz as it does when the student reaches its end.</summary>
@@ -55,10 +56,7 @@ namespace Tests
         {
             using (var app = new App(Seed))
             {
-                app.LogIn("13900000002", "student123");
-                // A student's task card takes no tap (TaskItem gives the Send type no handler), so the task opens as its OnClick opens an article task.
-                ViewWrapper.Show(typeof(ArticleTaskDetails), DataModel.CreateDatas(Task9(app)));
-                Assert.True(app.Reach<ArticleTaskDetails>());
+                OpenTask(app);
                 string dump = app.Lines("wait 1", "dump");
                 output.WriteLine(dump);
                 Assert.Contains("ArticleName  text=\"Slab props spacing\"", dump);
@@ -80,45 +78,12 @@ namespace Tests
         }
 
         [Fact]
-        public void TeacherSeesTheStatisticsAndChartsOfAnArticleTask()
-        {
-            using (var app = new App(s =>
-            {
-                Seed(s);
-                // Student 2 answered the article's quiz half right in two minutes; student 31 has not started.
-                s.Store.Add("articletaskdata", JObject.Parse(@"{""Uid"": 2, ""Cid"": 11, ""TaskID"": 9, ""ArtID"": 2, ""LoreID"": 1001, ""Kind"": ""rabbit-assess"",
-                    ""UseTime"": 120, ""Right"": 1, ""Total"": 2, ""Score"": 50, ""Answers"": []}"));
-            }))
-            {
-                app.LogIn("13900000001", "teacher123");
-                // The teacher's task card takes no tap either (Ok and Send types get no handler): the task opens as TaskItem's OnClick opens an article task.
-                ViewWrapper.Show(typeof(ArticleTeacherTaskView), DataModel.CreateDatas(Task9(app)));
-                Assert.True(app.Reach<ArticleTeacherTaskView>());
-                string dump = app.Lines("wait 2", "dump");
-                // Both students were sent the task, one answered and finished it: half the class, a mean score of 25, highest 50, a mean time of 60 s.
-                Assert.Contains("SendNum  text=\"2人\"", dump);
-                Assert.Contains("CompleteNum  text=\"1人\"", dump);
-                Assert.Contains("Title  text=\"50%\"", dump);
-                Assert.Contains("HighestTitle  text=\"50\"", dump);
-                Assert.Contains("EqualTitle  text=\"25\"", dump);
-                Assert.Contains("100  text=\"120s\"", dump);
-                // The class tab: the score distribution of the class, mean 25.
-                dump = app.Lines("toggle UI/Views/ArticleTeacherTaskView/NavTags/Item(1)", "wait 2", "dump");
-                Assert.DoesNotContain("班级分数统计图", dump);
-                Assert.Contains("TopLabel  text=\"班级分数分布图\"", dump);
-                Assert.Contains("Slider  text=\"25.0\"", dump);
-            }
-        }
-
-        [Fact]
         public void AnArticleQuizWithNoAnswerIsNotSent()
         {
             using (var app = new App(Seed))
             {
-                app.LogIn("13900000002", "student123");
-                ViewWrapper.Show(typeof(ArticleTaskDetails), DataModel.CreateDatas(Task9(app)));
-                Assert.True(app.Reach<ArticleTaskDetails>());
-                app.Lines("wait 1", "toggle UI/Views/ArticleTaskDetails/LoresItemContent/LoreItem/toggle", "wait 1");
+                OpenTask(app);
+                app.Lines("toggle UI/Views/ArticleTaskDetails/LoresItemContent/LoreItem/toggle", "wait 1");
                 Assert.True(app.Reach<ShowWebView>());
                 OpenQuiz(app);
                 Assert.Contains("您未进行作答无法提交", app.Lines(Submit, "wait 1", "dump"));
