@@ -1,5 +1,4 @@
 using System.Linq;
-using BralaDor;
 using Newtonsoft.Json.Linq;
 using ObvaZa;
 using UnityEngine;
@@ -23,16 +22,13 @@ namespace Tests
             s.Store.Add("usertasks", new JObject { ["TaskID"] = 8, ["Cid"] = 11, ["Uid"] = 2 });
         }
 
-        /// <summary>Signs the student in and opens the quiz of Slab formwork in task 8 as the task's lore page does for a type 2 task.</summary>
+        /// <summary>Signs the student in, taps task 8's card on the Task tab and its lore point Slab formwork, whose page opens the quiz of a type 2 task.</summary>
         static void OpenQuiz(App app)
         {
             app.LogIn("13900000002", "student123");
-            var task = RabbitJson.ConvertJson<TaskInfo>(app.Server.Store.FindById("tasks", 8).ToString());
-            task.Cid = 11;
-            var rates = new PercentageInfo { array = RabbitJson.ConvertJson<PercentageInfo[]>(new JArray(app.Server.Store.Table("percentages")).ToString()) };
-            rates.Apply(task.TaskType);
-            var source = new SourceInfo { tid = 1001, select = SelectSourceType.TaskLore };
-            ViewWrapper.Show(typeof(AssessView), DataModel.CreateDatas(new LayerInfo { Name = "Formwork", SmallName = "Slab formwork" }, source, task, rates));
+            app.Lines("click UI/Views/MainView/Bottom/navTabs/Task", "wait 1", "click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 1");
+            Assert.True(app.Reach<TaskDetails>());
+            app.Lines("wait 1", "toggle LoreItem/1001", "wait 1");
             Assert.True(app.Reach<AssessView>());
             PlayerLoop.RunFor(1);
         }
@@ -79,7 +75,7 @@ namespace Tests
                 OpenQuiz(app);
                 Pick("A.Props and bearers");
                 Pick("A.Clean");
-                app.Lines(Submit, "wait 2", "click UI/AssessScoreModal/Close", "wait 1", "back", "wait 2");
+                app.Lines(Submit, "wait 2", "click UI/AssessScoreModal/Close", "wait 1", "back", "wait 1", "back", "wait 1", "back", "wait 2");
                 Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is MainView, 10f));
                 app.Lines("click UI/Views/MainView/Bottom/navTabs/Mine", "wait 1", "click WrongBtn", "wait 1");
                 Assert.True(app.Reach<WrongbookView>());
@@ -117,8 +113,8 @@ namespace Tests
         {
             using (var app = new App(Seed))
             {
-                app.Server.Store.Table("usertasks").Clear();
                 OpenQuiz(app);
+                app.Server.Store.Table("usertasks").Clear();
                 Pick("A.Props and bearers");
                 string dump = app.Lines(Submit, "wait 2", "dump");
                 Assert.Contains("提交失败，请重试。", dump);
