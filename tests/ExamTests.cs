@@ -59,6 +59,31 @@ namespace Tests
         }
 
         [Fact]
+        public void AStudentSeesTheirRankScoreAndRateInTheExamDetails()
+        {
+            using (var app = new App(s =>
+            {
+                SeedExam(s);
+                s.Store.Add("usertasks", new JObject { ["TaskID"] = 50, ["Cid"] = 11, ["Uid"] = 31 });
+                s.Store.Add("testresults", JObject.Parse(@"{""TaskID"": 50, ""Uid"": 31, ""UseTime"": 90, ""TotalScore"": 30, ""assess"": []}"));
+                s.Store.Add("testresults", JObject.Parse(@"{""TaskID"": 50, ""Uid"": 2, ""UseTime"": 60, ""TotalScore"": 10,
+                    ""assess"": [{""AssessID"": 1, ""LorePointID"": 41, ""Numbers"": [0]}, {""AssessID"": 4, ""LorePointID"": 1001, ""Numbers"": [0]}]}"));
+            }))
+            {
+                app.LogIn("13900000002", "student123");
+                app.Lines("click UI/Views/MainView/Bottom/navTabs/Task", "wait 1", "click UI/Views/MainView/ViewPanel/TaskPanel/Panel2/TaskItem/Ico", "wait 1");
+                Assert.True(app.Reach<ExaminationDetails>());
+                string dump = app.Lines("toggle UI/Views/ExaminationDetails/NavTags/Item (1)", "wait 2", "dump");
+                output.WriteLine(dump);
+                // Student 31 ranks first with 30; student 2 has 10 of 30 in a minute, question 1 right and question 4 (A and C) answered A only.
+                Assert.Contains("RankNum  text=\"第 <size=120>2</size> 名\"", dump);
+                Assert.Contains("Score  text=\"10/30\"", dump);
+                Assert.Contains("Rate  text=\"50.00%\"", dump);
+                Assert.Contains("Time  text=\"00:01:00\"", dump);
+            }
+        }
+
+        [Fact]
         public void ALowerScoreThanTheKeptOneIsShownButNotSent()
         {
             using (var app = new App(s =>
