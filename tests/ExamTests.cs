@@ -24,6 +24,14 @@ namespace Tests
             s.Store.Add("usertasks", new JObject { ["TaskID"] = 50, ["Cid"] = 11, ["Uid"] = 2 });
         }
 
+        /// <summary>The exam, answered by student 2 in a minute: A (right) to question 1, A alone to question 4 (A and C): 10.</summary>
+        static void SeedAnswered(PlatformServer.Server s)
+        {
+            SeedExam(s);
+            s.Store.Add("testresults", JObject.Parse(@"{""TaskID"": 50, ""Uid"": 2, ""UseTime"": 60, ""TotalScore"": 10,
+                ""assess"": [{""AssessID"": 1, ""LorePointID"": 41, ""Numbers"": [0]}, {""AssessID"": 4, ""LorePointID"": 1001, ""Numbers"": [0]}]}"));
+        }
+
         /// <summary>Signs the student in, taps the exam's card on the Task tab, then Start in its details.</summary>
         static void OpenExam(App app)
         {
@@ -63,11 +71,9 @@ namespace Tests
         {
             using (var app = new App(s =>
             {
-                SeedExam(s);
+                SeedAnswered(s);
                 s.Store.Add("usertasks", new JObject { ["TaskID"] = 50, ["Cid"] = 11, ["Uid"] = 31 });
                 s.Store.Add("testresults", JObject.Parse(@"{""TaskID"": 50, ""Uid"": 31, ""UseTime"": 90, ""TotalScore"": 30, ""assess"": []}"));
-                s.Store.Add("testresults", JObject.Parse(@"{""TaskID"": 50, ""Uid"": 2, ""UseTime"": 60, ""TotalScore"": 10,
-                    ""assess"": [{""AssessID"": 1, ""LorePointID"": 41, ""Numbers"": [0]}, {""AssessID"": 4, ""LorePointID"": 1001, ""Numbers"": [0]}]}"));
             }))
             {
                 app.LogIn("13900000002", "student123");
@@ -80,6 +86,27 @@ namespace Tests
                 Assert.Contains("Score  text=\"10/30\"", dump);
                 Assert.Contains("Rate  text=\"50.00%\"", dump);
                 Assert.Contains("Time  text=\"00:01:00\"", dump);
+            }
+        }
+
+        [Fact]
+        public void AfterTheExamHasEndedTheStudentComparesTheirAnswersWithTheRightOnes()
+        {
+            using (var app = new App(s =>
+            {
+                SeedAnswered(s);
+                s.Store.FindById("tasks", 50)["StartTime"] = "2024-10-01 09:00:00";
+                s.Store.FindById("tasks", 50)["EndTime"] = "2024-10-02 09:00:00";
+            }))
+            {
+                app.LogIn("13900000002", "student123");
+                string dump = app.Lines("click UI/Views/MainView/Bottom/navTabs/Task", "wait 1", "click UI/Views/MainView/ViewPanel/TaskPanel/Panel2/TaskItem/Ico", "wait 1", "dump");
+                Assert.Contains("任务作答时间已过，您的学习过程不再记录。", dump);
+                Assert.True(app.Reach<ExaminationDetails>());
+                dump = app.Lines("click UI/Modal/sure", "click UI/Views/ExaminationDetails/Start", "wait 2", "dump");
+                output.WriteLine(dump);
+                Assert.Contains("我的答案：A</color>     <color=#3E963F>正确答案：A</color>\"", dump);
+                Assert.Contains("我的答案：A</color>     <color=#3E963F>正确答案：A,C</color>", dump);
             }
         }
 
