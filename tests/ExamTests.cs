@@ -59,8 +59,12 @@ namespace Tests
                 var kept = app.Server.Store.Table("testresults").Single(r => (int)r["TaskID"] == 50 && (int)r["Uid"] == 2);
                 Assert.Equal(10f, (float)kept["TotalScore"]);
                 Assert.Equal(new[] { 0 }, kept["assess"].First(a => (int)a["AssessID"] == 1)["Numbers"].ToObject<int[]>());
+                // The modal's answers button lays the answers beside the right ones.
+                dump = app.Lines("click UI/ExaminationScoreModal/LookAnswer", "wait 1", "dump");
+                Assert.Contains("我的答案：A</color>     <color=#3E963F>正确答案：A</color>", dump);
+                Assert.Contains("我的答案：</color>     <color=#3E963F>正确答案：A,C</color>", dump);
                 // Back on the Task tab, the card has moved to the done tasks with the kept score.
-                app.Lines("click UI/ExaminationScoreModal/Close", "wait 1", "back", "wait 1", "back", "wait 2");
+                app.Lines("back", "wait 1", "back", "wait 2");
                 Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is MainView, 10f));
                 Assert.Contains("Percentage  text=\"10.0\"", app.Lines("click UI/Views/MainView/ViewPanel/TaskPanel/NavTags/NotSent", "dump"));
             }
