@@ -78,6 +78,31 @@ namespace Tests
         }
 
         [Fact]
+        public void StudentSeesTheirRankAndTheRateOfEachLorePoint()
+        {
+            using (var app = new App(s =>
+            {
+                Seed(s);
+                // Student 2 answered the article's quiz half right in two minutes, student 31 all right in one.
+                s.Store.Add("articletaskdata", JObject.Parse(@"{""Uid"": 2, ""Cid"": 11, ""TaskID"": 9, ""ArtID"": 2, ""LoreID"": 1001, ""Kind"": ""rabbit-assess"",
+                    ""UseTime"": 120, ""Right"": 1, ""Total"": 2, ""Score"": 50, ""Answers"": []}"));
+                s.Store.Add("articletaskdata", JObject.Parse(@"{""Uid"": 31, ""Cid"": 11, ""TaskID"": 9, ""ArtID"": 2, ""LoreID"": 1001, ""Kind"": ""rabbit-assess"",
+                    ""UseTime"": 60, ""Right"": 2, ""Total"": 2, ""Score"": 100, ""Answers"": []}"));
+            }))
+            {
+                OpenTask(app);
+                string dump = app.Lines("wait 1", "toggle UI/Views/ArticleTaskDetails/NavTags/Item (1)", "wait 2", "dump");
+                output.WriteLine(dump);
+                Assert.Contains("RankNum  text=\"第 <size=120>2</size> 名\"", dump);
+                Assert.Contains("Score  text=\"50.00/100\"", dump);
+                Assert.Contains("Rate  text=\"50.0%\"", dump);
+                // The chart of the student's rate on each lore point.
+                Assert.Contains("TopLabel  text=\"知识点正确率\"", dump);
+                Assert.Contains("Title  text=\"50%\"", dump);
+            }
+        }
+
+        [Fact]
         public void AnArticleQuizWithNoAnswerIsNotSent()
         {
             using (var app = new App(Seed))

@@ -411,7 +411,7 @@ namespace ObvaZa
         }
 
         void SetLoreavgcRate(){
-             Controller.Call<Routes>().GetLoreAvgCrate(task.TaskID,UserMger.Ins.User.ID,0,(datas)=>{
+             Controller.Call<Routes>().GetLoreAvgCrate(task.TaskID,0,UserMger.Ins.User.ID,(datas)=>{
                 List<SliderItemInfo> sis=new List<SliderItemInfo>();
                 float rates=0;
                    foreach (var item in lores)
