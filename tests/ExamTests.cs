@@ -115,6 +115,27 @@ namespace Tests
         }
 
         [Fact]
+        public void ATimedExamIsSentWhenItsTimeRunsOut()
+        {
+            using (var app = new App(s =>
+            {
+                SeedExam(s);
+                s.Store.FindById("tasks", 50)["StartTime"] = System.DateTime.Now.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss");
+                s.Store.FindById("tasks", 50)["EndTime"] = System.DateTime.Now.AddSeconds(15).ToString("yyyy-MM-dd HH:mm:ss");
+            }))
+            {
+                OpenExam(app);
+                // At its last second the paper is sent without a tap; before the end the score is not shown yet.
+                app.Lines(FirstOptionOfFirstQuestion);
+                Assert.True(PlayerLoop.RunUntil(() => app.Server.Store.Table("testresults").Count == 1, 20f));
+                string dump = app.Lines("wait 1", "dump");
+                Assert.Contains("CommitModal", dump);
+                Assert.DoesNotContain("ExaminationScoreModal", dump);
+                Assert.Equal(10f, (float)app.Server.Store.Table("testresults").Single()["TotalScore"]);
+            }
+        }
+
+        [Fact]
         public void ALowerScoreThanTheKeptOneIsShownButNotSent()
         {
             using (var app = new App(s =>
