@@ -1,5 +1,4 @@
 using System.Linq;
-using BralaDor;
 using Newtonsoft.Json.Linq;
 using ObvaZa;
 using UnityEngine;

@@ -1,9 +1,7 @@
 using System.Linq;
-using BralaDor;
 using Newtonsoft.Json.Linq;
 using ObvaZa;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Xunit.Abstractions;
 
