@@ -1,9 +1,7 @@
 using System.Linq;
-using BralaDor;
 using Newtonsoft.Json.Linq;
 using ObvaZa;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -24,16 +22,19 @@ namespace Tests
             s.Store.Add("usertasks", new JObject { ["TaskID"] = 50, ["Cid"] = 11, ["Uid"] = 2 });
         }
 
-        static TaskInfo Task50(App app)
+        /// <summary>The exam, answered by student 2 in a minute: A (right) to question 1, A alone to question 4 (A and C): 10.</summary>
+        static void SeedAnswered(PlatformServer.Server s)
         {
-            return BralaDor.RabbitJson.ConvertJson<TaskInfo>(app.Server.Store.Table("tasks").First(t => (int)t["TaskID"] == 50).ToString());
+            SeedExam(s);
+            s.Store.Add("testresults", JObject.Parse(@"{""TaskID"": 50, ""Uid"": 2, ""UseTime"": 60, ""TotalScore"": 10,
+                ""assess"": [{""AssessID"": 1, ""LorePointID"": 41, ""Numbers"": [0]}, {""AssessID"": 4, ""LorePointID"": 1001, ""Numbers"": [0]}]}"));
         }
 
-        /// <summary>Signs the student in and opens the exam as TaskItem does, then its answer view with Start.</summary>
+        /// <summary>Signs the student in, taps the exam's card on the Task tab, then Start in its details.</summary>
         static void OpenExam(App app)
         {
             app.LogIn("13900000002", "student123");
-            ViewWrapper.Show(typeof(ExaminationDetails), DataModel.CreateDatas(Task50(app)));
+            app.Lines("click UI/Views/MainView/Bottom/navTabs/Task", "wait 1", "click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 1");
             Assert.True(app.Reach<ExaminationDetails>());
             app.Lines("click UI/Views/ExaminationDetails/Start", "wait 3");
             Assert.True(app.Reach<ExaminationAnswerView>());
@@ -56,6 +57,79 @@ namespace Tests
                 var kept = app.Server.Store.Table("testresults").Single(r => (int)r["TaskID"] == 50 && (int)r["Uid"] == 2);
                 Assert.Equal(10f, (float)kept["TotalScore"]);
                 Assert.Equal(new[] { 0 }, kept["assess"].First(a => (int)a["AssessID"] == 1)["Numbers"].ToObject<int[]>());
+                // The modal's answers button lays the answers beside the right ones.
+                dump = app.Lines("click UI/ExaminationScoreModal/LookAnswer", "wait 1", "dump");
+                Assert.Contains("我的答案：A</color>     <color=#3E963F>正确答案：A</color>", dump);
+                Assert.Contains("我的答案：</color>     <color=#3E963F>正确答案：A,C</color>", dump);
+                // Back on the Task tab, the card has moved to the done tasks with the kept score.
+                app.Lines("back", "wait 1", "back", "wait 2");
+                Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is MainView, 10f));
+                Assert.Contains("Percentage  text=\"10.0\"", app.Lines("click UI/Views/MainView/ViewPanel/TaskPanel/NavTags/NotSent", "dump"));
+            }
+        }
+
+        [Fact]
+        public void AStudentSeesTheirRankScoreAndRateInTheExamDetails()
+        {
+            using (var app = new App(s =>
+            {
+                SeedAnswered(s);
+                s.Store.Add("usertasks", new JObject { ["TaskID"] = 50, ["Cid"] = 11, ["Uid"] = 31 });
+                s.Store.Add("testresults", JObject.Parse(@"{""TaskID"": 50, ""Uid"": 31, ""UseTime"": 90, ""TotalScore"": 30, ""assess"": []}"));
+            }))
+            {
+                app.LogIn("13900000002", "student123");
+                app.Lines("click UI/Views/MainView/Bottom/navTabs/Task", "wait 1", "click UI/Views/MainView/ViewPanel/TaskPanel/Panel2/TaskItem/Ico", "wait 1");
+                Assert.True(app.Reach<ExaminationDetails>());
+                string dump = app.Lines("toggle UI/Views/ExaminationDetails/NavTags/Item (1)", "wait 2", "dump");
+                output.WriteLine(dump);
+                // Student 31 ranks first with 30; student 2 has 10 of 30 in a minute, question 1 right and question 4 (A and C) answered A only.
+                Assert.Contains("RankNum  text=\"第 <size=120>2</size> 名\"", dump);
+                Assert.Contains("Score  text=\"10/30\"", dump);
+                Assert.Contains("Rate  text=\"50.00%\"", dump);
+                Assert.Contains("Time  text=\"00:01:00\"", dump);
+            }
+        }
+
+        [Fact]
+        public void AfterTheExamHasEndedTheStudentComparesTheirAnswersWithTheRightOnes()
+        {
+            using (var app = new App(s =>
+            {
+                SeedAnswered(s);
+                s.Store.FindById("tasks", 50)["StartTime"] = "2024-10-01 09:00:00";
+                s.Store.FindById("tasks", 50)["EndTime"] = "2024-10-02 09:00:00";
+            }))
+            {
+                app.LogIn("13900000002", "student123");
+                string dump = app.Lines("click UI/Views/MainView/Bottom/navTabs/Task", "wait 1", "click UI/Views/MainView/ViewPanel/TaskPanel/Panel2/TaskItem/Ico", "wait 1", "dump");
+                Assert.Contains("任务作答时间已过，您的学习过程不再记录。", dump);
+                Assert.True(app.Reach<ExaminationDetails>());
+                dump = app.Lines("click UI/Modal/sure", "click UI/Views/ExaminationDetails/Start", "wait 2", "dump");
+                output.WriteLine(dump);
+                Assert.Contains("我的答案：A</color>     <color=#3E963F>正确答案：A</color>\"", dump);
+                Assert.Contains("我的答案：A</color>     <color=#3E963F>正确答案：A,C</color>", dump);
+            }
+        }
+
+        [Fact]
+        public void ATimedExamIsSentWhenItsTimeRunsOut()
+        {
+            using (var app = new App(s =>
+            {
+                SeedExam(s);
+                s.Store.FindById("tasks", 50)["StartTime"] = System.DateTime.Now.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss");
+                s.Store.FindById("tasks", 50)["EndTime"] = System.DateTime.Now.AddSeconds(15).ToString("yyyy-MM-dd HH:mm:ss");
+            }))
+            {
+                OpenExam(app);
+                // At its last second the paper is sent without a tap; before the end the score is not shown yet.
+                app.Lines(FirstOptionOfFirstQuestion);
+                Assert.True(PlayerLoop.RunUntil(() => app.Server.Store.Table("testresults").Count == 1, 20f));
+                string dump = app.Lines("wait 1", "dump");
+                Assert.Contains("CommitModal", dump);
+                Assert.DoesNotContain("ExaminationScoreModal", dump);
+                Assert.Equal(10f, (float)app.Server.Store.Table("testresults").Single()["TotalScore"]);
             }
         }
 
