@@ -19,6 +19,16 @@ namespace Tests
         }
 
         const string Task = "UI/Views/MatchTaskView/Center/PublicTaskItem";
+        const string Banner = "UI/Views/MainView/ViewPanel/LorePanel/ViewPanel/Viewport/Content/ADPanel_Content/HBCJBtn";
+
+        /// <summary>Logs the student in (the home strip gets the school's banner when the login ends) and taps that banner.</summary>
+        static App SchoolBanner(System.Action<PlatformServer.Server> more = null)
+        {
+            var app = new App(more);
+            app.LogIn("13900000002", "student123");
+            app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click " + Banner, "wait 2");
+            return app;
+        }
 
         [Fact]
         public void AStudentOpensTheMatchAndEntersATask()
@@ -77,6 +87,49 @@ namespace Tests
                 Assert.Equal(ServerErrorCode.DuplicationData, second.GetErrorCode());
                 Assert.Equal(new[] { 2, 1 }, rank.Select(r => r.Uid));
                 Assert.Equal(92, rank[0].Score);
+            }
+        }
+
+        [Fact]
+        public void TheSchoolBannerOpensTheSchoolsCoursesDownToALorePoint()
+        {
+            using (var app = SchoolBanner())
+            {
+                Assert.True(app.Reach<SchoolIndividualizationView>());
+                app.Lines("click UI/Views/SchoolIndividualizationView/Grid/LevelItem", "wait 2");
+                Assert.True(app.Reach<IndividualizationCollapseView>());
+                Assert.Contains("Text  text=\"Working at height\"", app.Lines("dump"));
+                app.Lines("toggle UI/Views/IndividualizationCollapseView/scrollRect/Viewport/Content/Type/Items/Node/toggle", "wait 2");
+                Assert.True(app.Reach<LorelibView>());
+                Assert.Contains("current  text=\"Before work starts\\n<size=22>Slab formwork</size>\"", app.Lines("dump"));
+            }
+        }
+
+        [Fact]
+        public void ASchoolWithoutItsOwnCoursesGetsNoBanner()
+        {
+            using (var app = SchoolBanner(s => s.Store.Table("indicourses").Clear()))
+            {
+                Assert.Contains("no active object " + Banner, app.Lines("click " + Banner));
+                Assert.True(ViewWrapper.curView is MainView);
+            }
+        }
+
+        [Fact]
+        public void School1655GetsTheHBCJBannerAndItsFixedCourses()
+        {
+            using (var app = SchoolBanner(s =>
+            {
+                s.Store.FindById("users", 2)["Sid"] = 1655;
+                s.Store.Add("layers", new Newtonsoft.Json.Linq.JObject { ["id0"] = 3, ["name0"] = "土建施工类", ["id1"] = 12, ["name1"] = "Safety", ["id2"] = 120, ["name2"] = "土方工程", ["id3"] = 1941, ["name3"] = "土方工程施工规范" });
+            }))
+            {
+                Assert.True(app.Reach<HBCJLevelView>());
+                app.Lines("click UI/Views/HBCJLevelView/Item1", "wait 2");
+                Assert.True(app.Reach<HBCJCollapseView>());
+                Assert.Contains("Text  text=\"建筑工程安全生产管理\"", app.Lines("dump"));
+                app.Lines("toggle UI/Views/HBCJCollapseView/Content/ParentItem/Items/1941/toggle", "wait 2");
+                Assert.True(app.Reach<LorelibView>());
             }
         }
 

@@ -78,6 +78,10 @@ namespace ObvaZa
                 return;
             }
             doing = true;
+            // The home panel clears its banner indicators and rebuilds its banners when this login ends.
+            MainView home = ViewWrapper.Find<MainView>();
+            if (home != null)
+                home.FlushPanel();
             Controller.Call<Routes>().WebLogin(identifier, credential, (ResultData result) =>
             {
                 if (!result.Success())
