@@ -55,7 +55,7 @@ namespace Tests
                     "type " + Send + "TaskName Formwork exam", "toggle " + Send + "noTime",
                     "toggle " + Send + "RightPanel/Viewport/Content/901_2", "click " + Send + "SaveAndSend", "wait 2");
                 Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is MainView, 10f));
-                var task = app.Server.Store.Table("tasks").Single();
+                var task = app.Server.Store.Table("tasks").Single(t => (int)t["Tid"] == 1);
                 Assert.Equal("Formwork exam", (string)task["TaskName"]);
                 Assert.Equal(new[] { 1, 2 }, task["AssessInfos"].Select(a => (int)a["AssessID"]).OrderBy(x => x));
                 Assert.All(task["AssessInfos"], a => Assert.Equal(5f, (float)a["Score"]));
@@ -87,7 +87,7 @@ namespace Tests
                     "type " + Send + "TaskName Formwork picks", "toggle " + Send + "noTime", "click " + Send + "Save", "wait 1",
                     "click UI/ImageModal/cancel", "wait 2");
                 Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is MainView, 10f));
-                var task = app.Server.Store.Table("tasks").Single();
+                var task = app.Server.Store.Table("tasks").Single(t => (int)t["Tid"] == 1);
                 Assert.Equal("Formwork picks", (string)task["TaskName"]);
                 Assert.Equal(new[] { 1, 3 }, task["AssessInfos"].Select(a => (int)a["AssessID"]).OrderBy(x => x));
                 Assert.All(task["AssessInfos"], a => Assert.Equal(10f, (float)a["Score"]));
@@ -123,7 +123,7 @@ namespace Tests
                 Assert.Contains("开始时间不能低于当前时间。", dump);
                 dump = app.Lines("click UI/Modal/sure", "toggle " + Send + "RightPanel/Viewport/Content/901_2", "click " + Send + "SaveAndSend", "wait 1", "dump");
                 Assert.Contains("请填写完整的信息.", dump);
-                Assert.Empty(app.Server.Store.Table("tasks"));
+                Assert.DoesNotContain(app.Server.Store.Table("tasks"), t => (int)t["Tid"] == 1);
             }
         }
     }

@@ -44,6 +44,11 @@ namespace Tests
                 app.Lines("click " + Task, "wait 2");
                 Assert.Contains(app.Server.Store.Table("matchusers"), r => (int)r["Uid"] == 2 && (int)r["TaskID"] == 2);
                 Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is CopyExaminationAnswerView, 10f));
+                // Task 2's questions: 1 (single, 10 points; A is right) and 4; only the first is answered.
+                app.Lines("wait 2", "toggle UI/Views/CopyExaminationAnswerView/Contents/Viewport/Content/Subject[0]/content/options/0",
+                    "click UI/Views/CopyExaminationAnswerView/Bottom/Content/CommitButton", "wait 1", "click UI/ImageModal/sure", "wait 2");
+                Assert.Contains("提交成功，比赛结束后将统一公布成绩", app.Lines("dump"));
+                Assert.Equal(10, (int)app.Server.Store.Table("matchscores").Single(r => (int)r["Uid"] == 2)["Score"]);
             }
         }
 

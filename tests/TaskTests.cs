@@ -52,7 +52,7 @@ namespace Tests
                 Assert.True(ViewWrapper.curView is MainView);
                 Assert.Contains("Teacher  text=\"Li Ming [班级:Formwork 2024]\"", dump);
                 Assert.Contains("Task  text=\"Slab formwork week 1\"", dump);
-                var task = app.Server.Store.Table("tasks").Single();
+                var task = app.Server.Store.Table("tasks").Single(t => (int)t["Tid"] == 1);
                 Assert.Equal(new[] { 1001 }, task["LorePointIDs"].ToObject<int[]>());
                 Assert.Equal(new[] { 2, 31 }, app.Server.Store.Table("usertasks").Where(r => (int)r["TaskID"] == (int)task["TaskID"]).Select(r => (int)r["Uid"]).OrderBy(x => x));
             }
@@ -73,7 +73,7 @@ namespace Tests
                 string dump = app.Lines("toggle UI/Views/MakeTask/RightPanel/Viewport/Content/11_2", "toggle UI/Views/MakeTask/noTime",
                     "click UI/Views/MakeTask/SaveAndSend", "wait 1", "dump");
                 Assert.Contains("请填写完整的信息.", dump);
-                Assert.Empty(app.Server.Store.Table("tasks"));
+                Assert.DoesNotContain(app.Server.Store.Table("tasks"), t => (int)t["Tid"] == 1);
             }
         }
 

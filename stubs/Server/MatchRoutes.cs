@@ -10,7 +10,9 @@ using Newtonsoft.Json.Linq;
 namespace PlatformServer
 {
     /// <summary>
-    /// Tables: matches (MatchInfo), matchblocks (MatchBlockInfo), matchtasks (TaskInfo of a match),
+    /// Tables: matches (MatchInfo), matchblocks (MatchBlockInfo), the match's tasks (TaskInfo rows of
+    /// tasks with a MatchID, as SendMatchTaskView makes them through createtask; their AssessInfos are
+    /// the questions gettaskassessinfo answers),
     /// blockusers (Uid signed up for the competition), matchusers (Uid, TaskID: entered a task),
     /// matchscores (MatchRankInfo), articleblocks (ArticleBlockInfo), matcharticles
     /// (MatchArticleInfo plus Province), articlegoods (ArtID, Uid), follows (Uid follows FollowUid),
@@ -30,7 +32,7 @@ namespace PlatformServer
                         s.Store.Table(p.Name).AddRange(arr.OfType<JObject>());
 
             s.Get("getmatchinfo", c => c.Store.Table("matches"), auth: true);
-            s.Get("getmatchtaskid/{matchid}", c => c.Store.Table("matchtasks").Where(t => (int)t["MatchID"] == c.Int("matchid")), auth: true);
+            s.Get("getmatchtaskid/{matchid}", c => c.Store.Table("tasks").Where(t => (int?)t["MatchID"] == c.Int("matchid")), auth: true);
             s.Get("showmatchrank/{matchid}/{taskid}", MatchRank, auth: true);
             s.Get("checkusermatchtask/{uid}/{taskid}", c => Result.Ok(Entered(c, c.Int("uid"), c.Int("taskid")) ? "true" : "false"), auth: true);
             s.Get("lorelib/getblockuser/{uid}", c => c.Store.Table("blockusers").Any(b => (int)b["Uid"] == c.Int("uid")) ? Result.Ok() : Result.Fail(ErrorCode.ServerNotFond), auth: true);
@@ -47,6 +49,11 @@ namespace PlatformServer
             s.Get("resource/getcourses", c => c.Store.Table("indicourses").Where(r => (int)r["Sid"] == (int)c.User["Sid"]), auth: true);
             s.Get("resource/getchapter/{cid}", c => c.Store.Table("indichapters").Where(r => (int)r["Cid"] == c.Int("cid")), auth: true);
             s.Get("resource/getlore/{zid}", c => c.Store.Table("indilores").Where(r => (int)r["Zid"] == c.Int("zid")), auth: true);
+        }
+
+        static JObject MatchTask(Call c, int taskid)
+        {
+            return c.Store.Table("tasks").FirstOrDefault(t => (int?)t["TaskID"] == taskid && (int?)t["MatchID"] > 0);
         }
 
         static bool Entered(Call c, int uid, int taskid)
@@ -66,7 +73,7 @@ namespace PlatformServer
         static object AddUserMatchTask(Call c)
         {
             int uid = c.Int("uid"), taskid = c.Int("taskid");
-            if (!c.Store.Table("matchtasks").Any(t => (int)t["TaskID"] == taskid))
+            if (MatchTask(c, taskid) == null)
                 return Result.Fail(ErrorCode.ServerNotFond);
             if (Entered(c, uid, taskid))
                 return Result.Fail(ErrorCode.DuplicationData);
@@ -82,7 +89,7 @@ namespace PlatformServer
         {
             var info = JObject.Parse(c.Str("json") ?? "{}");
             int taskid = (int?)info["TaskID"] ?? 0, uid = (int?)info["Uid"] ?? 0;
-            JObject task = c.Store.Table("matchtasks").FirstOrDefault(t => (int)t["TaskID"] == taskid);
+            JObject task = MatchTask(c, taskid);
             JObject user = c.Store.FindById("users", uid);
             if (task == null || user == null)
                 return Result.Fail(ErrorCode.ServerNotFond);
