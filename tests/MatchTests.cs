@@ -40,7 +40,9 @@ namespace Tests
                 Assert.Contains("TitleTxt  text=\"Pouring order on site\"", dump); // the most liked first
                 app.Lines("click MatchBtn", "wait 2");
                 Assert.True(app.Reach<MatchTaskView>());
-                Assert.Contains("IsStart  text=\"竞赛进行中\"", app.Lines("dump"));
+                string tasks = app.Lines("dump");
+                Assert.Contains("IsStart  text=\"竞赛进行中\"", tasks);
+                Assert.DoesNotContain("CreatePublicTaskItem", tasks); // the manager's only
                 app.Lines("click " + Task, "wait 2");
                 Assert.Contains(app.Server.Store.Table("matchusers"), r => (int)r["Uid"] == 2 && (int)r["TaskID"] == 2);
                 Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is CopyExaminationAnswerView, 10f));
@@ -92,6 +94,50 @@ namespace Tests
                 Assert.Equal(ServerErrorCode.DuplicationData, second.GetErrorCode());
                 Assert.Equal(new[] { 2, 1 }, rank.Select(r => r.Uid));
                 Assert.Equal(92, rank[0].Score);
+            }
+        }
+
+        const string Send = "UI/Views/SendMatchTaskView/";
+
+        /// <summary>The match office opens the match, makes a random exam of two Column formwork questions and reaches its send screen.</summary>
+        static App MatchOfficeSends()
+        {
+            var app = new App();
+            app.LogIn("13900000047", "manager123");
+            app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click Banner0", "wait 2", "click MatchBtn", "wait 2",
+                "click UI/Views/MatchTaskView/Center/CreatePublicTaskItem", "wait 2", "click UI/Views/SetExaminationView/RandomSubjectSelect", "wait 1",
+                "toggle UI/Views/ExaminationCollapseView/SourceCollapse/Items/3/Items/Node/toggle",
+                "click UI/Views/ExaminationCollapseView/SourceCollapse/Items/Button/Button", "wait 1",
+                "click UI/Views/SetExaminationView/RandomSubjectContent/SubjectItem/SelectLorePoint", "wait 1",
+                "toggle UI/Views/ExaminationSelectLorePoint/RightPanel/Viewport/Content/CheckBox", "click UI/Views/ExaminationSelectLorePoint/Next", "wait 1",
+                "type UI/Views/SetExaminationView/RandomSingle 2", "type UI/Views/SetExaminationView/RandomSingleScore 5",
+                "click UI/Views/SetExaminationView/RandomCreate", "wait 2", "click UI/Views/ExaminationPreview/Next", "wait 2");
+            Assert.True(app.Reach<SendMatchTaskView>());
+            app.Lines("type " + Send + "TaskName Final round", "toggle " + Send + "noTime");
+            return app;
+        }
+
+        [Fact]
+        public void TheMatchOfficeSendsAMatchTaskToABlock()
+        {
+            using (var app = MatchOfficeSends())
+            {
+                app.Lines("toggle " + Send + "MatchBlockGroup/3", "click " + Send + "SaveAndSend", "wait 1", "click UI/ImageModal/sure", "wait 2");
+                Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is MainView, 10f));
+                var task = app.Server.Store.Table("tasks").Single(t => (string)t["TaskName"] == "Final round");
+                Assert.Equal(new[] { 1, 3, 47 }, new[] { (int)task["MatchID"], (int)task["BlockID"], (int)task["Tid"] });
+                Assert.Equal(new[] { 1, 2 }, task["AssessInfos"].Select(a => (int)a["AssessID"]).OrderBy(x => x));
+            }
+        }
+
+        [Fact]
+        public void AMatchTaskWithoutABlockIsNotSent()
+        {
+            using (var app = MatchOfficeSends())
+            {
+                app.Lines("click " + Send + "SaveAndSend", "wait 1", "click UI/ImageModal/sure", "wait 1");
+                Assert.Contains("请填写完整的信息.", app.Lines("dump"));
+                Assert.DoesNotContain(app.Server.Store.Table("tasks"), t => (string)t["TaskName"] == "Final round");
             }
         }
 
