@@ -214,5 +214,20 @@ namespace Tests
                 Assert.Equal(2, (int)app.Server.Store.FindById("designs", 2)["Good"]);
             }
         }
+
+        [Fact]
+        public void TheProductionShowsFollowTabListsTheFollowedAuthorsAndUnfollows()
+        {
+            using (var app = Student())
+            {
+                const string Show = "UI/Views/ProductionShowView/";
+                app.Lines("click InteractionBtn", "wait 3", "toggle " + Show + "HeadNavTags/Item (1)", "wait 2", "toggle " + Show + "ButtomNavTags/Item (1)", "wait 3");
+                string dump = app.Lines("dump");
+                Assert.Contains("Timber formwork for a round column.", dump); // by user 1, whom the student follows
+                Assert.DoesNotContain("Our team's slab model.", dump);
+                app.Lines("toggle " + Show + "ViewPanel/Viewport/Content/ProducItem/AttentionToggle", "back", "wait 2"); // sent when the card goes
+                Assert.DoesNotContain(app.Server.Store.Table("follows"), f => (int)f["Uid"] == 2 && (int)f["FollowUid"] == 1);
+            }
+        }
     }
 }
