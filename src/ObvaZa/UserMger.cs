@@ -78,10 +78,6 @@ namespace ObvaZa
                 return;
             }
             doing = true;
-            // The home panel clears its banner indicators and rebuilds its banners when this login ends.
-            MainView home = ViewWrapper.Find<MainView>();
-            if (home != null)
-                home.FlushPanel();
             Controller.Call<Routes>().WebLogin(identifier, credential, (ResultData result) =>
             {
                 if (!result.Success())
@@ -100,6 +96,10 @@ namespace ObvaZa
                 MainView main = ViewWrapper.Find<MainView>();
                 if (main != null && main.GetCurrentPanel() is MainPanel panel)
                     panel.FlushData();
+                // While doing is still true, the home panel clears its banner indicators and waits
+                // for this login's end to rebuild its banners (the school's own among them).
+                if (main != null)
+                    main.FlushPanel();
                 Finish(true);
             });
         }
