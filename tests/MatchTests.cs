@@ -19,6 +19,16 @@ namespace Tests
         }
 
         const string Task = "UI/Views/MatchTaskView/Center/PublicTaskItem";
+        const string Banner = "UI/Views/MainView/ViewPanel/LorePanel/ViewPanel/Viewport/Content/ADPanel_Content/HBCJBtn";
+
+        /// <summary>Logs the student in (the home strip gets the school's banner when the login ends) and taps that banner.</summary>
+        static App SchoolBanner(System.Action<PlatformServer.Server> more = null)
+        {
+            var app = new App(more);
+            app.LogIn("13900000002", "student123");
+            app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click " + Banner, "wait 2");
+            return app;
+        }
 
         [Fact]
         public void AStudentOpensTheMatchAndEntersATask()
@@ -30,10 +40,17 @@ namespace Tests
                 Assert.Contains("TitleTxt  text=\"Pouring order on site\"", dump); // the most liked first
                 app.Lines("click MatchBtn", "wait 2");
                 Assert.True(app.Reach<MatchTaskView>());
-                Assert.Contains("IsStart  text=\"竞赛进行中\"", app.Lines("dump"));
+                string tasks = app.Lines("dump");
+                Assert.Contains("IsStart  text=\"竞赛进行中\"", tasks);
+                Assert.DoesNotContain("CreatePublicTaskItem", tasks); // the manager's only
                 app.Lines("click " + Task, "wait 2");
                 Assert.Contains(app.Server.Store.Table("matchusers"), r => (int)r["Uid"] == 2 && (int)r["TaskID"] == 2);
                 Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is CopyExaminationAnswerView, 10f));
+                // Task 2's questions: 1 (single, 10 points; A is right) and 4; only the first is answered.
+                app.Lines("wait 2", "toggle UI/Views/CopyExaminationAnswerView/Contents/Viewport/Content/Subject[0]/content/options/0",
+                    "click UI/Views/CopyExaminationAnswerView/Bottom/Content/CommitButton", "wait 1", "click UI/ImageModal/sure", "wait 2");
+                Assert.Contains("提交成功，比赛结束后将统一公布成绩", app.Lines("dump"));
+                Assert.Equal(10, (int)app.Server.Store.Table("matchscores").Single(r => (int)r["Uid"] == 2)["Score"]);
             }
         }
 
@@ -80,6 +97,93 @@ namespace Tests
             }
         }
 
+        const string Send = "UI/Views/SendMatchTaskView/";
+
+        /// <summary>The match office opens the match, makes a random exam of two Column formwork questions and reaches its send screen.</summary>
+        static App MatchOfficeSends()
+        {
+            var app = new App();
+            app.LogIn("13900000047", "manager123");
+            app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click Banner0", "wait 2", "click MatchBtn", "wait 2",
+                "click UI/Views/MatchTaskView/Center/CreatePublicTaskItem", "wait 2", "click UI/Views/SetExaminationView/RandomSubjectSelect", "wait 1",
+                "toggle UI/Views/ExaminationCollapseView/SourceCollapse/Items/3/Items/Node/toggle",
+                "click UI/Views/ExaminationCollapseView/SourceCollapse/Items/Button/Button", "wait 1",
+                "click UI/Views/SetExaminationView/RandomSubjectContent/SubjectItem/SelectLorePoint", "wait 1",
+                "toggle UI/Views/ExaminationSelectLorePoint/RightPanel/Viewport/Content/CheckBox", "click UI/Views/ExaminationSelectLorePoint/Next", "wait 1",
+                "type UI/Views/SetExaminationView/RandomSingle 2", "type UI/Views/SetExaminationView/RandomSingleScore 5",
+                "click UI/Views/SetExaminationView/RandomCreate", "wait 2", "click UI/Views/ExaminationPreview/Next", "wait 2");
+            Assert.True(app.Reach<SendMatchTaskView>());
+            app.Lines("type " + Send + "TaskName Final round", "toggle " + Send + "noTime");
+            return app;
+        }
+
+        [Fact]
+        public void TheMatchOfficeSendsAMatchTaskToABlock()
+        {
+            using (var app = MatchOfficeSends())
+            {
+                app.Lines("toggle " + Send + "MatchBlockGroup/3", "click " + Send + "SaveAndSend", "wait 1", "click UI/ImageModal/sure", "wait 2");
+                Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is MainView, 10f));
+                var task = app.Server.Store.Table("tasks").Single(t => (string)t["TaskName"] == "Final round");
+                Assert.Equal(new[] { 1, 3, 47 }, new[] { (int)task["MatchID"], (int)task["BlockID"], (int)task["Tid"] });
+                Assert.Equal(new[] { 1, 2 }, task["AssessInfos"].Select(a => (int)a["AssessID"]).OrderBy(x => x));
+            }
+        }
+
+        [Fact]
+        public void AMatchTaskWithoutABlockIsNotSent()
+        {
+            using (var app = MatchOfficeSends())
+            {
+                app.Lines("click " + Send + "SaveAndSend", "wait 1", "click UI/ImageModal/sure", "wait 1");
+                Assert.Contains("请填写完整的信息.", app.Lines("dump"));
+                Assert.DoesNotContain(app.Server.Store.Table("tasks"), t => (string)t["TaskName"] == "Final round");
+            }
+        }
+
+        [Fact]
+        public void TheSchoolBannerOpensTheSchoolsCoursesDownToALorePoint()
+        {
+            using (var app = SchoolBanner())
+            {
+                Assert.True(app.Reach<SchoolIndividualizationView>());
+                app.Lines("click UI/Views/SchoolIndividualizationView/Grid/LevelItem", "wait 2");
+                Assert.True(app.Reach<IndividualizationCollapseView>());
+                Assert.Contains("Text  text=\"Working at height\"", app.Lines("dump"));
+                app.Lines("toggle UI/Views/IndividualizationCollapseView/scrollRect/Viewport/Content/Type/Items/Node/toggle", "wait 2");
+                Assert.True(app.Reach<LorelibView>());
+                Assert.Contains("current  text=\"Before work starts\\n<size=22>Slab formwork</size>\"", app.Lines("dump"));
+            }
+        }
+
+        [Fact]
+        public void ASchoolWithoutItsOwnCoursesGetsNoBanner()
+        {
+            using (var app = SchoolBanner(s => s.Store.Table("indicourses").Clear()))
+            {
+                Assert.Contains("no active object " + Banner, app.Lines("click " + Banner));
+                Assert.True(ViewWrapper.curView is MainView);
+            }
+        }
+
+        [Fact]
+        public void School1655GetsTheHBCJBannerAndItsFixedCourses()
+        {
+            using (var app = SchoolBanner(s =>
+            {
+                s.Store.FindById("users", 2)["Sid"] = 1655;
+                s.Store.Add("layers", new Newtonsoft.Json.Linq.JObject { ["id0"] = 3, ["name0"] = "土建施工类", ["id1"] = 12, ["name1"] = "Safety", ["id2"] = 120, ["name2"] = "土方工程", ["id3"] = 1941, ["name3"] = "土方工程施工规范" });
+            }))
+            {
+                Assert.True(app.Reach<HBCJLevelView>());
+                app.Lines("click UI/Views/HBCJLevelView/Item1", "wait 2");
+                Assert.True(app.Reach<HBCJCollapseView>());
+                Assert.Contains("Text  text=\"建筑工程安全生产管理\"", app.Lines("dump"));
+                app.Lines("toggle UI/Views/HBCJCollapseView/Content/ParentItem/Items/1941/toggle", "wait 2");
+                Assert.True(app.Reach<LorelibView>());
+            }
+        }
+
         [Fact]
         public void TheMajorShowListsArticlesNewestFirstAndKeepsALike()
         {
@@ -108,6 +212,21 @@ namespace Tests
                 app.Lines("toggle UI/Views/ProductionShowView/ViewPanel/Viewport/Content/ProducItem/LikeToggle", "back", "wait 2");
                 Assert.Contains(app.Server.Store.Table("designgoods"), r => (int)r["Did"] == 2 && (int)r["Uid"] == 2);
                 Assert.Equal(2, (int)app.Server.Store.FindById("designs", 2)["Good"]);
+            }
+        }
+
+        [Fact]
+        public void TheProductionShowsFollowTabListsTheFollowedAuthorsAndUnfollows()
+        {
+            using (var app = Student())
+            {
+                const string Show = "UI/Views/ProductionShowView/";
+                app.Lines("click InteractionBtn", "wait 3", "toggle " + Show + "HeadNavTags/Item (1)", "wait 2", "toggle " + Show + "ButtomNavTags/Item (1)", "wait 3");
+                string dump = app.Lines("dump");
+                Assert.Contains("Timber formwork for a round column.", dump); // by user 1, whom the student follows
+                Assert.DoesNotContain("Our team's slab model.", dump);
+                app.Lines("toggle " + Show + "ViewPanel/Viewport/Content/ProducItem/AttentionToggle", "back", "wait 2"); // sent when the card goes
+                Assert.DoesNotContain(app.Server.Store.Table("follows"), f => (int)f["Uid"] == 2 && (int)f["FollowUid"] == 1);
             }
         }
     }
