@@ -12,20 +12,31 @@ namespace Tests
     {
         const string Movies = "UI/Views/SourceLibView/Panels/Movie/MoviePanel/Viewport/Content/";
 
-        /// <summary>Signs the student in and opens the source library (on its article tab) from the home title's search button, then the tab.</summary>
-        static App Tab(string tab, System.Action<PlatformServer.Server> seed = null)
+        /// <summary>Signs the student in (unless signedOut) and opens the source library (on its article tab) from the home title's search button, then the tab.</summary>
+        static App Tab(string tab, System.Action<PlatformServer.Server> seed = null, bool signedOut = false)
         {
             var app = new App(seed);
-            app.LogIn("13900000002", "student123");
+            if (!signedOut)
+                app.LogIn("13900000002", "student123");
+            else
+                app.Lines("wait 2", "click UI/Views/MainBigPage/Close", "wait 1");
             app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click UI/Title/Custom_Center/SearchBtn", "wait 1");
             if (tab != "Article")
                 app.Lines("toggle UI/Views/SourceLibView/NavTags/" + tab, "wait 1");
             return app;
         }
 
+        /// <summary>Home → 土建施工类 → Concrete Works, its first chapter (Formwork) unfolded.</summary>
+        static readonly string[] Collapse = { "click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click UI/Views/MainView/ViewPanel/LorePanel/TotalClassItem3", "wait 1",
+            "click UI/Views/TwoLevelView/Grid/Item", "wait 2", "toggle UI/Views/SourceCollapseView/ViewPanel/Viewport/Content/Type/toggle", "wait 1" };
+
+        /// <summary>Signs the student in and opens the source library's movie tab from the home page's movie "More".</summary>
         static App MovieTab()
         {
-            return Tab("Movie");
+            var app = new App();
+            app.LogIn("13900000002", "student123");
+            app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click UI/Views/MainView/ViewPanel/LorePanel/MoviePanel/More", "wait 1");
+            return app;
         }
 
         /// <summary>The text of the field in each of the tab's three pooled rows, null for a row not in use.</summary>
@@ -33,11 +44,6 @@ namespace Tests
         {
             var content = GameObject.Find("SourceLibView").transform.Find("Panels/" + tab + "/" + tab + "Panel/Viewport/Content");
             return Enumerable.Range(0, 3).Select(i => content.Find("Row" + i)).Select(t => t.gameObject.activeSelf ? t.Find(field).GetComponent<Text>().text : null).ToArray();
-        }
-
-        static string Row(int i)
-        {
-            return Rows("Movie")[i];
         }
 
         static void Search(App app, string text)
@@ -61,7 +67,7 @@ namespace Tests
         {
             using (var app = Tab("Label"))
             {
-                Assert.Equal(new[] { "Slab formwork drawings", "Column formwork drawings", null }, Rows("Label"));
+                Assert.Equal(new[] { "Slab formwork drawings", "Column formwork drawings", "多塔作业" }, Rows("Label"));
                 Search(app, "Column");
                 Assert.Equal(new[] { "Column formwork drawings", null, null }, Rows("Label"));
             }
@@ -111,27 +117,121 @@ namespace Tests
         {
             using (var app = MovieTab())
             {
-                Assert.Equal(new[] { "Pouring a slab", "Slab formwork", "Column formwork" }, new[] { Row(0), Row(1), Row(2) });
-                app.Lines("type UI/Views/SourceLibView/SourceSearch Slab", "click UI/Views/SourceLibView/SourceSearchBtn", "wait 1");
-                Assert.Equal(new[] { "Slab formwork", null, null }, new[] { Row(0), Row(1), Row(2) });
+                Assert.Equal(new[] { "Pouring a slab", "Slab formwork", "Column formwork" }, Rows("Movie"));
+                Search(app, "Slab");
+                Assert.Equal(new[] { "Slab formwork", null, null }, Rows("Movie"));
             }
         }
 
         /// <summary>
-        /// Opening a movie opens its lore point: 41 is free and 1001 bought by the student's
-        /// school, so both play unlimited; 1002 is neither and stays limited.
+        /// Opening a movie opens its lore point and plays it with the length of the served file:
+        /// 41 is free and 1001 bought by the student's school, so both play unlimited; 1002 is
+        /// neither and stays limited.
         /// </summary>
         [Theory]
-        [InlineData(2, true)]
-        [InlineData(1, true)]
-        [InlineData(0, false)]
-        public void AMoviesLorePointIsOpenOnlyWhenFreeOrBought(int row, bool open)
+        [InlineData(2, true, "00:12")]
+        [InlineData(1, true, "00:20")]
+        [InlineData(0, false, "00:30")]
+        public void AMoviePlaysAndItsLorePointIsOpenOnlyWhenFreeOrBought(int row, bool open, string length)
         {
             using (var app = MovieTab())
             {
                 app.Lines("click " + Movies + "Row" + row + "/InfoText");
                 Assert.True(app.Reach<LorelibView>());
                 Assert.Equal(open, ViewWrapper.curView.data.GetData<SourceInfo>().Limited);
+                Assert.Contains("TimeLong  text=\"时长 : " + length + "\"", app.Lines("wait 2", "dump"));
+            }
+        }
+
+        /// <summary>Signed out, the first movie opens as a preview; the second asks for a login.</summary>
+        [Fact]
+        public void SignedOutUsersGetOnePreview()
+        {
+            using (var app = Tab("Movie", null, true))
+            {
+                app.Lines("click " + Movies + "Row2/InfoText");
+                Assert.True(app.Reach<LorelibView>());
+                string dump = app.Lines("back", "wait 1", "click " + Movies + "Row1/InfoText", "wait 1", "dump");
+                Assert.Contains("如需查看更多资源请先登录。", dump);
+                Assert.True(app.Reach<LoginView>());
+            }
+        }
+
+        /// <summary>
+        /// An article opens as its page; the page's video link plays the movie it names full
+        /// screen (landscape, no title bar).
+        /// </summary>
+        [Fact]
+        public void AnArticlesVideoLinkPlaysTheMovieFullScreen()
+        {
+            using (var app = Tab("Article"))
+            {
+                app.Lines("click UI/Views/SourceLibView/Panels/Article/ArticlePanel/Viewport/Content/Row2/InfoText", "wait 1");
+                Assert.True(app.Reach<ShowWebView>());
+                var web = Object.FindObjectOfType<UniWebView>();
+                Assert.EndsWith("/platform/lorelib/article/3", web.Url);
+                string md5 = (string)app.Server.Store.Table("sources").First(r => (int)r["id"] == 1)["file"][0]["MD5"];
+                web.SendPageMessage("uniwebview://video=/upload/" + md5 + ".mp4&0");
+                Assert.True(app.Reach<MovieView>());
+                app.Lines("wait 1");
+                Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
+                Assert.False(ViewWrapper.Title.ahp.activeSelf);
+            }
+        }
+
+        /// <summary>
+        /// The article page's model link opens the looker on model 951: its catalogue's chapters
+        /// are listed, and a chapter shows its introduction.
+        /// </summary>
+        [Fact]
+        public void AnArticlesModelLinkOpensTheLookerWithItsChapters()
+        {
+            using (var app = Tab("Article"))
+            {
+                app.Lines("click UI/Views/SourceLibView/Panels/Article/ArticlePanel/Viewport/Content/Row0/InfoText", "wait 1");
+                Assert.True(app.Reach<ShowWebView>());
+                Object.FindObjectOfType<UniWebView>().SendPageMessage("uniwebview://ModelViewer");
+                Assert.True(app.Reach<LookerView>());
+                string dump = app.Lines("wait 2", "dump");
+                Assert.Contains("Label  text=\"Treads\"", dump);
+                Assert.True(PlayerLoop.RunUntil(() => Camera.main.GetComponent<ModelFocus>() != null, 10f));
+                app.Lines("toggle UI/Views/LookerView/RightContent/ModelToggle[1]", "wait 2");
+                Assert.Equal("Stringers carry the treads.", GameObject.Find("Draw").GetComponent<TEXDraw>().text);
+            }
+        }
+
+        /// <summary>The home page's third label (多塔作业, lore point 166) opens with its drawing and text.</summary>
+        [Fact]
+        public void AHomeLabelOpensItsLorePoint()
+        {
+            using (var app = new App())
+            {
+                app.LogIn("13900000002", "student123");
+                app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click ImageInfoItem3Btn");
+                Assert.True(app.Reach<LorelibView>());
+                // The words panel lays its text out with no-break spaces.
+                string dump = app.Lines("wait 2", "dump").Replace('\u00a0', ' ');
+                Assert.Contains("Content  text=\"Working zones of several tower cranes.\"", dump);
+                Assert.Contains("FitterImageItem", dump);
+            }
+        }
+
+        /// <summary>
+        /// Download with no lore point ticked says so and opens nothing; the download list with
+        /// nothing downloading says so too.
+        /// </summary>
+        [Fact]
+        public void DownloadWithNothingTickedSaysSo()
+        {
+            using (var app = new App())
+            {
+                app.LogIn("13900000002", "student123");
+                string dump = app.Lines(Collapse.Concat(new[] { "toggle UI/Views/SourceCollapseView/LoadToggle", "click UI/Views/SourceCollapseView/LoadMovieButton", "wait 1", "dump" }).ToArray());
+                Assert.Contains("未选择所需要下载知识点", dump);
+                Assert.IsType<SourceCollapseView>(ViewWrapper.curView);
+                dump = app.Lines("click UI/Views/SourceCollapseView/LookLoadBtn", "wait 1", "dump");
+                Assert.IsType<LoadMovieView>(ViewWrapper.curView);
+                Assert.Contains("当前没有正在缓存的知识点！", dump);
             }
         }
 
@@ -147,10 +247,8 @@ namespace Tests
             {
                 app.LogIn("13900000002", "student123");
                 const string Node = "UI/Views/SourceCollapseView/ViewPanel/Viewport/Content/Type/Items/1001/SelectToggle";
-                app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click UI/Views/MainView/ViewPanel/LorePanel/TotalClassItem3", "wait 1",
-                    "click UI/Views/TwoLevelView/Grid/Item", "wait 2",
-                    "toggle UI/Views/SourceCollapseView/ViewPanel/Viewport/Content/Type/toggle", "wait 1",
-                    "toggle UI/Views/SourceCollapseView/LoadToggle", "toggle " + Node, "click UI/Views/SourceCollapseView/LoadMovieButton");
+                app.Lines(Collapse);
+                app.Lines("toggle UI/Views/SourceCollapseView/LoadToggle", "toggle " + Node, "click UI/Views/SourceCollapseView/LoadMovieButton");
                 Assert.True(app.Reach<LoadMovieView>());
                 string movie = System.IO.Path.Combine(app.Server.FilesDir, "source", "6dcab3c6497195be65ec777f874d83ea.mp4");
                 string pooled = app.DataPath + "/PersonalData/MoviePool/6dcab3c6497195be65ec777f874d83ea.rtvideo";
