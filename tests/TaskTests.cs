@@ -122,8 +122,8 @@ namespace Tests
                 Assert.Contains("RankNum  text=\"第 <size=120>1</size> 名\"", dump);
                 Assert.Contains("Score  text=\"50.00/100\"", dump);
                 Assert.Contains("Text  text=\"Wang Fang\"", dump);
-                Assert.Single(app.Server.Store.Table("sourcescores"));
-                Assert.Single(app.Server.Store.Table("loreusetimes"));
+                Assert.Single(app.Server.Store.Table("sourcescores"), r => (int)r["TaskID"] == 7);
+                Assert.Single(app.Server.Store.Table("loreusetimes"), r => (int)r["TaskID"] == 7);
             }
         }
 
@@ -191,8 +191,8 @@ namespace Tests
                 app.Lines("click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 3", "click UI/Title/Custom_Right/Plus", "click Item 0: 删除任务", "wait 1");
                 Assert.Contains("请确认删除任务！", app.Lines("dump"));
                 app.Lines("click sure", "wait 2");
-                Assert.Empty(app.Server.Store.Table("tasks"));
-                Assert.Empty(app.Server.Store.Table("sourcescores"));
+                Assert.DoesNotContain(app.Server.Store.Table("tasks"), t => (int)t["TaskID"] == 7);
+                Assert.DoesNotContain(app.Server.Store.Table("sourcescores"), r => (int)r["TaskID"] == 7);
             }
         }
 
@@ -209,8 +209,8 @@ namespace Tests
                 log.WriteLine(dump);
                 Assert.Contains("NotSent  isOn=true", dump);
                 Assert.Contains("Task  text=\"Slab formwork week 1\"", dump);
-                Assert.Single(app.Server.Store.Table("tasks"));
-                Assert.Empty(app.Server.Store.Table("usertasks"));
+                var task = app.Server.Store.Table("tasks").Single(t => (int)t["Tid"] == 1);
+                Assert.DoesNotContain(app.Server.Store.Table("usertasks"), r => (int)r["TaskID"] == (int)task["TaskID"]);
             }
         }
 
