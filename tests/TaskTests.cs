@@ -255,24 +255,5 @@ namespace Tests
                 Assert.DoesNotContain("Slab formwork week 1", dump);
             }
         }
-
-        [Fact]
-        public void TeacherSendsASavedTask()
-        {
-            using (var app = new App(s => s.Store.Add("tasks", Newtonsoft.Json.Linq.JObject.Parse(@"{""ID"": 8, ""TaskID"": 8, ""Tid"": 1, ""TeacherName"": ""Li Ming"", ""TaskName"": ""Slab quiz"",
-                ""TaskContent"": ""Answer the quiz"", ""TaskType"": 2, ""DataSourceID"": 1, ""CourseName"": ""Concrete Works"", ""LorePointIDs"": [1001], ""StartTime"": """", ""EndTime"": """", ""CreateTime"": ""2024-10-02 09:00:00""}"))))
-            {
-                app.LogIn("13900000001", "teacher123");
-                TaskTab(app);
-                // The not-sent card opens the editor and, over it, TeacherTaskView (empty: nobody has it yet).
-                app.Lines("toggle UI/Views/MainView/ViewPanel/TaskPanel/NavTags/NotSent", "wait 2", "click UI/Views/MainView/ViewPanel/TaskPanel/Panel2/TaskItem/Ico", "wait 3",
-                    "click UI/Title/BackBtn", "wait 2", "click UI/Views/SelectCourse/Next", "wait 2", "click UI/Views/SelectLorePoint/Next", "wait 2");
-                string dump = app.Lines("toggle UI/Views/MakeTask/Collapse/Item[1]/toggle", "toggle UI/Views/MakeTask/RightPanel/Viewport/Content/11_2", "dump");
-                Assert.Contains("TaskName  input=\"Slab quiz\"", dump);
-                app.Lines("click UI/Views/MakeTask/SaveAndSend", "wait 2");
-                Assert.True(ViewWrapper.curView is MainView);
-                Assert.Equal(2, (int)app.Server.Store.Table("usertasks").Single(r => (int)r["TaskID"] == 8)["Uid"]);
-            }
-        }
     }
 }

@@ -63,9 +63,9 @@ namespace ObvaZa
 
     /// <summary>
     /// How a task row behaves. TaskPanel names the teacher's sent card Ok and the rest Send (a
-    /// student's card, a teacher's card not sent yet). TaskItem lays both out as NotSend, the
-    /// only teacher layout whose tap opens the task (the editor and TeacherTaskView); a student's
-    /// opens TaskDetails. Details is the class task list's card.
+    /// student's card, a teacher's card not sent yet), and tells them apart to place them. TaskItem
+    /// lays Ok out as NotSend, the only teacher layout whose tap opens the task (the editor and
+    /// TeacherTaskView), and Send as Unintertactable, whose tap opens a student's TaskDetails.
     /// </summary>
     public enum TaskItemType
     {
@@ -73,7 +73,7 @@ namespace ObvaZa
         Details,
         Unintertactable,
         Ok = NotSend,
-        Send = NotSend,
+        Send = Unintertactable,
     }
 
     public enum TopicItemType
