@@ -214,16 +214,18 @@ namespace Tests
             }
         }
 
+        /// <summary>A second task of teacher 1, "Slab quiz" (type 2, id 8), sent to student 2 in class cid.</summary>
+        static void QuizTask(PlatformServer.Server s, int cid)
+        {
+            s.Store.Add("tasks", Newtonsoft.Json.Linq.JObject.Parse(@"{""ID"": 8, ""TaskID"": 8, ""Tid"": 1, ""TeacherName"": ""Li Ming"", ""TaskName"": ""Slab quiz"", ""TaskType"": 2,
+                ""DataSourceID"": 1, ""LorePointIDs"": [1001], ""StartTime"": """", ""EndTime"": """", ""CreateTime"": ""2024-10-02 09:00:00""}"));
+            s.Store.Add("usertasks", new Newtonsoft.Json.Linq.JObject { ["TaskID"] = 8, ["Cid"] = cid, ["Uid"] = 2 });
+        }
+
         [Fact]
         public void StudentSearchesTheTasksByName()
         {
-            using (var app = new App(s =>
-            {
-                SentTask(s);
-                s.Store.Add("tasks", Newtonsoft.Json.Linq.JObject.Parse(@"{""ID"": 9, ""TaskID"": 9, ""Tid"": 1, ""TeacherName"": ""Li Ming"", ""TaskName"": ""Slab quiz"", ""TaskType"": 2,
-                    ""DataSourceID"": 1, ""LorePointIDs"": [1001], ""StartTime"": """", ""EndTime"": """", ""CreateTime"": ""2024-10-02 09:00:00""}"));
-                s.Store.Add("usertasks", new Newtonsoft.Json.Linq.JObject { ["TaskID"] = 9, ["Cid"] = 11, ["Uid"] = 2 });
-            }))
+            using (var app = new App(s => { SentTask(s); QuizTask(s, 11); }))
             {
                 app.LogIn("13900000002", "student123");
                 TaskTab(app);
@@ -237,13 +239,7 @@ namespace Tests
         [Fact]
         public void TeacherFiltersTheSentTasksByClass()
         {
-            using (var app = new App(s =>
-            {
-                SentTask(s);
-                s.Store.Add("tasks", Newtonsoft.Json.Linq.JObject.Parse(@"{""ID"": 8, ""TaskID"": 8, ""Tid"": 1, ""TeacherName"": ""Li Ming"", ""TaskName"": ""Slab quiz"", ""TaskType"": 2,
-                    ""DataSourceID"": 1, ""LorePointIDs"": [1001], ""StartTime"": """", ""EndTime"": """", ""CreateTime"": ""2024-10-02 09:00:00""}"));
-                s.Store.Add("usertasks", new Newtonsoft.Json.Linq.JObject { ["TaskID"] = 8, ["Cid"] = 901, ["Uid"] = 2 });
-            }))
+            using (var app = new App(s => { SentTask(s); QuizTask(s, 901); }))
             {
                 app.LogIn("13900000001", "teacher123");
                 TaskTab(app);
