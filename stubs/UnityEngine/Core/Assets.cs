@@ -96,7 +96,7 @@ namespace UnityEngine
 		/// "path = text" also sets its Text; "path : Type" adds the component Type (by class name);
 		/// "path : Type.member = other" sets that component's member to the object, or its component of the
 		/// member's type, at the path other; a member of another type is set to the value other (a number,
-		/// a name, or numbers "x,y,..." for a struct such as Rect). Paths are from the prefab's root (empty
+		/// a name, numbers "x,y,..." for a struct such as Rect, or texts "a,b,..." for a list such as a Dropdown's options). Paths are from the prefab's root (empty
 		/// for the root itself); Type may be a full name, and "GameObject" is the object itself (e.g. a template
 		/// made inactive: "path : GameObject.active = false"). Everything else stays blank.</summary>
 		static void BuildPrefab(GameObject go, string file)
@@ -135,13 +135,20 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>The value text names: a string, number, bool or enum as written, a struct from its numbers.</summary>
+		/// <summary>The value text names: a string, number, bool or enum as written, a struct from its numbers,
+		/// a list (a Dropdown's options) from its items' texts "a,b,...".</summary>
 		static object Value(Type type, string text)
 		{
 			var culture = System.Globalization.CultureInfo.InvariantCulture;
 			if (type == typeof(string)) return text;
 			if (type.IsEnum) return Enum.Parse(type, text);
 			if (type.IsPrimitive) return Convert.ChangeType(text, type, culture);
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				var list = (System.Collections.IList)Activator.CreateInstance(type);
+				foreach (var item in text.Split(',')) list.Add(Activator.CreateInstance(type.GetGenericArguments()[0], item));
+				return list;
+			}
 			var numbers = Array.ConvertAll(text.Split(','), n => (object)float.Parse(n, culture));
 			return Activator.CreateInstance(type, numbers);
 		}
