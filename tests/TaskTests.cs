@@ -251,5 +251,58 @@ namespace Tests
                 Assert.DoesNotContain("Slab formwork week 1", dump);
             }
         }
+
+        /// <summary>
+        /// Signs the teacher in and picks from TaskView's source 文章 (articles): the course, the lore
+        /// point Slab formwork (1001) of the chapter Formwork, and opens CopyMakeTask on the second
+        /// class (Formwork 2024); pick the article at index art (-1: none).
+        /// </summary>
+        static void OpenArticleTask(App app, int art)
+        {
+            app.LogIn("13900000001", "teacher123");
+            TaskTab(app);
+            const string Pick = "UI/Views/CopySelectLorePoint/";
+            app.Lines("click Text", "wait 1", "select UI/Views/TaskView/sourceType 1", "click UI/Views/TaskView/Next", "wait 1",
+                "toggle UI/Views/CopySelectCourse/Grid/CheckBox", "click UI/Views/CopySelectCourse/Next", "wait 1",
+                "toggle " + Pick + "Item/toggle", "toggle " + Pick + "Item/Items/Row[1]/toggle", "wait 1");
+            if (art >= 0)
+                app.Lines("toggle " + Pick + "RightPanel/Viewport/Content/ArticleItem[" + art + "]/Check");
+            app.Lines("click " + Pick + "Next", "wait 1", "toggle UI/Views/CopyMakeTask/Collapse/Item[1]/toggle");
+        }
+
+        [Fact]
+        public void TeacherSendsAnArticleTaskAndTheStudentGetsIt()
+        {
+            using (var app = new App())
+            {
+                OpenArticleTask(app, 0);
+                app.Lines("toggle UI/Views/CopyMakeTask/RightPanel/Viewport/Content/11_2", "type UI/Views/CopyMakeTask/TaskName Slab props reading",
+                    "toggle UI/Views/CopyMakeTask/noTime", "click UI/Views/CopyMakeTask/SaveAndSend", "wait 2");
+                Assert.True(ViewWrapper.curView is MainView);
+                var task = app.Server.Store.Table("tasks").Single(t => (int)t["Tid"] == 1);
+                Assert.Equal(new[] { 2 }, task["ArtIDs"].ToObject<int[]>());
+                Assert.Equal(new[] { 1001 }, task["LorePointIDs"].ToObject<int[]>());
+                // The student's card opens the article task's details.
+                app.Lines("click UI/Views/MainView/Bottom/navTabs/Mine", "wait 1", "click Logout", "wait 0.5", "click Modal/sure");
+                app.LogIn("13900000002", "student123");
+                TaskTab(app);
+                app.Lines("click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 2");
+                string dump = app.Lines("dump");
+                log.WriteLine(dump);
+                Assert.True(ViewWrapper.curView is ArticleTaskDetails);
+                Assert.Contains("ArticleName  text=\"Slab props spacing\"", dump);
+            }
+        }
+
+        [Fact]
+        public void ArticleTaskNeedsAnArticle()
+        {
+            using (var app = new App())
+            {
+                OpenArticleTask(app, -1);
+                Assert.Contains("请选择至少一篇文章", app.Lines("dump"));
+                Assert.True(ViewWrapper.curView is CopySelectLorePoint);
+            }
+        }
     }
 }

@@ -25,6 +25,10 @@ namespace PlatformServer
             s.Post("updatetask", UpdateTask, auth: true);
             s.Post("deletetask", DeleteTasks, auth: true);
             s.Post("addusertask", AddUserTask, auth: true);
+            s.Post("taskbook/createtask", c => SaveNewTask(c, null), auth: true);
+            s.Post("taskbook/edittask", c => SaveNewTask(c, FindTask(c, (int?)ParseTask(c)?["TaskID"] ?? 0)), auth: true);
+            s.Post("taskbook/addusertask", SendNewTask, auth: true);
+            s.Get("taskbook/gettaskdata/{taskid}", NewTaskData, auth: true);
             s.Get("gettask-{tid}-{type}/{page}", TeacherTaskPage, auth: true);
             s.Get("gettask-{tid}", c => TeacherTasks(c, c.Int("tid")).Select(t => TeacherView(c, t)), auth: true);
             s.Get("gettotaltask", TotalTasks, auth: true);
@@ -206,6 +210,66 @@ namespace PlatformServer
                 if (!table.Any(r => (int)r["TaskID"] == taskId && (int)r["Uid"] == p[1]))
                     c.Store.Add("usertasks", new JObject { ["TaskID"] = taskId, ["Cid"] = p[0], ["Uid"] = p[1] });
             return Result.Ok();
+        }
+
+        /// <summary>
+        /// Form json: a NewTaskInfo (an article task: LorePointID the picked articles as loreid, artid,
+        /// dir; CourseIDs its course). Stores it as a new task of the session teacher (row null) or
+        /// changes the teacher's own row, with LorePointIDs and ArtIDs from the picks; answers
+        /// TaskResultData with its id. Refused without a name, or for another teacher's task.
+        /// </summary>
+        static object SaveNewTask(Call c, JObject row)
+        {
+            JObject info = ParseTask(c);
+            if (info == null || string.IsNullOrEmpty((string)info["TaskName"]) || (row == null) != (((int?)info["TaskID"] ?? 0) == 0)
+                || (row != null && (int)row["Tid"] != (int)c.User["ID"]))
+                return Result.Fail(ErrorCode.InsertFaild);
+            if (row == null)
+            {
+                row = c.Store.Add("tasks", new JObject { ["Tid"] = c.User["ID"], ["TeacherName"] = c.User["RealName"], ["CreateTime"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), ["DelState"] = 0 });
+                row["TaskID"] = row["ID"];
+            }
+            var picks = info["LorePointID"] as JArray ?? new JArray();
+            var course = (info["CourseIDs"] as JArray ?? new JArray()).FirstOrDefault();
+            int courseId = (int?)course?["courseid"] ?? 0;
+            foreach (var name in new[] { "TaskName", "TaskContent", "TaskType", "DataSourceID" })
+                row[name] = info[name];
+            row["StartTime"] = Time((string)info["StartTime"]);
+            row["EndTime"] = Time((string)info["EndTime"]);
+            row["CourseID"] = courseId;
+            row["CourseName"] = c.Store.Table("coursemenus").FirstOrDefault(m => (int)m["CourseID"] == courseId)?["Name"];
+            row["CourseDir"] = course?["dir"];
+            row["LorePointIDs"] = new JArray(picks.Select(p => (int)p["loreid"]).Distinct());
+            row["ArtIDs"] = new JArray(picks.Select(p => (int)p["artid"]).Distinct());
+            row["Arts"] = picks.DeepClone();
+            var answer = Result.Ok();
+            answer["id"] = row["TaskID"];
+            return answer;
+        }
+
+        /// <summary>Form taskID, startTime, endTime and json (the "classID_userID" list): sets the times, then sends as addusertask.</summary>
+        static object SendNewTask(Call c)
+        {
+            JObject task = FindTask(c, c.Int("taskID"));
+            JObject result = (JObject)AddUserTask(c);
+            if (task != null && (string)result["error"] == "0")
+            {
+                task["StartTime"] = Time(c.Str("startTime"));
+                task["EndTime"] = Time(c.Str("endTime"));
+            }
+            return result;
+        }
+
+        /// <summary>The TaskInfo of an article task, for its editor: course its course (CourseID, Dir), lores its articles (LorePointID, ArtID, Dir).</summary>
+        static object NewTaskData(Call c)
+        {
+            JObject task = FindTask(c, c.Int("taskid"));
+            if (task == null)
+                return new JObject();
+            var info = (JObject)task.DeepClone();
+            info["course"] = new JArray(new JObject { ["CourseID"] = task["CourseID"] ?? 0, ["Dir"] = task["CourseDir"] });
+            info["lores"] = new JArray((task["Arts"] as JArray ?? new JArray()).Select(p => new JObject { ["LorePointID"] = p["loreid"], ["ArtID"] = p["artid"], ["Dir"] = p["dir"] }));
+            return info;
         }
 
         static IEnumerable<JObject> TeacherTasks(Call c, int tid)
