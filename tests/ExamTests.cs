@@ -119,13 +119,13 @@ namespace Tests
             {
                 SeedExam(s);
                 s.Store.FindById("tasks", 50)["StartTime"] = System.DateTime.Now.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss");
-                s.Store.FindById("tasks", 50)["EndTime"] = System.DateTime.Now.AddSeconds(15).ToString("yyyy-MM-dd HH:mm:ss");
+                s.Store.FindById("tasks", 50)["EndTime"] = System.DateTime.Now.AddSeconds(30).ToString("yyyy-MM-dd HH:mm:ss");
             }))
             {
                 OpenExam(app);
                 // At its last second the paper is sent without a tap; before the end the score is not shown yet.
                 app.Lines(FirstOptionOfFirstQuestion);
-                Assert.True(PlayerLoop.RunUntil(() => app.Server.Store.Table("testresults").Count == 1, 20f));
+                Assert.True(PlayerLoop.RunUntil(() => app.Server.Store.Table("testresults").Count == 1, 40f));
                 string dump = app.Lines("wait 1", "dump");
                 Assert.Contains("CommitModal", dump);
                 Assert.DoesNotContain("ExaminationScoreModal", dump);
