@@ -25,8 +25,9 @@ namespace Tests
             // A fresh process has no signed-in user: drop the one an earlier App left.
             typeof(UserMger).GetField("ins", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Request.Cookie = null;
-            // Nor a current view or loaded bundles (MainView adds its atlases once per process).
+            // Nor a current view, a loading overlay held open, or loaded bundles (MainView adds its atlases once per process).
             ViewWrapper.curView = null;
+            ViewWrapper.CloseLoadingState(false);
             ViewWrapper.atlasABPool.Clear();
             ViewWrapper.viewsABPool.Clear();
             ViewWrapper.itemsABPool.Clear();
