@@ -48,13 +48,13 @@ namespace Tests
             return PlayerLoop.RunUntil(() => ViewWrapper.curView is T && ((ShareView)ViewWrapper.curView).IsShowed, 10f);
         }
 
-        /// <summary>Types input lines as a user would (see UnityEngine.TouchScreen); returns what they printed.</summary>
+        /// <summary>Types input lines as a user would (see Host.Program.Execute and UnityEngine.TouchScreen); returns what they printed.</summary>
         public string Lines(params string[] lines)
         {
             var output = new StringWriter();
             foreach (var line in lines)
             {
-                TouchScreen.Execute(line, output);
+                Host.Program.Execute(line, output);
             }
             return output.ToString();
         }

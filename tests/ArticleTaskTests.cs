@@ -43,7 +43,7 @@ namespace Tests
         /// <summary>The article page asks for its quiz as it does when the student reaches its end.</summary>
         static void OpenQuiz(App app)
         {
-            Object.FindObjectOfType<UniWebView>().SendPageMessage("uniwebview://assessgroup?taskid=9&loreid=1001&artid=2&mode=0&dir=&md5=art2&kind=rabbit-assess");
+            app.Lines("page uniwebview://assessgroup?taskid=9&loreid=1001&artid=2&mode=0&dir=&md5=art2&kind=rabbit-assess");
             Assert.True(app.Reach<AssessView>());
             PlayerLoop.RunFor(1);
         }

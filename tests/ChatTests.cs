@@ -66,6 +66,26 @@ namespace Tests
             }
         }
 
+        /// <summary>The chat shows its newest page of ten; a drag down past the list's top loads the older page above it.</summary>
+        [Fact]
+        public void DraggingTheClassChatDownLoadsTheOlderPage()
+        {
+            using (var app = new App(s =>
+            {
+                ClassTab(s);
+                for (int i = 10; i < 20; i++)
+                    s.Store.Add("classchats", new Newtonsoft.Json.Linq.JObject { ["Uid"] = 1, ["Content"] = "Note " + i, ["ClassID"] = 901, ["CreateTime"] = "2024-09-06 09:" + i + ":00" });
+            }))
+            {
+                OpenClassChat(app, "13900000001", "teacher123");
+                Assert.True(PlayerLoop.RunUntil(() => Bubbles("ChatClassView", "ChatUserItem").Length == 10, 10f));
+                app.Lines("drag UI/Views/ChatClassView/ViewPanel 0 -2000");
+                Assert.True(PlayerLoop.RunUntil(() => Bubbles("ChatClassView", "ChatUserItem").Length == 11, 10f));
+                Assert.Equal("Welcome to the class.", Bubbles("ChatClassView", "ChatUserItem")[0]);
+                Assert.Equal(new[] { "Thank you, teacher." }, Bubbles("ChatClassView", "ChatOtherItem"));
+            }
+        }
+
         [Fact]
         public void StudentWritesToTheTeacherWhoAnswersWhileTheChatIsOpen()
         {

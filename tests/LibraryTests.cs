@@ -171,7 +171,7 @@ namespace Tests
                 var web = Object.FindObjectOfType<UniWebView>();
                 Assert.EndsWith("/platform/lorelib/article/3", web.Url);
                 string md5 = (string)app.Server.Store.Table("sources").First(r => (int)r["id"] == 1)["file"][0]["MD5"];
-                web.SendPageMessage("uniwebview://video=/upload/" + md5 + ".mp4&0");
+                app.Lines("page uniwebview://video=/upload/" + md5 + ".mp4&0");
                 Assert.True(app.Reach<MovieView>());
                 app.Lines("wait 1");
                 Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
@@ -190,7 +190,7 @@ namespace Tests
             {
                 app.Lines("click UI/Views/SourceLibView/Panels/Article/ArticlePanel/Viewport/Content/Row0/InfoText", "wait 1");
                 Assert.True(app.Reach<ShowWebView>());
-                Object.FindObjectOfType<UniWebView>().SendPageMessage("uniwebview://ModelViewer");
+                app.Lines("page uniwebview://ModelViewer");
                 Assert.True(app.Reach<LookerView>());
                 string dump = app.Lines("wait 2", "dump");
                 Assert.Contains("Label  text=\"Treads\"", dump);

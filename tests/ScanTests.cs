@@ -3,14 +3,11 @@ using System.IO;
 using System.Linq;
 using ARSystem;
 using BralaDor;
-using EasyAR;
 using Newtonsoft.Json.Linq;
 using ObvaZa;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using ZXing;
-using ZXing.QrCode;
 
 namespace Tests
 {
@@ -25,22 +22,9 @@ namespace Tests
         {
             var app = new App(s => s.Store.Add("loreqrcodes", new JObject { ["loreid"] = 1001, ["link"] = "VE|-1|-1|-1|1001" }));
             app.LogIn("13900000001", "teacher123");
-
-            ShowCode(code);
-            app.Lines("click UI/Views/MainView/Bottom/Scan");
+            app.Lines("camera " + code, "click UI/Views/MainView/Bottom/Scan");
             Assert.True(app.Reach<QRView>());
             return app;
-        }
-
-        /// <summary>The camera sees a 300 x 300 frame holding the QR code of text, drawn by ZXing's writer.</summary>
-        static void ShowCode(string text)
-        {
-            var matrix = new QRCodeWriter().encode(text, BarcodeFormat.QR_CODE, 300, 300);
-            var pixels = new Color32[300 * 300];
-            for (int y = 0; y < 300; y++)
-                for (int x = 0; x < 300; x++)
-                    pixels[y * 300 + x] = matrix[x, 299 - y] ? new Color32(0, 0, 0, 255) : new Color32(255, 255, 255, 255);
-            WebCamTexture.SetFrame(pixels, 300, 300);
         }
 
         [Fact]
@@ -71,22 +55,12 @@ namespace Tests
         {
             using (var app = OpenScan("VE|-1|-1|-1|1001"))
             {
-                app.Lines("toggle UI/Views/QRView/NavTags/AR");
-                var target = GameObject.FindObjectOfType<SampleImageTargetBehaviour>();
-                var tracker = GameObject.FindObjectOfType<ImageTrackerBehaviour>();
-                target.SetupWithImage("Stair.jpg", StorageType.Absolute, "Stair");
-                target.Bind(tracker);
-                bool lost = false;
-                target.lost = () => lost = true;
-
-                Assert.True(tracker.RaiseTargetFound("Stair"));
-                Transform model = target.transform.Find("Stair");
+                Assert.Equal("", app.Lines("toggle UI/Views/QRView/NavTags/AR", "target Stair"));
+                Transform model = GameObject.FindObjectOfType<SampleImageTargetBehaviour>().transform.Find("Stair");
                 Assert.NotNull(model.GetComponent<Gesture>());
                 Assert.NotNull(model.GetComponent<Drag>());
 
-                Assert.True(tracker.RaiseTargetLost("Stair"));
-                PlayerLoop.Frame();
-                Assert.True(lost);
+                Assert.Equal("", app.Lines("lost Stair"));
                 Assert.True(model == null); // destroyed
             }
         }
@@ -96,17 +70,18 @@ namespace Tests
         {
             using (var app = OpenScan("VE|-1|-1|-1|1001"))
             {
-                app.Lines("toggle UI/Views/QRView/NavTags/AR");
-                var target = GameObject.FindObjectOfType<SampleImageTargetBehaviour>();
-                var tracker = GameObject.FindObjectOfType<ImageTrackerBehaviour>();
-                target.SetupWithImage("Stair_ToModel.jpg", StorageType.Absolute, "Stair_ToModel");
-                target.Bind(tracker);
-
-                Assert.True(tracker.RaiseTargetFound("Stair_ToModel"));
+                app.Lines("toggle UI/Views/QRView/NavTags/AR", "target Stair_ToModel");
                 Assert.True(app.Reach<ModelView>());
                 var gesture = GameObject.FindObjectOfType<Gesture>();
                 Assert.Equal("Stair_ToModel(Clone)", gesture.name);
                 Assert.NotNull(gesture.transform.Find("Model").GetComponent<Drag>());
+                TextWriter error = Console.Error;
+                var log = new StringWriter();
+                Console.SetError(log);
+                try { app.Lines("back"); }
+                finally { Console.SetError(error); }
+                Assert.True(app.Reach<QRView>());
+                Assert.DoesNotContain("[Exception]", log.ToString());
             }
         }
 
@@ -132,7 +107,7 @@ namespace Tests
                 Assert.Equal(Config.config.ServerUrl + "platform/lorelib/article/224", web.Url);
                 Assert.True(PlayerLoop.RunUntil(() => !GameObject.Find("Loading"), 10f));
 
-                web.SendPageMessage("uniwebview://platform/lorelib/model/5?loreid=1001&taskid=7&dir=d1&artid=224&mode=1&kind=rabbit-model&md5=" + md5);
+                app.Lines("page uniwebview://platform/lorelib/model/5?loreid=1001&taskid=7&dir=d1&artid=224&mode=1&kind=rabbit-model&md5=" + md5);
                 Assert.True(app.Reach<ModelView>());
                 Assert.True(PlayerLoop.RunUntil(() => File.Exists(Path.Combine(app.DataPath, "material", md5 + ".rta")), 10f));
                 Assert.True(PlayerLoop.RunUntil(() => Camera.main.GetComponent<ModelFocus>() != null, 10f));
@@ -200,8 +175,7 @@ namespace Tests
                 Assert.True(app.Reach<EditInfoView>());
                 string picked = Path.Combine(app.DataPath, "picked.png");
                 File.WriteAllBytes(picked, new Texture2D(8, 8).EncodeToPNG());
-                app.Lines("click UI/Views/EditInfoView/Head");
-                DevMger.ins.OnPhotoPicked(picked);
+                app.Lines("click UI/Views/EditInfoView/Head", "photo " + picked);
                 Assert.True(app.Reach<HeadIcoView>());
 
                 app.Lines("click UI/Views/HeadIcoView/Sure");

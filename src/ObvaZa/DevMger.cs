@@ -49,14 +49,15 @@ namespace ObvaZa
         }
 
         /// <summary>
-        /// The gallery's answer: the picked path, empty when cancelled.
+        /// The gallery's answer: the picked path, empty when cancelled. False when no gallery was open.
         /// </summary>
-        public void OnPhotoPicked(string path)
+        public bool OnPhotoPicked(string path)
         {
             UnityAction<string> callback = onPhoto;
             onPhoto = null;
             if (callback != null)
                 callback(path);
+            return callback != null;
         }
     }
 }

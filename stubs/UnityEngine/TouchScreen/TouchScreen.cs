@@ -13,9 +13,12 @@ namespace UnityEngine
 {
 	/// <summary>
 	/// Runs one input line:
-	/// <c>click PATH</c> (a tap: pointer down, up and click on the object's handlers),
+	/// <c>click PATH [X Y]</c> (a tap: pointer down, up and click on the object's handlers, at its centre or
+	/// at the point X across and Y up the object, each from 0 to 1),
 	/// <c>type PATH TEXT</c> (focus the InputField, set its text, end the edit: onValueChanged then onEndEdit),
 	/// <c>toggle PATH</c> (flip the Toggle), <c>select PATH N</c> (choose Dropdown option N),
+	/// <c>drag PATH DX DY</c> (a swipe from the object's centre by DX, DY screen pixels, y up: begin drag,
+	/// drag over a few frames, end drag on the object's drag handlers),
 	/// <c>back</c> (the Android back key, KeyCode.Escape, down in the next frame), <c>wait SECONDS</c>
 	/// (run the player loop that long), <c>dump</c> (print the active hierarchy under the canvas with each
 	/// Text, InputField and Toggle value), <c>quit</c>. After each command other than wait, dump and quit a
@@ -59,8 +62,19 @@ namespace UnityEngine
 					break;
 				case "click":
 				{
+					Vector2 at;
+					bool point = TrailingPair(ref rest, out at);
+					if (point && (at.x < 0 || at.x > 1 || at.y < 0 || at.y > 1)) { output.WriteLine("click: X and Y go from 0 to 1"); return true; }
 					var go = Resolve(rest, output);
-					if (go != null) Click(go, output);
+					if (go != null) Click(go, point ? at : (Vector2?)null, output);
+					break;
+				}
+				case "drag":
+				{
+					Vector2 by;
+					if (!TrailingPair(ref rest, out by)) { output.WriteLine("drag: expected PATH DX DY"); return true; }
+					var go = Resolve(rest, output);
+					if (go != null) Drag(go, by, output);
 					break;
 				}
 				case "type":
@@ -77,7 +91,7 @@ namespace UnityEngine
 					var t = First<Toggle>(go);
 					if (t == null) output.WriteLine("toggle: " + rest + " has no Toggle");
 					else if (!t.IsActive() || !t.IsInteractable()) output.WriteLine("toggle: " + rest + " is not interactable");
-					else t.isOn = !t.isOn;
+					else Handle(() => t.isOn = !t.isOn);
 					break;
 				}
 				case "select":
@@ -91,11 +105,11 @@ namespace UnityEngine
 					if (d == null) output.WriteLine("select: " + path + " has no Dropdown");
 					else if (!d.IsActive() || !d.IsInteractable()) output.WriteLine("select: " + path + " is not interactable");
 					else if (n < 0 || n >= d.options.Count) output.WriteLine("select: " + path + " has " + d.options.Count + " options");
-					else d.value = n;
+					else Handle(() => d.value = n);
 					break;
 				}
 				default:
-					output.WriteLine("unknown command: " + cmd + " (click PATH, type PATH TEXT, toggle PATH, select PATH N, back, wait SECONDS, dump, quit)");
+					output.WriteLine("unknown command: " + cmd + " (click PATH [X Y], type PATH TEXT, toggle PATH, select PATH N, drag PATH DX DY, back, wait SECONDS, dump, quit)");
 					return true;
 			}
 			for (int i = 0; i < FramesAfterCommand; i++) PlayerLoop.Frame();
@@ -123,6 +137,27 @@ namespace UnityEngine
 			return token;
 		}
 
+		/// <summary>Takes two numbers off the end of rest, after a PATH.</summary>
+		static bool TrailingPair(ref string rest, out Vector2 pair)
+		{
+			pair = Vector2.zero;
+			string[] words = rest.Trim().Split(' ');
+			float x, y;
+			if (words.Length < 3
+				|| !float.TryParse(words[words.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+				|| !float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+				return false;
+			pair = new Vector2(x, y);
+			rest = string.Join(" ", words, 0, words.Length - 2);
+			return true;
+		}
+
+		/// <summary>Runs what an input raises; a handler that throws is logged, as Unity's event system does.</summary>
+		static void Handle(Action raise)
+		{
+			try { raise(); } catch (Exception ex) { Debug.LogException(ex); }
+		}
+
 		static T First<T>(GameObject go) where T : Component
 		{
 			var cs = go.GetComponents<T>();
@@ -139,7 +174,7 @@ namespace UnityEngine
 
 		static GameObject Resolve(string path, TextWriter output)
 		{
-			path = (path ?? "").Trim().Trim('/');
+			path = (path ?? "").Trim().Trim('"').Trim('/');
 			var canvas = Canvas();
 			if (canvas == null) { output.WriteLine("no canvas"); return null; }
 			if (path.Length == 0) { output.WriteLine("expected PATH"); return null; }
@@ -213,11 +248,48 @@ namespace UnityEngine
 			foreach (var c in go.GetComponents<T>())
 			{
 				if (c is Behaviour b && !b.isActiveAndEnabled) continue;
-				try { call(c); } catch (Exception ex) { Debug.LogException(ex); }
+				Handle(() => call(c));
 			}
 		}
 
-		static void Click(GameObject go, TextWriter output)
+		/// <summary>A pointer at the object's centre, or at the point at (0 to 1 across and up) inside it.</summary>
+		static PointerEventData Pointer(GameObject go, Vector2? at)
+		{
+			var rt = go.transform as RectTransform;
+			Vector2 position = Vector2.zero;
+			if (rt != null && at.HasValue)
+			{
+				Rect r = rt.rect;
+				position = rt.TransformPoint(new Vector3(r.xMin + at.Value.x * r.width, r.yMin + at.Value.y * r.height));
+			}
+			else if (rt != null) position = rt.position;
+			return new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = position, pressPosition = position };
+		}
+
+		/// <summary>A finger pressed on the object moves by `by` over a few frames and lifts: the drag handler
+		/// above it gets begin drag, drag each frame and end drag, as ExecuteEvents finds it.</summary>
+		static void Drag(GameObject go, Vector2 by, TextWriter output)
+		{
+			var target = HandlerObject<IDragHandler>(go);
+			if (target == null) { output.WriteLine("drag: nothing on " + PathOf(go) + " takes a drag"); return; }
+			var data = Pointer(go, null);
+			data.pointerDrag = target;
+			data.rawPointerPress = go;
+			Send<IInitializePotentialDragHandler>(target, h => h.OnInitializePotentialDrag(data));
+			data.delta = by / FramesAfterCommand;
+			data.dragging = true;
+			Send<IBeginDragHandler>(target, h => h.OnBeginDrag(data));
+			for (int i = 0; i < FramesAfterCommand; i++)
+			{
+				data.position += data.delta;
+				Send<IDragHandler>(target, h => h.OnDrag(data));
+				PlayerLoop.Frame();
+			}
+			data.dragging = false;
+			Send<IEndDragHandler>(target, h => h.OnEndDrag(data));
+		}
+
+		static void Click(GameObject go, Vector2? at, TextWriter output)
 		{
 			var clickTarget = HandlerObject<IPointerClickHandler>(go);
 			var downTarget = HandlerObject<IPointerDownHandler>(go);
@@ -226,16 +298,10 @@ namespace UnityEngine
 			foreach (var s in target.GetComponents<Selectable>())
 				if (s.isActiveAndEnabled && !s.IsInteractable()) output.WriteLine("click: " + PathOf(target) + " is not interactable");
 
-			var rt = go.transform as RectTransform;
-			var data = new PointerEventData(EventSystem.current)
-			{
-				button = PointerEventData.InputButton.Left,
-				position = rt != null ? (Vector2)rt.position : Vector2.zero,
-				clickCount = 1,
-				clickTime = Time.unscaledTime,
-				eligibleForClick = true,
-			};
-			data.pressPosition = data.position;
+			var data = Pointer(go, at);
+			data.clickCount = 1;
+			data.clickTime = Time.unscaledTime;
+			data.eligibleForClick = true;
 			data.pointerPress = downTarget ?? clickTarget;
 			data.rawPointerPress = go;
 			Send<IPointerDownHandler>(downTarget, h => h.OnPointerDown(data));
@@ -248,9 +314,12 @@ namespace UnityEngine
 			var input = First<InputField>(go);
 			if (input == null) { output.WriteLine("type: " + path + " has no InputField"); return; }
 			if (!input.IsActive() || !input.IsInteractable() || input.readOnly) { output.WriteLine("type: " + path + " is not editable"); return; }
-			input.ActivateInputField();
-			input.text = text;
-			input.DeactivateInputField();
+			Handle(() =>
+			{
+				input.ActivateInputField();
+				input.text = text;
+				input.DeactivateInputField();
+			});
 		}
 
 		/// <summary>One line per active object under the canvas, indented two spaces a level, with the

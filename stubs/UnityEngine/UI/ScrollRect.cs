@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.UI.ScrollRect: moves its content inside the viewport by drags,
 // inertia and normalized positions, clamps or springs it back to the bounds, and raises onValueChanged
-// with the normalized position in the LateUpdate after the content moved.
+// with the normalized position in the LateUpdate after the content moved, where its vertical scrollbar
+// takes that position too.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -24,6 +25,7 @@ namespace UnityEngine.UI
 		[SerializeField] float m_ScrollSensitivity = 1.0f;
 		[SerializeField] RectTransform m_Viewport;
 		[SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+		[SerializeField] Scrollbar m_VerticalScrollbar;
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 		internal override void OnPlaceholder()
@@ -45,6 +47,8 @@ namespace UnityEngine.UI
 		public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
 		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
 		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+		/// <summary>Shows the vertical position: its value is verticalNormalizedPosition (1 at the top, 0 at the bottom).</summary>
+		public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } set { m_VerticalScrollbar = value; } }
 
 		Vector2 m_PointerStartLocalCursor = Vector2.zero;
 		protected Vector2 m_ContentStartPosition = Vector2.zero;
@@ -168,6 +172,7 @@ namespace UnityEngine.UI
 				Vector2 newVelocity = (m_Content.anchoredPosition - m_PrevPosition) / deltaTime;
 				m_Velocity = m_Velocity + (newVelocity - m_Velocity) * Mathf.Clamp01(deltaTime * 10);
 			}
+			if (m_VerticalScrollbar != null) m_VerticalScrollbar.value = verticalNormalizedPosition;
 			if (m_ViewMin != m_PrevViewMin || m_ViewMax != m_PrevViewMax || m_ContentMin != m_PrevContentMin || m_ContentMax != m_PrevContentMax || m_Content.anchoredPosition != m_PrevPosition)
 			{
 				m_OnValueChanged.Invoke(normalizedPosition);
