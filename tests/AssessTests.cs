@@ -22,27 +22,28 @@ namespace Tests
             s.Store.Add("usertasks", new JObject { ["TaskID"] = 8, ["Cid"] = 11, ["Uid"] = 2 });
         }
 
-        /// <summary>Signs the student in, taps task 8's card on the Task tab and its lore point Slab formwork, whose page opens the quiz of a type 2 task.</summary>
-        static void OpenQuiz(App app)
+        /// <summary>Signs the student in, taps task 8's card on the Task tab and its lore point Slab formwork, whose page opens the quiz of a type 2 task (or after the lines onPage).</summary>
+        static void OpenQuiz(App app, params string[] onPage)
         {
             app.LogIn("13900000002", "student123");
             app.Lines("click UI/Views/MainView/Bottom/navTabs/Task", "wait 1", "click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 1");
             Assert.True(app.Reach<TaskDetails>());
             app.Lines("wait 1", "toggle LoreItem/1001", "wait 1");
+            app.Lines(onPage);
             Assert.True(app.Reach<AssessView>());
             PlayerLoop.RunFor(1);
         }
 
-        /// <summary>
-        /// Taps the active option whose label reads text (the questions are clones of one template,
-        /// so a path cannot tell them apart). As Unity's event system does for a tap, an exception
-        /// of a handler is logged: a multiple choice option's handler reads its null group.
-        /// </summary>
+        /// <summary>The active option whose label reads text (the questions are clones of one template, so a path cannot tell them apart).</summary>
+        static Toggle Option(string text)
+        {
+            return Object.FindObjectsOfType<Text>().First(t => t.text == text && t.gameObject.activeInHierarchy).GetComponentInParent<Toggle>();
+        }
+
+        /// <summary>Taps the option whose label reads text.</summary>
         static void Pick(string text)
         {
-            var label = Object.FindObjectsOfType<Text>().First(t => t.text == text && t.gameObject.activeInHierarchy);
-            try { label.GetComponentInParent<Toggle>().isOn = true; }
-            catch (System.NullReferenceException e) { Debug.LogException(e); }
+            Option(text).isOn = true;
             PlayerLoop.Frame();
         }
 
@@ -57,6 +58,10 @@ namespace Tests
                 // Question 3 (single, A right) answered right, question 4 (multi, A and C right) with A only: half of 10.
                 Pick("A.Props and bearers");
                 Pick("A.Clean");
+                // The picks are kept: the quiz opened again shows them.
+                app.Lines("back", "wait 1", "toggle LoreItem/1001", "wait 1");
+                Assert.True(app.Reach<AssessView>());
+                Assert.True(Option("A.Clean").isOn);
                 string dump = app.Lines(Submit, "wait 2", "dump");
                 Assert.Contains("totalScore  text=\"<size=60>5.0</size>", dump);
                 Assert.Contains("总分10 准确率50%", dump);
@@ -64,6 +69,16 @@ namespace Tests
                 Assert.Equal(5f, (float)kept["Score"]);
                 Assert.Equal(7, (int)kept["SourceTypeID"]);
                 Assert.Equal(new[] { 0 }, kept["Answers"].First(a => (int)a["AssessID"] == 4)["Numbers"].ToObject<int[]>());
+            }
+        }
+
+        [Fact]
+        public void AStudyAndExamTaskOpensTheQuizFromTheLorePointsButton()
+        {
+            using (var app = new App(s => { Seed(s); s.Store.Table("tasks").Single(t => (int)t["TaskID"] == 8)["TaskType"] = 3; }))
+            {
+                OpenQuiz(app, "wait 1", "click UI/Views/LorelibView/pricBtn");
+                Assert.Contains("Slab formwork is carried by", app.Lines("dump"));
             }
         }
 

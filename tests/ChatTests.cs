@@ -143,6 +143,14 @@ namespace Tests
             using (var app = new App(ClassTab))
             {
                 app.LogIn("13900000001", "teacher123");
+                // Empty, they list no row.
+                app.Lines("click UI/Views/MainView/Bottom/navTabs/Mine", "wait 1", "click WrongBtn");
+                Assert.True(app.Reach<WrongbookView>());
+                Assert.DoesNotContain("CourseItem", app.Lines("dump"));
+                app.Lines("back", "wait 1", "click NoteBtn");
+                Assert.True(app.Reach<NotebookView>());
+                Assert.DoesNotContain("CourseItem", app.Lines("dump"));
+                app.Lines("click UI/Modal/sure", "back", "wait 1");
                 // As a lore's collect toggle and a wrong answer in an assessment save them.
                 RabbitUtility.SaveObject("/PersonalData/1/Notebook/lore_1001", new SourceInfo { tid = 1001, sid = 1 }, false);
                 RabbitUtility.SaveObject("/PersonalData/1/Wrongbook/assess_5", new AssessInfo

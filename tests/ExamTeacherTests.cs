@@ -21,9 +21,9 @@ namespace Tests
         /// <summary>
         /// Signs the teacher in, makes an examination (task type 6) from the Task tab, picks the
         /// course Concrete Works and narrows it to the lore point Column formwork (bank questions
-        /// 1 and 2, both single choice).
+        /// 1 and 2, both single choice), or with lorePoint 1 to Slab formwork (3 single, 4 multiple).
         /// </summary>
-        static void SetColumnFormworkScope(App app)
+        static void SetColumnFormworkScope(App app, int lorePoint = 0)
         {
             app.LogIn("13900000001", "teacher123");
             app.Lines("click UI/Views/MainView/Bottom/navTabs/Task", "wait 1", "click Text", "wait 1",
@@ -34,7 +34,7 @@ namespace Tests
                 "click UI/Views/ExaminationCollapseView/SourceCollapse/Items/Button/Button", "wait 1");
             Assert.True(app.Reach<SetExaminationView>());
             app.Lines("click " + Set + "RandomSubjectContent/SubjectItem/SelectLorePoint", "wait 1",
-                "toggle UI/Views/ExaminationSelectLorePoint/RightPanel/Viewport/Content/CheckBox",
+                "toggle UI/Views/ExaminationSelectLorePoint/RightPanel/Viewport/Content/CheckBox[" + lorePoint + "]",
                 "click UI/Views/ExaminationSelectLorePoint/Next", "wait 1");
             Assert.True(app.Reach<SetExaminationView>());
         }
@@ -61,6 +61,21 @@ namespace Tests
                 Assert.All(task["AssessInfos"], a => Assert.Equal(5f, (float)a["Score"]));
                 Assert.Equal(new[] { 41 }, task["LorePointIDs"].ToObject<int[]>());
                 Assert.Equal(2, (int)app.Server.Store.Table("usertasks").Single(r => (int)r["TaskID"] == (int)task["TaskID"])["Uid"]);
+            }
+        }
+
+        [Fact]
+        public void ARandomExamTakesASecondQuestionType()
+        {
+            using (var app = new App())
+            {
+                SetColumnFormworkScope(app, 1);
+                app.Lines("type " + Set + "RandomSingle 1", "type " + Set + "RandomSingleScore 5", "click " + Set + "RandomTypeAdd", "wait 1",
+                    "select " + Set + "RandomTypeContent/TypeItem/Type 1", "type " + Set + "RandomTypeContent/TypeItem/Single 1",
+                    "type " + Set + "RandomTypeContent/TypeItem/SingleScore 10", "click " + Set + "RandomCreate", "wait 2");
+                string preview = app.Lines("dump");
+                Assert.Contains("二、多选 (1题,10分/题)", preview);
+                Assert.Contains("Before pouring, slab formwork must be", preview);
             }
         }
 

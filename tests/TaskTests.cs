@@ -161,6 +161,12 @@ namespace Tests
                 Assert.Contains("Title  text=\"50%\"", dump);
                 Assert.Contains("HighestTitle  text=\"100\"", dump);
                 Assert.Contains("EqualTitle  text=\"50\"", dump);
+                // Its class count opens the rank: a tab a class, a row a student.
+                app.Lines("click UI/Views/TeacherTaskView/BtnParent/TaskSmallItem[1]");
+                Assert.True(app.Reach<TaskRankView>());
+                dump = app.Lines("dump");
+                Assert.Contains("Label  text=\"Formwork 2024\"", dump);
+                Assert.Contains("Text  text=\"Zhang Wei\"", dump);
             }
         }
 
@@ -211,6 +217,11 @@ namespace Tests
                 Assert.Contains("Task  text=\"Slab formwork week 1\"", dump);
                 var task = app.Server.Store.Table("tasks").Single(t => (int)t["Tid"] == 1);
                 Assert.DoesNotContain(app.Server.Store.Table("usertasks"), r => (int)r["TaskID"] == (int)task["TaskID"]);
+                // Its card opens the editor, through which it is sent later.
+                app.Lines("click UI/Views/MainView/ViewPanel/TaskPanel/Panel2/TaskItem/Ico", "wait 2", "click UI/Views/SelectCourse/Next", "wait 2",
+                    "click UI/Views/SelectLorePoint/Next", "wait 2", "toggle UI/Views/MakeTask/Collapse/Item[1]/toggle",
+                    "toggle UI/Views/MakeTask/RightPanel/Viewport/Content/11_2", "click UI/Views/MakeTask/SaveAndSend", "wait 2");
+                Assert.Equal(2, (int)app.Server.Store.Table("usertasks").Single(r => (int)r["TaskID"] == (int)task["TaskID"])["Uid"]);
             }
         }
 
@@ -249,6 +260,11 @@ namespace Tests
                 log.WriteLine(dump);
                 Assert.Contains("Task  text=\"Slab quiz\"", dump);
                 Assert.DoesNotContain("Slab formwork week 1", dump);
+                // Reset, the type 学+练 (1) keeps the other one.
+                dump = app.Lines("toggle UI/Views/MainView/ViewPanel/TaskPanel/SelectToggle", "click UI/Views/MainView/ViewPanel/TaskPanel/Reset",
+                    "toggle UI/Views/MainView/ViewPanel/TaskPanel/Filters/Type/TypeItems/1", "click UI/Views/MainView/ViewPanel/TaskPanel/Sure", "wait 1", "dump");
+                Assert.Contains("Task  text=\"Slab formwork week 1\"", dump);
+                Assert.DoesNotContain("Slab quiz", dump);
             }
         }
 
@@ -286,6 +302,7 @@ namespace Tests
                 app.Lines("click UI/Views/MainView/Bottom/navTabs/Mine", "wait 1", "click Logout", "wait 0.5", "click Modal/sure");
                 app.LogIn("13900000002", "student123");
                 TaskTab(app);
+                Assert.Single(app.Lines("dump").Split('\n'), l => l.Contains("Slab props reading"));
                 app.Lines("click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 2");
                 string dump = app.Lines("dump");
                 log.WriteLine(dump);

@@ -296,7 +296,7 @@ namespace ObvaZa
 
                     toggle.onValueChanged.AddListener((state) =>
                     {
-                        var answers = toggle.group.ActiveToggles().Select(x => UnityUtility.ToInt(x.name)).ToArray();
+                        var answers = opts.Where(x => x.isOn).Select(x => UnityUtility.ToInt(x.name)).ToArray();
                         // For TaskLore, the current picks overwrite this question's saved file on
                         // every change until the task time is over.
                         if (sourceInfo.select == SelectSourceType.TaskLore && !taskInfo.IsOverTime())

@@ -64,16 +64,16 @@ namespace ObvaZa
     /// <summary>
     /// How a task row behaves. TaskPanel names the teacher's sent card Ok and the rest Send (a
     /// student's card, a teacher's card not sent yet), and tells them apart to place them. TaskItem
-    /// lays Ok out as NotSend, the only teacher layout whose tap opens the task (the editor and
-    /// TeacherTaskView), and Send as Unintertactable, whose tap opens a student's TaskDetails.
+    /// lays Ok out as the sent card, whose tap opens TeacherTaskView, and Send as NotSend, whose
+    /// tap opens the editor for a teacher and the task for a student.
     /// </summary>
     public enum TaskItemType
     {
         NotSend,
         Details,
         Unintertactable,
-        Ok = NotSend,
-        Send = Unintertactable,
+        Ok,
+        Send = NotSend,
     }
 
     public enum TopicItemType

@@ -279,8 +279,8 @@ namespace ObvaZa
         }
 
         /// <summary>
-        /// Teacher layout. NotSend cards open the editor, while Details and Unintertactable cards
-        /// show class completion.
+        /// Teacher layout. NotSend cards open the editor and Ok cards the sent task, while Details
+        /// and Unintertactable cards show class completion.
         /// </summary>
         private void TeacherItem()
         {
@@ -291,7 +291,7 @@ namespace ObvaZa
                 Ico.onClick.AddListener(OnEditClick);
                 MainButton.GetComponent<Button>().onClick.AddListener(OnEditClick);
             }
-            if (type == TaskItemType.NotSend)
+            if (type == TaskItemType.Ok)
             {
                 Edit.gameObject.SetActive(false);
                 Send.gameObject.SetActive(false);

@@ -193,7 +193,6 @@ namespace ObvaZa
                     Panel1.ClearImmediate(false);
                     Panel2.ClearImmediate(false);
                     InitSidePanel();
-                    ProssessData();
                 }
                 // While a filter query is active, re-enabling the panel returns here so the
                 // filtered results are not replaced.
@@ -230,7 +229,7 @@ namespace ObvaZa
         }
         private void SetListeners()
         {
-            Toggle[] times = TimeItems.GetComponentsInChildren<Toggle>();
+            Toggle[] times = TimeItems.GetComponentsInChildren<Toggle>(true);
             foreach (var item in times)
             {
                 // Choosing a preset range disables and blanks the custom start and end buttons, so
@@ -1370,7 +1369,7 @@ namespace ObvaZa
             }
         }
         private void HandleTypes() {
-            toggles = TypeItems.GetComponentsInChildren<Toggle>();
+            toggles = TypeItems.GetComponentsInChildren<Toggle>(true);
             foreach (var item in toggles)
             {
                 item.onValueChanged.AddListener((state) =>

@@ -46,11 +46,12 @@ namespace ObvaZa
             }
 
             // Slot 0 is the all-classes tab and each class adds one more. ElementAt throws if
-            // fewer NavTagsItem children exist than ClassName.Count + 1.
+            // fewer NavTagsItem children exist than ClassName.Count + 1. The view is still
+            // inactive here, so the tabs are told by their own activity (the first copy stays off).
             NavTagsItem[] navts = new NavTagsItem[normal.ClassName.Count + 1];
             for (int i = 0; i < navts.Length; i++)
             {
-                navts[i] = NavTags.GetComponentsInChildren<NavTagsItem>().ElementAt(i);
+                navts[i] = NavTags.GetComponentsInChildren<NavTagsItem>(true).Where(x => x.gameObject.activeSelf).ElementAt(i);
             }
             NavTags.items = navts;
             // Article tasks rank from normal.rankDatas, which is already loaded. Other task types
