@@ -200,9 +200,9 @@ namespace Tests
             }
         }
 
-        /// <summary>The home page's third label (多塔作业, lore point 166) opens with its drawing and text.</summary>
+        /// <summary>The home page's third label (多塔作业, lore point 166) opens with its drawing and text; a movie card with its movie.</summary>
         [Fact]
-        public void AHomeLabelOpensItsLorePoint()
+        public void AHomeLabelAndMovieCardOpenTheirContent()
         {
             using (var app = new App())
             {
@@ -213,6 +213,42 @@ namespace Tests
                 string dump = app.Lines("wait 2", "dump").Replace('\u00a0', ' ');
                 Assert.Contains("Content  text=\"Working zones of several tower cranes.\"", dump);
                 Assert.Contains("FitterImageItem", dump);
+                app.Lines("back", "wait 1", "click ShowMovieInfoItem2");
+                Assert.True(app.Reach<LorelibView>());
+                Assert.Contains("Author  text=\"作者乙\"", app.Lines("wait 1", "dump"));
+            }
+        }
+
+        /// <summary>The course tree names its lore points; one (41) opens under its chapter's and its own name with its text and movie.</summary>
+        [Fact]
+        public void ATreesLorePointOpensUnderItsNamesWithItsContent()
+        {
+            using (var app = new App())
+            {
+                app.LogIn("13900000002", "student123");
+                Assert.Contains("Text  text=\"Column formwork\"", app.Lines(Collapse.Append("dump").ToArray()));
+                app.Lines("toggle UI/Views/SourceCollapseView/ViewPanel/Viewport/Content/Type/Items/41/toggle");
+                Assert.True(app.Reach<LorelibView>());
+                string dump = app.Lines("wait 2", "dump");
+                Assert.Contains("current  text=\"Formwork\\n<size=22>Column formwork</size>\"", dump);
+                Assert.Contains("TimeLong  text=\"时长 : 00:12\"", dump);
+            }
+        }
+
+        /// <summary>An other source's lore point lists its file; the file's row downloads the served file and opens a copy.</summary>
+        [Fact]
+        public void AnOtherSourcesFileIsDownloadedAndOpened()
+        {
+            using (var app = Tab("Other"))
+            {
+                app.Lines("click UI/Views/SourceLibView/Panels/Other/OtherPanel/Viewport/Content/Row0/InfoText");
+                Assert.True(app.Reach<LorelibView>());
+                app.Lines("wait 1", "click UI/Views/LorelibView/otherBtn");
+                Assert.True(app.Reach<OtherView>());
+                app.Lines("wait 1", "click UI/Views/OtherView/Content/OtherPanel/Content/OtherSourceItem");
+                Assert.True(app.Reach<LoadSourceView>());
+                app.Lines("click UI/Views/LoadSourceView/Load", "wait 2", "click UI/Views/LoadSourceView/Open");
+                Assert.Equal("1. Props plumb. 2. Joints tight. 3. Release agent applied.", System.IO.File.ReadAllText(app.DataPath + "/Temp/Formwork checklist.doc"));
             }
         }
 
@@ -255,6 +291,9 @@ namespace Tests
                 Assert.True(PlayerLoop.RunUntil(() => System.IO.File.Exists(pooled), 10f));
                 Assert.Equal(System.IO.File.ReadAllBytes(movie), PublicController.Decrpty(pooled));
                 Assert.True(System.IO.File.Exists(app.DataPath + "/PersonalData/2/LoadedLores/lore_1001"));
+                // Reopened (查看下载), the download list shows its new, empty list.
+                Assert.Contains("当前没有正在缓存的知识点！", app.Lines("back", "wait 1", "click UI/Views/SourceCollapseView/LookLoadBtn", "wait 1", "dump"));
+                app.Lines("click UI/Modal/sure", "wait 1");
 
                 // Mine → 已下载知识点 lists it; tapping it opens the lore point.
                 app.Lines("back", "wait 1", "back", "wait 1", "back", "wait 1");

@@ -130,10 +130,15 @@ namespace BralaDor
         }
 
         /// <summary>
-        /// Both icon types share the "ico/" folder under Source.
+        /// Both icon types share the "ico/" folder under Source. Other material is under "upload/",
+        /// where LoadSourceView keeps its downloads.
         /// </summary>
         public string GetServerSourceUrl(SoueceType type)
         {
+            if (type == SoueceType.other)
+            {
+                return ServerUrl + "upload" + "/";
+            }
             if (type == SoueceType.movieIco)
             {
                 return ServerUrl + Source + "ico" + "/";

@@ -236,11 +236,13 @@ namespace BralaDor
 
         #region 文本
         /// <summary>
-        /// int.Parse of the text.
+        /// The text's number; 0 for a text that is none (LoadSourceView reads an OtherInfo's sizes,
+        /// which the server's sources do not carry).
         /// </summary>
         public static int ToInt(this string text)
         {
-            return int.Parse(text);
+            int.TryParse(text, out int value);
+            return value;
         }
 
         public static T ConvertJson<T>(this string json)

@@ -12,7 +12,8 @@ namespace ObvaZa
         LookLore,
         Article,
         NormalTC,
-        Movie,
+        // A single source opened with its own record (MoviePanel takes the MovieInfo in the data).
+        Movie = Single,
     }
 
     /// <summary>

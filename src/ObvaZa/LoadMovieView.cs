@@ -36,14 +36,14 @@ namespace ObvaZa
         protected override void Initialize(GameObject go)
         {
             base.Initialize(go);
-            layer = data.GetData<Layer>();
-
             LoreItem = Content.GetChild(0).gameObject;
         }
 
         public override void Show()
         {
             base.Show();
+            // Cached: a reopened view gets its new layer in data before Show.
+            layer = data.GetData<Layer>();
 
             ViewWrapper.LoadingState(false);
 

@@ -83,12 +83,11 @@ namespace ObvaZa
             base.OnShowed();
             var rect = scroll.GetComponent<RectTransform>();
             //目前只有单知识点查看知识点内容走这里
-            if (sourceInfo.select == SelectSourceType.NormalLore)
+            if (sourceInfo.select == SelectSourceType.Single)
             {
                 rect.offsetMin = new Vector2(rect.offsetMin.x, 0);
 
-                // stid 1, 2, 5 and 7 load text, movie, other material and quiz. Any other value
-                // loads nothing.
+                // stid 1, 2, 5 and 7 load text, movie, other material and quiz.
                 switch (sourceInfo.stid)
                 {
                     case 1:
@@ -322,8 +321,8 @@ namespace ObvaZa
 
         void panelGetScore(int type, float percentage)
         {
-            // Default and NormalLore viewing never earns a score.
-            if (sourceInfo.select == SelectSourceType.Default || sourceInfo.select == SelectSourceType.NormalLore)
+            // Default, Single and NormalLore viewing never earns a score.
+            if (sourceInfo.select == SelectSourceType.Default || sourceInfo.select == SelectSourceType.Single || sourceInfo.select == SelectSourceType.NormalLore)
             {
                 return;
             }

@@ -885,8 +885,8 @@ namespace ObvaZa
                             if (File.Exists(filePath))
                             {
                                 ModalUtility.Nonmodal(layer.name + "已存在");                                
-                                if(action != null) action();
                                 if(progress != null) progress(layer, 1);
+                                if(action != null) action();
                                 return;
                             }
                             Call<Routes>().LoadLoreMovie(lore.movie.filename, lore.movie.entension, bytes =>
@@ -903,7 +903,6 @@ namespace ObvaZa
                         else
                         {
                             RabbitUtility.SaveObject(loreDir + "lore_" + layer.id, lore, true);
-                            if (action != null) action();
                             // The completion notice and progress(1) are only given when a progress
                             // callback was passed.
                             if (progress != null)
@@ -911,6 +910,7 @@ namespace ObvaZa
                                 ModalUtility.Nonmodal(layer.name + "知识点下载完成");
                                 progress(layer, 1);
                             }
+                            if (action != null) action();
                         }
                     });
                 });

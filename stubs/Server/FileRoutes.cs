@@ -5,25 +5,29 @@ namespace PlatformServer
 {
     /// <summary>
     /// Files kept under Server.FilesDir are served for download: Config.Source (GetUploadUrl,
-    /// GetServerSourceUrl) from FilesDir/source, "upload/" (GetUploadImage) from FilesDir/upload.
+    /// GetServerSourceUrl) from FilesDir/source, "upload/" (GetUploadImage) from FilesDir/upload,
+    /// then from FilesDir/source (the sources' other material, GetServerSourceUrl(other)).
     /// </summary>
     public static class FileRoutes
     {
         public static void Add(Server s)
         {
             Serve(s, s.Config.Source, "source");
-            Serve(s, "upload/", "upload");
+            Serve(s, "upload/", "upload", "source");
         }
 
-        static void Serve(Server s, string prefix, string folder)
+        static void Serve(Server s, string prefix, params string[] folders)
         {
-            string root = Path.GetFullPath(Path.Combine(s.FilesDir, folder));
             s.Routes.Add("GET", prefix + "{*file}", c =>
             {
-                string path = Path.GetFullPath(Path.Combine(root, c.Str("file")));
-                if (!path.StartsWith(root + Path.DirectorySeparatorChar) || !File.Exists(path))
-                    return Answer.Status(404, "{\"message\":\"Not Found\"}");
-                return Answer.Bytes(File.ReadAllBytes(path), "application/octet-stream");
+                foreach (string folder in folders)
+                {
+                    string root = Path.GetFullPath(Path.Combine(s.FilesDir, folder));
+                    string path = Path.GetFullPath(Path.Combine(root, c.Str("file")));
+                    if (path.StartsWith(root + Path.DirectorySeparatorChar) && File.Exists(path))
+                        return Answer.Bytes(File.ReadAllBytes(path), "application/octet-stream");
+                }
+                return Answer.Status(404, "{\"message\":\"Not Found\"}");
             }).RunOnHead = true;
         }
     }

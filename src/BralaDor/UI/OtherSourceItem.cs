@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 namespace BralaDor
 {
-    /// <summary>Row of one document of an "other" source: its name, size and date.</summary>
+    /// <summary>Row of one document of an "other" source: its name, size and date; a tap opens its download.</summary>
     public class OtherSourceItem : ViewItem, IAutomationField
     {
         [ViewField]
@@ -25,6 +25,8 @@ namespace BralaDor
             Name.text = info.names;
             Size.text = info.sizes;
             Time.text = info.createtime;
+            // A tap opens the file's download view with this row's OtherInfo.
+            ahp.GetComponent<Button>().onClick.AddListener(() => Controller.Call<ObvaZa.Page>().ToLoadSourceView(null, data));
         }
     }
 }
