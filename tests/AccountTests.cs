@@ -37,8 +37,12 @@ namespace Tests
             {
                 app.Lines("click Name", "wait 1", "click register", "wait 1", "type user 13900000009", "wait 1", "click verification", "wait 1");
                 app.Lines("type verification " + Code(app, "13900000009"), "type password abc123", "click next", "wait 1",
-                    "type name 张三", "select grade 0", "click complete", "wait 1", "click startlearn", "wait 2");
+                    "toggle tea", "click major", "wait 1", "type UI/Views/SearchSelect/SourceSearch Building", "wait 1",
+                    "click SourceSearch/List/Building Construction", "wait 1");
+                Assert.Contains("courseOutput  text=\"Site Safety  Formwork  \"", app.Lines("dump"));
+                app.Lines("toggle stu", "type name 张三", "select grade 0", "select sex 1", "click complete", "wait 1", "click startlearn", "wait 2");
                 Assert.True(UserMger.Ins.isLogin);
+                Assert.Equal(0, UserMger.Ins.User.Sex); // 女
                 Assert.Contains("Name  text=\"张三  [学生]\"", app.Lines("dump"));
                 Assert.Equal("张三", UserMger.Ins.User.RealName);
                 Assert.Equal(3, (int)LoginOf(app, "13900000009")["identity_type"]);
@@ -55,6 +59,7 @@ namespace Tests
                 Assert.Contains("验证码错误", dump);
                 dump = app.Lines("click sure", "wait 1", "type user 13900000002", "wait 1", "dump");
                 Assert.Contains("手机号已被注册！", dump);
+                Assert.Contains("user  input=\"13900000002\"", dump);
                 Assert.IsType<RegisterAccount>(ViewWrapper.curView);
             }
         }
@@ -74,6 +79,10 @@ namespace Tests
                 Assert.False(UserMger.Ins.isLogin);
                 Assert.Contains("已退出当前账号.", dump);
                 Assert.Contains("请登录", dump);
+                dump = app.Lines("click sure", "wait 1", "click Name", "wait 1", "type user 13900000002", "type pass student123", "click login", "wait 2",
+                    "click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "dump");
+                Assert.Contains("HBCJBtn", dump); // the school's banner again, with its indicators
+                Assert.Contains("ADToggle", dump);
             }
         }
 
@@ -118,7 +127,9 @@ namespace Tests
                 Assert.Contains("name_Text  text=\"Li Ming\"", dump);
                 Assert.Contains("job_Text  text=\"老师\"", dump);
                 app.Lines("click UI/Views/PersonalData/btn", "wait 1", "click SNO", "wait 1", "type InputField T009", "click sure", "wait 1",
-                    "click UI/Views/EditInfoView/btn", "wait 2");
+                    "click UI/Views/EditInfoView/Sex", "wait 1", "select Dropdown 0", "click UI/SelectModal/sure", "wait 1");
+                Assert.Null(GameObject.Find("SelectModal"));
+                app.Lines("click UI/Views/EditInfoView/btn", "wait 2");
                 Assert.Equal("T009", UserMger.Ins.User.SNO);
                 lock (app.Server.Store)
                     Assert.Equal("T009", (string)app.Server.Store.FindById("users", 1)["SNO"]);
@@ -160,6 +171,10 @@ namespace Tests
                     Assert.True(UserMger.Ins.isLogin);
                     Assert.Equal("李四", UserMger.Ins.User.RealName);
                     Assert.Equal(5, (int)LoginOf(app, "wx-3003")["identity_type"]);
+                    app.Lines("click UI/Views/MainView/ViewPanel/MinePanel/div3/Binding", "wait 1", "click Phone", "wait 1", "type PhoneNum 13900000009", "click Check", "wait 1");
+                    app.Lines("type IDCode " + Code(app, "13900000009"), "click Submit", "wait 1", "click sure", "wait 1",
+                        "type InputField1 newpass1", "type InputField2 newpass1", "click UI/Views/SetpasswordView/Submit", "wait 1");
+                    Assert.True(app.Reach<LoginView>());
                 }
             }
             finally

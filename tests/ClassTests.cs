@@ -62,8 +62,9 @@ namespace Tests
             using (var app = new App(Seed()))
             {
                 app.LogIn("13900000001", "teacher123");
-                app.Lines("click UI/Views/MainView/Bottom/navTabs/Class", "wait 1",
-                    "click UI/Title/Custom_Right/Plus", "click Item 0: 创建班级");
+                app.Lines("click UI/Views/MainView/Bottom/navTabs/Class", "wait 1");
+                Assert.Equal(1, GameObject.Find("Custom_Right").transform.childCount); // one Plus
+                app.Lines("click UI/Title/Custom_Right/Plus", "click Item 0: 创建班级");
                 Assert.True(app.Reach<CreateClass>());
                 app.Lines("type college Riverside Polytechnic", "type classname Masonry 2025", "click create");
                 Assert.True(app.Reach<ClassManager>());
@@ -100,6 +101,7 @@ namespace Tests
                 var rows = GameObject.Find("Panel2").transform;
                 Assert.Equal(1, rows.childCount);
                 Assert.Equal("申请加入", rows.Find("ClassInfoItem/MgerBtn").GetComponentInChildren<Text>().text);
+                Assert.False(rows.Find("ClassInfoItem/InfoBtn").gameObject.activeSelf || rows.Find("ClassInfoItem/MSG").gameObject.activeSelf);
                 app.Lines("click Panel2/ClassInfoItem/MgerBtn", "wait 0.5");
                 Assert.Equal("加入班级申请成功，请耐心等待老师审核！", Modal());
                 JObject apply = app.Server.Store.Table("applies").Single();
@@ -138,13 +140,14 @@ namespace Tests
             {
                 OpenClass150(app, "13900000001", "teacher123");
                 Assert.True(GameObject.Find("Panel1").transform.Find("ClassInfoItem/MSG").gameObject.activeSelf);
+                Assert.False(GameObject.Find("Panel1").transform.Find("ClassInfoItem/Follow").gameObject.activeSelf);
                 app.Lines("click Panel1/ClassInfoItem/MgerBtn");
                 Assert.True(app.Reach<ClassManager>());
                 app.Lines("click UI/Title/Custom_Right/Plus", "click Item 1: 通知");
                 Assert.True(app.Reach<ApplyListView>());
                 var row = GameObject.Find("ApplyTable").transform.Find("tbody").GetChild(1);
                 Assert.Equal("Zhang Wei", row.Find("Name").GetComponent<Text>().text);
-                app.Lines("click Button0", "wait 0.5");
+                app.Lines("toggle Check", "click SelectOK", "wait 0.5");
                 Assert.Equal("2", (string)Class50(app)["StuIDs"]);
                 Assert.Equal(1, (int)app.Server.Store.Table("applies").Single()["State"]);
                 Assert.Null(GameObject.Find("Button0"));
@@ -205,6 +208,8 @@ namespace Tests
                 Manage(app, "Item 0: 分享二维码");
                 Assert.True(app.Reach<ShareClass>());
                 Assert.Equal("班级编码：000150", GameObject.Find("ClassCode").GetComponent<Text>().text);
+                app.Lines("click submit", "wait 1", "click QQShare");
+                Assert.True(PlayerLoop.RunUntil(() => Modal() == "分享成功！", 10f));
             }
         }
 

@@ -33,7 +33,8 @@ namespace Tests
         [Fact]
         public void AStudentOpensTheMatchAndEntersATask()
         {
-            using (var app = Student())
+            // A match of one task (task 3 dropped) shows its card.
+            using (var app = Student(s => s.Store.Table("tasks").RemoveAll(t => (int)t["ID"] == 3)))
             {
                 string dump = app.Lines("dump");
                 Assert.Contains("MatchBtn  text=\"Formwork Knowledge Cup 2024\"", dump);

@@ -413,9 +413,19 @@ namespace BralaDor
         #endregion
 
         #region 加载
+        private static readonly Dictionary<string, AssetBundle> bundles = new Dictionary<string, AssetBundle>();
+
+        /// <summary>
+        /// The bundle at path, loaded once: while it is not unloaded, a later call hands it back.
+        /// </summary>
         public static AssetBundle LoadAssetBundle(string path)
         {
-            return AssetBundle.LoadFromFile(path);
+            AssetBundle ab;
+            if (!bundles.TryGetValue(path, out ab) || !ab)
+            {
+                ab = bundles[path] = AssetBundle.LoadFromFile(path);
+            }
+            return ab;
         }
 
         /// <summary>

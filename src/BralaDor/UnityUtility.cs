@@ -47,7 +47,7 @@ namespace BralaDor
         #region 查找
         /// <summary>
         /// The T of the child at path (Transform.Find, e.g. "toggle/Text"); with an empty path the
-        /// first T on the object or below it. Null when the child is missing.
+        /// first T below the object, else on it. Null when the child is missing.
         /// </summary>
         public static T FindChild<T>(this Component component, string path = "")
         {
@@ -66,7 +66,7 @@ namespace BralaDor
 
         /// <summary>
         /// The T of the nearest descendant named name at any depth; with an empty name the first T
-        /// on the object or below it. Null when no such child is found.
+        /// below the object, else on it. Null when no such child is found.
         /// </summary>
         public static T FindFree<T>(this Component component, string name = "")
         {
@@ -85,9 +85,16 @@ namespace BralaDor
 
         private static T FindSelf<T>(GameObject go)
         {
-            T found = go.GetComponentInChildren<T>(true);
+            foreach (Transform child in go.transform)
+            {
+                T found = child.GetComponentInChildren<T>(true);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
             // A blank placeholder has none yet; its GetComponent adds one.
-            return found != null ? found : go.GetComponent<T>();
+            return go.GetComponent<T>();
         }
 
         /// <summary>
@@ -221,16 +228,18 @@ namespace BralaDor
         }
 
         /// <summary>
-        /// Like SetClick, for the first click only.
+        /// Adds action, given the button, as a click listener for the first click only; the
+        /// button's other listeners stay.
         /// </summary>
         public static void SetOneceClick(this Button button, UnityAction<Button> action)
         {
-            button.onClick.RemoveAllListeners();
-            button.onClick.AddListener(() =>
+            UnityAction once = null;
+            once = () =>
             {
-                button.onClick.RemoveAllListeners();
+                button.onClick.RemoveListener(once);
                 action(button);
-            });
+            };
+            button.onClick.AddListener(once);
         }
         #endregion
 

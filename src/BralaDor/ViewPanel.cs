@@ -6,10 +6,12 @@ namespace BralaDor
     public class ViewPanel : ViewItem
     {
         /// <summary>
-        /// Sets the title bar for this panel; panels override it.
+        /// Sets the title bar for this panel: clears the title's custom buttons; panels override it
+        /// and add theirs.
         /// </summary>
         public virtual void SetTitle()
         {
+            ObvaZa.ViewWrapper.Title.ClearCustom();
         }
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace ObvaZa
                         }
 
                         index++;
-                        if (index == info.Length - 1)
+                        if (index == info.Length)
                         {
                             foreach (var _info in info)
                             {

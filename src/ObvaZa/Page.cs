@@ -51,6 +51,13 @@ namespace ObvaZa
         internal void BackToLoginView(ShareView view, DataModel data = null)
         {
             var loginView = ViewWrapper.Find<LoginView>();
+            if (loginView == null)
+            {
+                // No login screen beneath (the user signed in elsewhere): the group closes and one opens.
+                ViewWrapper.ClearCurrentGroup(view.IsGroup);
+                ToLoginView(view);
+                return;
+            }
             view.LastView = loginView;
             ViewWrapper.Title.SetBackView(loginView);
             ViewWrapper.Back(loginView);

@@ -1,13 +1,14 @@
 namespace ObvaZa
 {
     /// <summary>
-    /// What a ShareData shares. ShareModal sends only Project and Lore to QQ or WeChat.
+    /// What a ShareData shares. ShareModal sends Project and Lore to QQ or WeChat; Class and
+    /// Other are other names of them.
     /// </summary>
     public enum ShareType
     {
         Project,
         Lore,
-        Class,
-        Other,
+        Class = Project,
+        Other = Lore,
     }
 }
