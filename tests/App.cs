@@ -42,6 +42,12 @@ namespace Tests
             Host.Program.Start();
         }
 
+        /// <summary>A seed callback, the test's own purchase: school 1 has bought lore point 1001 (the seed holds none).</summary>
+        public static void Bought(PlatformServer.Server s)
+        {
+            s.Store.Add("schoollores", new Newtonsoft.Json.Linq.JObject { ["SchoolID"] = 1, ["LoreID"] = 1001 });
+        }
+
         /// <summary>Runs frames until the current view is a T; false after 10 seconds.</summary>
         public bool Reach<T>() where T : View
         {

@@ -190,6 +190,7 @@ namespace Tests
                 // The like is sent when the comment box closes.
                 app.Lines("click CommentModel/Close", "wait 1");
                 Assert.Single(app.Server.Store.Table("artcommentgoods"));
+                Assert.Contains("CommentTxt  text=\"1\"", app.Lines("dump")); // the card counts the stored comment
                 OpenArticleComments(app);
                 Assert.Equal(new[] { "1" }, Texts("LikeTxt"));
                 app.Lines("toggle LikeToggle");

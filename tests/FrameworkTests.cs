@@ -16,12 +16,12 @@ namespace Tests
     public class FrameworkTests
     {
         /// <summary>A started program past the intro page (its flag saved as a first start leaves it).</summary>
-        static App Started()
+        static App Started(Action<PlatformServer.Server> seed = null)
         {
             string data = Path.Combine(Path.GetTempPath(), "app-" + Guid.NewGuid().ToString("N"));
             Application.persistentDataPath = data;
             RabbitUtility.SaveObject("MainBigPage", "save", false);
-            var app = new App(dataPath: data);
+            var app = new App(seed, data);
             Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is MainView, 10f));
             return app;
         }
@@ -98,14 +98,14 @@ namespace Tests
         [Fact]
         public void SigningInStoresTheSchoolsLoreTree()
         {
-            using (var app = Started())
+            using (var app = Started(App.Bought))
             {
                 app.LogIn("13900000001", "teacher123");
                 Assert.True(PlayerLoop.RunUntil(() => SourceSqlDataMger.Instance.IsBuyLorePoint(1001), 10f));
                 Assert.False(SourceSqlDataMger.Instance.IsBuyLorePoint(1002));
                 LayerTree[] trees = null;
                 SourceSqlDataMger.Instance.Get<LayerTree>(t => trees = t);
-                Assert.Equal(3, trees.Length);
+                Assert.Equal(4, trees.Length);
                 Assert.Equal(trees.Select(t => t.id1).Distinct(), SourceSqlDataMger.Instance.GetLayer1().Select(t => t.id1));
             }
         }

@@ -33,7 +33,7 @@ namespace Tests
         /// <summary>Signs the student in and opens the source library's movie tab from the home page's movie "More".</summary>
         static App MovieTab()
         {
-            var app = new App();
+            var app = new App(App.Bought);
             app.LogIn("13900000002", "student123");
             app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click UI/Views/MainView/ViewPanel/LorePanel/MoviePanel/More", "wait 1");
             return app;

@@ -22,10 +22,10 @@ namespace Tests
         const string Banner = "UI/Views/MainView/ViewPanel/LorePanel/ViewPanel/Viewport/Content/ADPanel_Content/HBCJBtn";
 
         /// <summary>Logs the student in (the home strip gets the school's banner when the login ends) and taps that banner.</summary>
-        static App SchoolBanner(System.Action<PlatformServer.Server> more = null)
+        static App SchoolBanner(System.Action<PlatformServer.Server> more = null, string phone = "13900000002")
         {
             var app = new App(more);
-            app.LogIn("13900000002", "student123");
+            app.LogIn(phone, "student123");
             app.Lines("click UI/Views/MainView/Bottom/navTabs/Lore", "wait 1", "click " + Banner, "wait 2");
             return app;
         }
@@ -169,11 +169,7 @@ namespace Tests
         [Fact]
         public void School1655GetsTheHBCJBannerAndItsFixedCourses()
         {
-            using (var app = SchoolBanner(s =>
-            {
-                s.Store.FindById("users", 2)["Sid"] = 1655;
-                s.Store.Add("layers", new Newtonsoft.Json.Linq.JObject { ["id0"] = 3, ["name0"] = "土建施工类", ["id1"] = 12, ["name1"] = "Safety", ["id2"] = 120, ["name2"] = "土方工程", ["id3"] = 1941, ["name3"] = "土方工程施工规范" });
-            }))
+            using (var app = SchoolBanner(phone: "13900000003"))
             {
                 Assert.True(app.Reach<HBCJLevelView>());
                 app.Lines("click UI/Views/HBCJLevelView/Item1", "wait 2");
@@ -212,6 +208,16 @@ namespace Tests
                 app.Lines("toggle UI/Views/ProductionShowView/ViewPanel/Viewport/Content/ProducItem/LikeToggle", "back", "wait 2");
                 Assert.Contains(app.Server.Store.Table("designgoods"), r => (int)r["Did"] == 2 && (int)r["Uid"] == 2);
                 Assert.Equal(2, (int)app.Server.Store.FindById("designs", 2)["Good"]);
+                // A post with a picture is kept and listed first, its picture served back.
+                string picked = System.IO.Path.Combine(app.DataPath, "picked.png");
+                System.IO.File.WriteAllBytes(picked, new Texture2D(8, 8).EncodeToPNG());
+                app.Lines("click InteractionBtn", "wait 3", "click UI/Views/ProductionShowView/ShowBtn", "wait 1", "click UI/Views/AddCommentView/pics/AddImageItem/Add");
+                DevMger.ins.OnPhotoPicked(picked);
+                app.Lines("type UI/Views/AddCommentView/InputField Props set out today.", "click UI/Views/AddCommentView/Submit", "wait 3");
+                string md5 = (string)app.Server.Store.Table("designs").Last()["Files"][0]["MD5"];
+                dump = app.Lines("dump");
+                Assert.Contains(md5 + ".png", dump);
+                Assert.True(dump.IndexOf("Props set out today.") < dump.IndexOf("Our team's slab model."));
             }
         }
 

@@ -23,7 +23,7 @@ namespace Tests
         /// <summary>Signs the teacher in, shows the camera the code and opens the scan from MainView's Scan button.</summary>
         static App OpenScan(string code)
         {
-            var app = new App(s => s.Store.Add("loreqrcodes", new JObject { ["loreid"] = 1001, ["link"] = "VE|-1|-1|-1|1001" }));
+            var app = new App(App.Bought);
             app.LogIn("13900000001", "teacher123");
 
             ShowCode(code);

@@ -39,8 +39,8 @@ namespace Tests
 
         /// <summary>
         /// Signs the teacher in and opens MakeTask from the empty Task tab's "create" link: TaskView
-        /// (the task types from the server), the course, the second lore point (Slab formwork; the
-        /// first is paid) and the second class (Formwork 2024) opened.
+        /// (the task types from the server), the course, the second lore point (Slab formwork, which
+        /// App.Bought buys; the first is paid) and the second class (Formwork 2024) opened.
         /// </summary>
         static void OpenMakeTask(App app)
         {
@@ -63,7 +63,7 @@ namespace Tests
         [Fact]
         public void TeacherMakesATaskAndSendsItToAClass()
         {
-            using (var app = new App())
+            using (var app = new App(App.Bought))
             {
                 OpenMakeTask(app);
                 app.Lines("toggle UI/Views/MakeTask/RightPanel/Viewport/Content/11_2", "toggle UI/Views/MakeTask/RightPanel/Viewport/Content/11_31");
@@ -82,7 +82,7 @@ namespace Tests
         [Fact]
         public void MakeTaskRefusesATaskWithoutAName()
         {
-            using (var app = new App())
+            using (var app = new App(App.Bought))
             {
                 OpenMakeTask(app);
                 string dump = app.Lines("toggle UI/Views/MakeTask/RightPanel/Viewport/Content/11_2", "toggle UI/Views/MakeTask/noTime",
@@ -199,7 +199,7 @@ namespace Tests
         [Fact]
         public void TeacherSavesATaskWithoutSendingIt()
         {
-            using (var app = new App())
+            using (var app = new App(App.Bought))
             {
                 OpenMakeTask(app);
                 NameTask(app);

@@ -15,8 +15,8 @@ namespace PlatformServer
     /// the questions gettaskassessinfo answers),
     /// blockusers (Uid signed up for the competition), matchusers (Uid, TaskID: entered a task),
     /// matchscores (MatchRankInfo), articleblocks (ArticleBlockInfo), matcharticles
-    /// (MatchArticleInfo plus Province), articlegoods (ArtID, Uid), follows (Uid follows FollowUid),
-    /// designs (ProducItemInfo), designgoods (Did, Uid), indichapters (IndiviChapterInfo plus Cid),
+    /// (MatchArticleInfo plus Province; CommentNumber counted from articlecomments), articlegoods (ArtID, Uid), follows (Uid follows FollowUid),
+    /// designs (ProducItemInfo; Comment counted from dynamiccomments), designgoods (Did, Uid), indichapters (IndiviChapterInfo plus Cid),
     /// indilores (IndiviLoreInfo); the courses are indicourses of seed.json. Pages hold 10 rows, from 1.
     /// </summary>
     public static class MatchRoutes
@@ -46,6 +46,7 @@ namespace PlatformServer
             s.Get("getmatchdesign/{type}/{uid}/{orderby}/{page}", MatchDesigns, auth: true);
             s.Get("getfollowdesign/{uid}/{page}", c => DesignPage(c, Following(c, c.Int("uid")).Contains, false), auth: true);
             s.Post("givegood", GiveDesignGood, auth: true);
+            s.Post("uploadpics", UploadPics, auth: true);
             s.Get("resource/getcourses", c => c.Store.Table("indicourses").Where(r => (int)r["Sid"] == (int)c.User["Sid"]), auth: true);
             s.Get("resource/getchapter/{cid}", c => c.Store.Table("indichapters").Where(r => (int)r["Cid"] == c.Int("cid")), auth: true);
             s.Get("resource/getlore/{zid}", c => c.Store.Table("indilores").Where(r => (int)r["Zid"] == c.Int("zid")), auth: true);
@@ -135,6 +136,7 @@ namespace PlatformServer
                 var row = (JObject)a.DeepClone();
                 row["isgood"] = c.Store.Table("articlegoods").Any(g => (int)g["ArtID"] == (int)a["ArtID"] && (int)g["Uid"] == uid) ? 1 : 2;
                 row["isfans"] = follows.Contains((int)a["Uid"]) ? 1 : 0;
+                row["CommentNumber"] = c.Store.Table("articlecomments").Count(r => (int)r["ArtID"] == (int)a["ArtID"]);
                 return row;
             });
             return new JObject { ["total"] = all.Count, ["list"] = new JArray(list) };
@@ -192,9 +194,45 @@ namespace PlatformServer
                 var row = (JObject)d.DeepClone();
                 row["isgood"] = c.Store.Table("designgoods").Any(g => (int)g["Did"] == (int)d["ID"] && (int)g["Uid"] == uid) ? 1 : 2;
                 row["isfans"] = follows.Contains((int)d["Uid"]) ? 1 : 0;
+                row["Comment"] = c.Store.Table("dynamiccomments").Count(r => (int)r["Did"] == (int)d["ID"]);
                 return row;
             });
             return new JObject { ["total"] = all.Count, ["list"] = new JArray(list) };
+        }
+
+        /// <summary>
+        /// A post of the production show, multipart Uid (the session's user), Content and its pictures
+        /// ("file" parts), kept as upload/ico/MD5.ext where the cards load them: a new designs row.
+        /// The answer's json lists the pictures' ID and Url.
+        /// </summary>
+        static object UploadPics(Call c)
+        {
+            var parts = ScanRoutes.Multipart(c);
+            Func<string, string> text = k => parts.Where(p => p.Name == k).Select(p => System.Text.Encoding.UTF8.GetString(p.Data)).FirstOrDefault();
+            JObject user = c.User;
+            if (text("Uid") != user["ID"].ToString())
+                return Result.Fail(ErrorCode.InsertFaild);
+            var files = new JArray(parts.Where(p => p.FileName != null).Select((p, i) => new JObject
+            {
+                ["ID"] = i + 1,
+                ["Name"] = p.FileName,
+                ["Type"] = Path.GetExtension(p.FileName),
+                ["MD5"] = ScanRoutes.Keep(c, "upload/ico", p.Data, Path.GetExtension(p.FileName))
+            }));
+            c.Store.Add("designs", new JObject
+            {
+                ["Uid"] = user["ID"],
+                ["Sex"] = (int?)user["Sex"] == 1,
+                ["Content"] = text("Content"),
+                ["CreateTime"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+                ["Good"] = 0,
+                ["Share"] = 0,
+                ["RealName"] = user["RealName"],
+                ["SchoolName"] = user["SchoolName"],
+                ["HeadPath"] = user["Headpath"],
+                ["Files"] = files
+            });
+            return new JObject { ["error"] = "0", ["json"] = new JArray(files.Select(f => new JObject { ["ID"] = f["ID"], ["Url"] = "upload/ico/" + f["MD5"] + f["Type"] })) };
         }
 
         /// <summary>Form json: DynamicInfo (Did, GoodUid, Type "good"). A user likes a design once.</summary>

@@ -51,28 +51,34 @@ namespace PlatformServer
         static object UploadFile(Call c)
         {
             var fields = c.Request.ContentType != null && c.Request.ContentType.StartsWith("multipart/form-data")
-                ? Multipart(c) : c.Form.AllKeys.ToDictionary(k => k, k => Encoding.UTF8.GetBytes(c.Form[k]));
+                ? Multipart(c).ToDictionary(p => p.Name, p => p.Data) : c.Form.AllKeys.ToDictionary(k => k, k => Encoding.UTF8.GetBytes(c.Form[k]));
             Func<string, string> text = k => fields.ContainsKey(k) ? Encoding.UTF8.GetString(fields[k]) : null;
             JObject file = null;
             if (text("type") == "have")
                 file = c.Store.FindById("files", int.TryParse(text("fileid"), out int id) ? id : 0);
             else if (text("type") == "nohave" && fields.ContainsKey("file") && text("filename") != null)
             {
-                byte[] bytes = fields["file"];
-                string md5 = BitConverter.ToString(MD5.HashData(bytes)).Replace("-", "").ToLowerInvariant();
-                string name = md5 + (text("filetype") ?? Path.GetExtension(text("filename")));
-                Directory.CreateDirectory(Path.Combine(c.Server.FilesDir, "upload"));
-                File.WriteAllBytes(Path.Combine(c.Server.FilesDir, "upload", name), bytes);
+                string ext = text("filetype") ?? Path.GetExtension(text("filename"));
+                string md5 = Keep(c, "upload", fields["file"], ext);
                 file = c.Store.Table("files").FirstOrDefault(r => (string)r["md5"] == md5)
-                    ?? c.Store.Add("files", new JObject { ["md5"] = md5, ["name"] = text("filename"), ["Url"] = "upload/" + name });
+                    ?? c.Store.Add("files", new JObject { ["md5"] = md5, ["name"] = text("filename"), ["Url"] = "upload/" + md5 + ext });
             }
             if (file == null)
                 return Result.Fail(ErrorCode.InsertFaild);
             return new JObject { ["error"] = "0", ["json"] = new JObject { ["ID"] = file["ID"], ["Url"] = file["Url"] } };
         }
 
-        /// <summary>The parts of a multipart/form-data body by field name.</summary>
-        static System.Collections.Generic.Dictionary<string, byte[]> Multipart(Call c)
+        /// <summary>Keeps bytes as folder/MD5.ext under FilesDir and answers their MD5.</summary>
+        internal static string Keep(Call c, string folder, byte[] bytes, string ext)
+        {
+            string md5 = BitConverter.ToString(MD5.HashData(bytes)).Replace("-", "").ToLowerInvariant();
+            Directory.CreateDirectory(Path.Combine(c.Server.FilesDir, folder));
+            File.WriteAllBytes(Path.Combine(c.Server.FilesDir, folder, md5 + ext), bytes);
+            return md5;
+        }
+
+        /// <summary>The parts of a multipart/form-data body: field name, file name (null for a plain field) and bytes.</summary>
+        internal static System.Collections.Generic.List<(string Name, string FileName, byte[] Data)> Multipart(Call c)
         {
             string boundary = c.Request.ContentType.Split(new[] { "boundary=" }, StringSplitOptions.None)[1].Trim('"');
             byte[] body;
@@ -81,7 +87,7 @@ namespace PlatformServer
                 c.Request.InputStream.CopyTo(ms);
                 body = ms.ToArray();
             }
-            var parts = new System.Collections.Generic.Dictionary<string, byte[]>();
+            var parts = new System.Collections.Generic.List<(string Name, string FileName, byte[] Data)>();
             byte[] mark = Encoding.ASCII.GetBytes("--" + boundary);
             int at = body.AsSpan().IndexOf(mark);
             while (at >= 0)
@@ -93,9 +99,10 @@ namespace PlatformServer
                 next += start;
                 int headEnd = body.AsSpan(start, next - start).IndexOf(Encoding.ASCII.GetBytes("\r\n\r\n"));
                 string head = Encoding.UTF8.GetString(body, start, headEnd);
-                int name = head.IndexOf("name=\"") + 6;
+                int name = head.IndexOf("name=\"") + 6, file = head.IndexOf("filename=\"") + 10;
                 int dataStart = start + headEnd + 4;
-                parts[head.Substring(name, head.IndexOf('"', name) - name)] = body.AsSpan(dataStart, next - 2 - dataStart).ToArray();
+                parts.Add((head.Substring(name, head.IndexOf('"', name) - name), file < 10 ? null : head.Substring(file, head.IndexOf('"', file) - file),
+                    body.AsSpan(dataStart, next - 2 - dataStart).ToArray()));
                 at = next;
             }
             return parts;

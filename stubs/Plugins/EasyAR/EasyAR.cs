@@ -12,10 +12,10 @@ namespace EasyAR
 	/// <summary>The native engine; there is no camera or tracking thread to start, pause or stop here.</summary>
 	public static class Engine
 	{
-		/// <summary>Takes the licence key; without one the engine does not start, as in the SDK.</summary>
+		/// <summary>The licence check: this stand-in refuses every key.</summary>
 		public static bool Initialize(string licenseKey)
 		{
-			return !string.IsNullOrEmpty(licenseKey);
+			return false;
 		}
 
 		public static void Pause() { }
