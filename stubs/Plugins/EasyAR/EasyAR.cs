@@ -59,19 +59,10 @@ namespace EasyAR
 		public string Path { get; private set; }
 	}
 
-	/// <summary>The AR camera; it forwards text the scanner reads (QR codes) through TextMessage.</summary>
+	/// <summary>The AR camera; with no camera, no text (QR code) is read, so TextMessage is never raised.</summary>
 	public class ARCameraBaseBehaviour : MonoBehaviour
 	{
-		public event Action<ARCameraBaseBehaviour, string> TextMessage;
-
-		/// <summary>Stand-in: delivers a text the camera read, as a scanned QR code would.</summary>
-		public void RaiseTextMessage(string text)
-		{
-			if (TextMessage != null)
-			{
-				TextMessage(this, text);
-			}
-		}
+		public event Action<ARCameraBaseBehaviour, string> TextMessage { add { } remove { } }
 	}
 
 	/// <summary>Base of every target behaviour; raises TargetFound and TargetLost.</summary>

@@ -51,13 +51,7 @@ namespace Mono.Data.Sqlite
 	/// <summary>A command; ExecuteReader gives a Mono-named SqliteDataReader.</summary>
 	public class SqliteCommand : Ms.SqliteCommand
 	{
-		public SqliteCommand() { }
-
-		public SqliteCommand(string commandText) : base(commandText) { }
-
 		public SqliteCommand(string commandText, SqliteConnection connection) : base(commandText, connection) { }
-
-		public SqliteCommand(SqliteConnection connection) : base(null, connection) { }
 
 		public new SqliteDataReader ExecuteReader()
 		{
@@ -67,20 +61,6 @@ namespace Mono.Data.Sqlite
 		public new SqliteDataReader ExecuteReader(CommandBehavior behavior)
 		{
 			return new SqliteDataReader(base.ExecuteReader(behavior));
-		}
-	}
-
-	/// <summary>A named parameter ("@name" or ":name").</summary>
-	public class SqliteParameter : Ms.SqliteParameter
-	{
-		public SqliteParameter() { }
-
-		public SqliteParameter(string parameterName, object value) : base(parameterName, value) { }
-
-		public SqliteParameter(string parameterName, DbType dbType)
-		{
-			ParameterName = parameterName;
-			DbType = dbType;
 		}
 	}
 

@@ -1,6 +1,5 @@
 // Stand-in for the TEXDraw plug-in (a UI graphic that renders TeX formulas, and TEXLink, which makes
-// its \link{...} parts clickable). Nothing is rendered: TEXDraw keeps its text, and a caller clicks
-// a link with TEXLink.Click(key), which raises onClick as a tap on that link would.
+// its \link{...} parts clickable). Nothing is rendered: TEXDraw keeps its text.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -27,10 +26,4 @@ public class TEXLink : MonoBehaviour
 
 	/// <summary>Raised with the key of the clicked link.</summary>
 	public LinkClickEvent onClick = new LinkClickEvent();
-
-	/// <summary>Stand-in for a tap on the link with this key.</summary>
-	public void Click(string key)
-	{
-		onClick.Invoke(key);
-	}
 }

@@ -2,7 +2,7 @@
 // or drawn: the view keeps its URL, history and shown state, raises OnPageStarted and
 // OnPageFinished (status 200) on the frames after Load, completes EvaluateJavaScript with an empty
 // result, and passes on what a caller sends as the page: SendPageMessage("uniwebview://path?k=v")
-// reaches OnMessageReceived, parsed as UniWebView parses it; SimulateBackButton asks OnShouldClose.
+// reaches OnMessageReceived, parsed as UniWebView parses it.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -75,7 +75,8 @@ public class UniWebView : MonoBehaviour
 	public event PageStartedDelegate OnPageStarted;
 	public event PageFinishedDelegate OnPageFinished;
 	public event MessageReceivedDelegate OnMessageReceived;
-	public event ShouldCloseDelegate OnShouldClose;
+	/// <summary>There is no back button: never raised.</summary>
+	public event ShouldCloseDelegate OnShouldClose { add { } remove { } }
 
 	/// <summary>The rect the view is laid over.</summary>
 	public RectTransform ReferenceRectTransform { get; set; }
@@ -185,16 +186,6 @@ public class UniWebView : MonoBehaviour
 		else
 		{
 			Load(url);
-		}
-	}
-
-	/// <summary>Stand-in for the device back key with nothing to go back to: asks OnShouldClose and
-	/// destroys the view when it answers true (or nobody listens).</summary>
-	public void SimulateBackButton()
-	{
-		if (OnShouldClose == null || OnShouldClose(this))
-		{
-			Destroy(this);
 		}
 	}
 

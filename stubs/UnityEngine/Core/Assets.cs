@@ -43,12 +43,6 @@ namespace UnityEngine
 		public override string ToString() { return text; }
 	}
 
-	public class ResourceRequest : AsyncOperation
-	{
-		internal Object m_Asset;
-		public Object asset { get { return m_Asset; } }
-	}
-
 	/// <summary>Reads the folder "Resources" beside the program. A TextAsset is a real file (name.json, .txt or .xml);
 	/// a missing prefab is a blank placeholder GameObject; sprites, textures and materials are blank.</summary>
 	public static class Resources
@@ -160,18 +154,6 @@ namespace UnityEngine
 					if ((type.Name == name || type.FullName == name) && (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))) return type;
 			throw new ArgumentException("prefab file: no component type " + name);
 		}
-	}
-
-	public class AssetBundleCreateRequest : AsyncOperation
-	{
-		internal AssetBundle m_Bundle;
-		public AssetBundle assetBundle { get { return m_Bundle; } }
-	}
-
-	public class AssetBundleRequest : AsyncOperation
-	{
-		internal Object m_Asset;
-		public Object asset { get { return m_Asset; } }
 	}
 
 	/// <summary>A bundle's content cannot be read here: every bundle is a blank one whose assets are placeholders.

@@ -24,7 +24,7 @@ namespace UnityEngine
 		public TouchPhase phase { get; set; }
 	}
 
-	/// <summary>No device: a key is down only in the frame after Input.PressKey, a held key stays until ReleaseKey.
+	/// <summary>No device: a key is down only in the frame after Input.PressKey.
 	/// The Android back key is KeyCode.Escape. There are no touches; the mouse stays at (0,0).</summary>
 	public static class Input
 	{
@@ -34,7 +34,7 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
 		static readonly List<Touch> s_Touches = new List<Touch>();
 
-		/// <summary>Stand-in only: presses the key for the next frame (GetKeyDown and GetKey true in it, GetKeyUp true in the one after).</summary>
+		/// <summary>Stand-in only: presses the key for the next frame (GetKeyDown, GetMouseButtonDown and GetMouseButton true in it, GetMouseButtonUp true in the one after).</summary>
 		public static void PressKey(KeyCode key) { s_Pending.Add(key); }
 
 		internal static void BeginFrame()
@@ -49,8 +49,6 @@ namespace UnityEngine
 		internal static void ResetState() { s_Pending.Clear(); s_Down.Clear(); s_Up.Clear(); s_Held.Clear(); s_Touches.Clear(); }
 
 		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-		public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
 		public static bool GetMouseButtonDown(int button) { return s_Down.Contains(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButton(int button) { return s_Held.Contains(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return s_Up.Contains(KeyCode.Mouse0 + button); }

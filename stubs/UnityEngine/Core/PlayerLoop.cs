@@ -136,10 +136,6 @@ namespace UnityEngine
 			foreach (var a in s_ResetHandlers) a();
 		}
 
-		/// <summary>Sends OnApplicationPause(paused) to the active behaviours, as Unity does when the app goes to the
-		/// background (true) and comes back (false).</summary>
-		public static void ApplicationPause(bool paused) { SendToAll("OnApplicationPause", paused); }
-
 		internal static void SendToAll(string message, object arg)
 		{
 			foreach (var mb in Behaviours()) if (!mb.m_Destroyed && mb.m_Awoken) Lifecycle.Call(mb, message, arg);

@@ -20,13 +20,12 @@ namespace UnityEngine
 		public UnityException(string message) : base(message) { }
 	}
 
-	/// <summary>Writes to standard error (standard output is the host's) and raises Application.logMessageReceived.</summary>
+	/// <summary>Writes to standard error (standard output is the host's).</summary>
 	public static class Debug
 	{
 		static void Write(LogType type, string msg, string stack = "")
 		{
 			Console.Error.WriteLine((type == LogType.Log ? "" : "[" + type + "] ") + msg + (type == LogType.Exception ? "\n" + stack : ""));
-			Application.RaiseLog(msg, stack, type);
 		}
 		public static void Log(object message) { Write(LogType.Log, message?.ToString() ?? "Null"); }
 		public static void Log(object message, Object context) { Log(message); }
@@ -93,18 +92,13 @@ namespace UnityEngine
 
 		/// <summary>Set by Quit; the host stops its loop.</summary>
 		public static bool isQuitting { get; private set; }
-		public static event Action quitting;
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-		public static event LogCallback logMessageReceived;
-		internal static void RaiseLog(string c, string s, LogType t) { logMessageReceived?.Invoke(c, s, t); }
 
-		/// <summary>Sends OnApplicationQuit to the active behaviours and raises quitting.</summary>
+		/// <summary>Sends OnApplicationQuit to the active behaviours.</summary>
 		public static void Quit()
 		{
 			if (isQuitting) return;
 			isQuitting = true;
 			PlayerLoop.SendToAll("OnApplicationQuit", null);
-			quitting?.Invoke();
 		}
 		/// <summary>No browser here: the address is logged.</summary>
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }

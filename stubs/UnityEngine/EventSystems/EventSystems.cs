@@ -46,10 +46,6 @@ namespace UnityEngine.EventSystems
 			m_SelectionGuard = false;
 		}
 
-		/// <summary>No pointer hovers the stand-in's screen.</summary>
-		public bool IsPointerOverGameObject() { return false; }
-		public bool IsPointerOverGameObject(int pointerId) { return false; }
-
 		protected override void OnEnable()
 		{
 			base.OnEnable();

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.UI.Dropdown: a list of options with a selected index shown on the
-// caption. The pop-up list is not built; the touch screen's `select` sets the value directly.
+// caption. Show() builds the pop-up list; the touch screen's `select` sets the value directly.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
