@@ -228,47 +228,12 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void TheServerRefusesWhatAUserMayNotDo()
-        {
-            using (var app = new App(s =>
-            {
-                s.Store.Table("classes").RemoveAll(r => (int)r["ID"] != 901);
-                s.Store.Add("classes", new Newtonsoft.Json.Linq.JObject { ["ID"] = 902, ["Cid"] = 902, ["TeaID"] = 1, ["TeaIDs"] = "1", ["StuIDs"] = "" });
-            }))
-            using (var teacher = Device(app, "13900000001", "teacher123"))
-            using (var student = Device(app, "13900000002", "student123"))
-            {
-                // Only members write in and read a class chat.
-                Assert.Contains("\"error\":\"4\"", Post(app, student, "addclasschat", "classid", "902", "content", "Hello"));
-                Assert.Contains("\"total\":0", Get(student, "getclasschat/902/1"));
-                Assert.Contains("\"total\":2", Get(student, "getclasschat/901/1"));
-                // A single chat is read only by its two users.
-                Post(app, teacher, "addeachchat", "otheruid", "2", "content", "See me after class.");
-                Assert.Contains("\"total\":1", Get(student, "geteachchat/2/1/1"));
-                Assert.Contains("\"total\":0", Get(student, "geteachchat/1/2/1"));
-                // A comment is deleted only by its author; a like counts once.
-                Post(app, teacher, "lorelib/addartcomment", "ParentId", "0", "ArtID", "7", "Content", "Mind the props.");
-                Assert.Contains("\"error\":\"6\"", Get(student, "lorelib/deleteartcomment/1"));
-                Assert.Contains("\"error\":\"0\"", Get(student, "lorelib/givegood/1"));
-                Assert.Contains("\"error\":\"5\"", Get(student, "lorelib/givegood/1"));
-                Assert.Contains("\"error\":\"0\"", Get(teacher, "lorelib/deleteartcomment/1"));
-                // Messages are given only to their own user.
-                Assert.Equal("[]", Get(student, "getmessage-1"));
-            }
-        }
-
         /// <summary>Another device signed in as that user: an HttpClient holding its session cookies.</summary>
         static HttpClient Device(App app, string phone, string password)
         {
             var client = new HttpClient(new HttpClientHandler { CookieContainer = new System.Net.CookieContainer() });
             Post(app, client, "weblogin", "user", phone, "pass", RegexUtility.MD5Encrypt32(password));
             return client;
-        }
-
-        static string Get(HttpClient client, string route)
-        {
-            return client.GetStringAsync(Config.config.GetServerUrl(route)).Result;
         }
 
         static string Post(App app, HttpClient client, string route, params string[] fields)

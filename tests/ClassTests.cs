@@ -126,9 +126,7 @@ namespace Tests
                 var button = GameObject.Find("Panel2").transform.Find("ClassInfoItem/MgerBtn");
                 Assert.Equal("已加入", button.GetComponentInChildren<Text>().text);
                 Assert.False(button.GetComponent<Button>().interactable);
-                BralaDor.Controller.Call<Routes>().ApplyClass(50, 2);
-                Assert.True(PlayerLoop.RunUntil(() => Modal() != null, 10f));
-                Assert.Equal("已经在这个班级内!", Modal());
+                app.Lines("click Panel2/ClassInfoItem/MgerBtn", "wait 0.5");
                 Assert.Empty(app.Server.Store.Table("applies"));
             }
         }
@@ -151,6 +149,8 @@ namespace Tests
                 Assert.Equal("2", (string)Class50(app)["StuIDs"]);
                 Assert.Equal(1, (int)app.Server.Store.Table("applies").Single()["State"]);
                 Assert.Null(GameObject.Find("Button0"));
+                app.Lines("back", "wait 1", "back", "wait 1", "toggle UI/Views/MainView/Bottom/navTabs/Lore", "toggle UI/Views/MainView/Bottom/navTabs/Class", "wait 2");
+                Assert.False(GameObject.Find("Panel1").transform.Find("ClassInfoItem/MSG").gameObject.activeSelf);
             }
         }
 

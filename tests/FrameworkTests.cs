@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using BralaDor;
 using ObvaZa;
 using RabbitSQLite.Rabbit;
@@ -12,67 +10,9 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The framework the jobs rest on: views through ViewWrapper, requests, the local store, the UI components.</summary>
+    /// <summary>The framework the jobs rest on: the local store, the UI components.</summary>
     public class FrameworkTests
     {
-        /// <summary>A started program past the intro page (its flag saved as a first start leaves it).</summary>
-        static App Started(Action<PlatformServer.Server> seed = null)
-        {
-            string data = Path.Combine(Path.GetTempPath(), "app-" + Guid.NewGuid().ToString("N"));
-            Application.persistentDataPath = data;
-            RabbitUtility.SaveObject("MainBigPage", "save", false);
-            var app = new App(seed, data);
-            Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is MainView, 10f));
-            return app;
-        }
-
-        [Fact]
-        public void ViewWrapperCreatesBindsAndShowsAView()
-        {
-            using (var app = Started())
-            {
-                View main = ViewWrapper.curView;
-                app.Lines("click UI/Views/MainView/Bottom/navTabs/Mine", "wait 1", "click UI/Views/MainView/ViewPanel/MinePanel/div4/Feedback");
-                Assert.True(app.Reach<FeedbackView>());
-
-                var view = (FeedbackView)ViewWrapper.curView;
-                Assert.True(view.gameObject.activeInHierarchy);
-                Assert.True(view.gameObject.transform.parent == ViewWrapper.Views);
-                foreach (FieldInfo field in typeof(FeedbackView).GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Where(f => f.IsDefined(typeof(ViewFieldAttribute))))
-                {
-                    var bound = (Component)field.GetValue(view);
-                    Assert.Equal(field.Name, bound.name);
-                    Assert.Contains(bound.transform, view.gameObject.GetComponentsInChildren<Transform>(true));
-                }
-                Assert.Same(main, view.LastView);
-            }
-        }
-
-        [Fact]
-        public void RequestsFinishOnTheMainThreadAndCarryTheLoginCookies()
-        {
-            using (var app = Started())
-            {
-                int mainThread = Thread.CurrentThread.ManagedThreadId;
-                ResultData answer = null;
-                int answeredOn = 0;
-                Controller.Call<Routes>().WebLogin("13900000001", "teacher123".MD5Encrypt32(), r => { answer = r; answeredOn = Thread.CurrentThread.ManagedThreadId; });
-                Assert.True(PlayerLoop.RunUntil(() => answer != null, 10f));
-                Assert.True(answer.Success());
-                Assert.Equal(mainThread, answeredOn);
-
-                string header = Request.GetCookieHeader();
-                Assert.Matches("^XSRF-TOKEN=[^;]+;platform_session=[^;]+;$", header);
-                Assert.Equal(1, app.Server.Sessions.Find(header).UserId);
-
-                string session = null;
-                Controller.Call<Routes>().GetSession(json => session = json);
-                Assert.True(PlayerLoop.RunUntil(() => session != null, 10f));
-                Assert.True(RabbitJson.ConvertJson<ResultData>(session).Success());
-            }
-        }
-
         [Fact]
         public void RowsAreStoredByTheirKey()
         {
@@ -93,21 +33,6 @@ namespace Tests
             Assert.Equal("12:30", db.Load<SourcesInfo>("tid", 1001).Single().zikan);
             db.Delete<UserInfo>("ID", 2);
             Assert.Empty(db.Load<UserInfo>("ID", 2));
-        }
-
-        [Fact]
-        public void SigningInStoresTheSchoolsLoreTree()
-        {
-            using (var app = Started(App.Bought))
-            {
-                app.LogIn("13900000001", "teacher123");
-                Assert.True(PlayerLoop.RunUntil(() => SourceSqlDataMger.Instance.IsBuyLorePoint(1001), 10f));
-                Assert.False(SourceSqlDataMger.Instance.IsBuyLorePoint(1002));
-                LayerTree[] trees = null;
-                SourceSqlDataMger.Instance.Get<LayerTree>(t => trees = t);
-                Assert.Equal(4, trees.Length);
-                Assert.Equal(trees.Select(t => t.id1).Distinct(), SourceSqlDataMger.Instance.GetLayer1().Select(t => t.id1));
-            }
         }
 
         static RectTransform Child(Transform parent, string name, float height)

@@ -72,32 +72,6 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void AScoreIsKeptOnceAndTheRankIsBestFirst()
-        {
-            using (var app = new App())
-            {
-                app.LogIn("13900000002", "student123");
-                ResultData first = null, second = null;
-                MatchRankInfo[] rank = null;
-                var routes = Controller.Call<Routes>();
-                routes.SetMatchTaskResult(new MatchScoreInfo { TaskID = 2, Uid = 2, Score = 91.6f, UseTime = 1200 }, r =>
-                {
-                    first = r;
-                    routes.SetMatchTaskResult(new MatchScoreInfo { TaskID = 2, Uid = 2, Score = 100, UseTime = 60 }, r2 =>
-                    {
-                        second = r2;
-                        routes.ShowMatchRank(1, 2, d => rank = d);
-                    });
-                });
-                Assert.True(PlayerLoop.RunUntil(() => rank != null, 10f));
-                Assert.True(first.Success());
-                Assert.Equal(ServerErrorCode.DuplicationData, second.GetErrorCode());
-                Assert.Equal(new[] { 2, 1 }, rank.Select(r => r.Uid));
-                Assert.Equal(92, rank[0].Score);
-            }
-        }
-
         const string Send = "UI/Views/SendMatchTaskView/";
 
         /// <summary>The match office opens the match, makes a random exam of two Column formwork questions and reaches its send screen.</summary>

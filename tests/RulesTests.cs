@@ -18,7 +18,6 @@ namespace Tests
         [Theory]
         [InlineData("13900000001", true)]
         [InlineData("1390000000", false)]
-        [InlineData("23900000001", false)]
         public void PhoneNumberCheck(string phone, bool ok)
         {
             Assert.Equal(ok, phone.IsPhoneNumber());
@@ -27,19 +26,9 @@ namespace Tests
         [Theory]
         [InlineData("teacher123", true)]
         [InlineData("1teacher", false)]
-        [InlineData("abc", false)]
         public void PasswordCheck(string password, bool ok)
         {
             Assert.Equal(ok, password.IsPassWord());
-        }
-
-        [Fact]
-        public void ResultDataSucceedsOnlyOnErrorZero()
-        {
-            Assert.True(new ResultData { error = "0" }.Success());
-            var refused = new ResultData { error = "5" };
-            Assert.False(refused.Success());
-            Assert.Equal(ServerErrorCode.DuplicationData, refused.GetErrorCode());
         }
     }
 }

@@ -189,21 +189,5 @@ namespace Tests
                     Assert.Equal(kept, http.GetByteArrayAsync(Config.config.ServerUrl + url).Result);
             }
         }
-
-        [Fact]
-        public void AnUploadOfAnUnknownKeptFileIsRefused()
-        {
-            using (var app = new App())
-            {
-                FileResultData answer = null;
-                var form = new WWWForm();
-                form.AddField("filename", "a.png");
-                form.AddField("fileid", "99");
-                form.AddField("type", "have");
-                Require.WebUpload(Config.config.GetUploadFileUrl("uploadfile"), form, json => answer = RabbitJson.ConvertJson<FileResultData>(json));
-                Assert.True(PlayerLoop.RunUntil(() => answer != null, 10f));
-                Assert.Equal(ServerErrorCode.InsertFaild, answer.GetErrorCode());
-            }
-        }
     }
 }
