@@ -102,11 +102,14 @@ namespace Tests
             }))
             {
                 app.LogIn("13900000002", "student123");
-                string dump = app.Lines("click UI/Views/MainView/Bottom/navTabs/Task", "wait 1", "click UI/Views/MainView/ViewPanel/TaskPanel/Panel2/TaskItem/Ico", "wait 1", "dump");
-                Assert.Contains("任务作答时间已过，您的学习过程不再记录。", dump);
+                app.Lines("click UI/Views/MainView/Bottom/navTabs/Task");
+                Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("TaskItem") != null, 10f));
+                app.Lines("wait 1", "click UI/Views/MainView/ViewPanel/TaskPanel/Panel2/TaskItem/Ico");
+                Assert.True(PlayerLoop.RunUntil(() => app.Lines("dump").Contains("任务作答时间已过，您的学习过程不再记录。"), 10f));
                 Assert.True(app.Reach<ExaminationDetails>());
-                dump = app.Lines("click UI/Modal/sure", "click UI/Views/ExaminationDetails/Start", "wait 2", "dump");
-                output.WriteLine(dump);
+                app.Lines("click UI/Modal/sure", "click UI/Views/ExaminationDetails/Start");
+                string dump = null;
+                Assert.True(PlayerLoop.RunUntil(() => (dump = app.Lines("dump")).Contains("正确答案：A,C"), 10f), dump);
                 Assert.Contains("我的答案：A</color>     <color=#3E963F>正确答案：A</color>\"", dump);
                 Assert.Contains("我的答案：A</color>     <color=#3E963F>正确答案：A,C</color>", dump);
             }
