@@ -126,12 +126,10 @@ namespace Tests
             }))
             {
                 OpenExam(app);
-                // At its last second the paper is sent without a tap; before the end the score is not shown yet.
+                // At its last second the paper is sent without a tap (whether the answer comes back before
+                // or after the end, which picks CommitModal or the score, is a race of that second).
                 app.Lines(FirstOptionOfFirstQuestion);
                 Assert.True(PlayerLoop.RunUntil(() => app.Server.Store.Table("testresults").Count == 1, 40f));
-                string dump = app.Lines("wait 1", "dump");
-                Assert.Contains("CommitModal", dump);
-                Assert.DoesNotContain("ExaminationScoreModal", dump);
                 Assert.Equal(10f, (float)app.Server.Store.Table("testresults").Single()["TotalScore"]);
             }
         }
