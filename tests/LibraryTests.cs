@@ -118,8 +118,8 @@ namespace Tests
             using (var app = MovieTab())
             {
                 Assert.Equal(new[] { "Pouring a slab", "Slab formwork", "Column formwork" }, Rows("Movie"));
-                Search(app, "Slab");
-                Assert.Equal(new[] { "Slab formwork", null, null }, Rows("Movie"));
+                Search(app, "slab");
+                Assert.Equal(new[] { "Pouring a slab", "Slab formwork", null }, Rows("Movie"));
             }
         }
 
@@ -200,7 +200,7 @@ namespace Tests
             }
         }
 
-        /// <summary>The home page's third label (多塔作业, lore point 166) opens with its drawing and text; a movie card with its movie.</summary>
+        /// <summary>The home page's third label (多塔作业, lore point 166) opens with its drawing and text; a movie card with its movie, of the served length.</summary>
         [Fact]
         public void AHomeLabelAndMovieCardOpenTheirContent()
         {
@@ -215,7 +215,9 @@ namespace Tests
                 Assert.Contains("FitterImageItem", dump);
                 app.Lines("back", "wait 1", "click ShowMovieInfoItem2");
                 Assert.True(app.Reach<LorelibView>());
-                Assert.Contains("Author  text=\"作者乙\"", app.Lines("wait 1", "dump"));
+                dump = app.Lines("wait 1", "dump");
+                Assert.Contains("Author  text=\"作者乙\"", dump);
+                Assert.Contains("TimeLong  text=\"时长 : 01:04\"", dump);
             }
         }
 

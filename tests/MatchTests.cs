@@ -152,6 +152,7 @@ namespace Tests
                 Assert.Contains("Text  text=\"建筑工程安全生产管理\"", app.Lines("dump"));
                 app.Lines("toggle UI/Views/HBCJCollapseView/Content/ParentItem/Items/1941/toggle", "wait 2");
                 Assert.True(app.Reach<LorelibView>());
+                Assert.Contains("Title  text=\"土方开挖\"", app.Lines("wait 2", "dump")); // the lesson's label
             }
         }
 
@@ -193,6 +194,8 @@ namespace Tests
                 dump = app.Lines("dump");
                 Assert.Contains(md5 + ".png", dump);
                 Assert.True(dump.IndexOf("Props set out today.") < dump.IndexOf("Our team's slab model."));
+                // Sharing a card reads back its count (the button's first child): no throw.
+                GameObject.Find("ProductionShowView").transform.Find("ViewPanel/Viewport/Content/ProducItem/ShareBtn").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             }
         }
 

@@ -186,7 +186,7 @@ namespace Tests
                     url = (string)app.Server.Store.Table("files").Single()["Url"];
                 byte[] kept = File.ReadAllBytes(Path.Combine(app.DataPath, "upload", UserMger.Ins.User.ID + "_headIco.png"));
                 using (var http = new System.Net.Http.HttpClient())
-                    Assert.Equal(kept, http.GetByteArrayAsync(Config.config.ServerUrl + url).Result);
+                    Assert.Equal(kept, http.GetByteArrayAsync(Config.config.ServerUrl + url.Replace("upload/", "upload/ico/")).Result); // where GetImage reads it
             }
         }
     }

@@ -29,12 +29,13 @@ namespace Tests
                 s.Store.Add("usertasks", new Newtonsoft.Json.Linq.JObject { ["TaskID"] = 7, ["Cid"] = 11, ["Uid"] = uid });
         }
 
-        /// <summary>SentTask, with student 2 done with every part of lore point 1001 (text 5, movie 2, quiz 3).</summary>
+        /// <summary>SentTask, with student 2 done with every part of lore point 1001 (text 5, movie 2, quiz 3) in 90 seconds.</summary>
         static void DoneTask(PlatformServer.Server s)
         {
             SentTask(s);
             foreach (var part in new[] { 1, 2, 7 })
                 s.Store.Add("sourcescores", new Newtonsoft.Json.Linq.JObject { ["Uid"] = 2, ["TaskID"] = 7, ["LorePointID"] = 1001, ["SourceTypeID"] = part, ["Score"] = part == 1 ? 5f : part == 2 ? 2f : 3f });
+            s.Store.Add("loreusetimes", new Newtonsoft.Json.Linq.JObject { ["Uid"] = 2, ["TaskID"] = 7, ["LorePoint"] = 1001, ["UseTime"] = 90L });
         }
 
         /// <summary>
@@ -161,6 +162,11 @@ namespace Tests
                 Assert.Contains("Title  text=\"50%\"", dump);
                 Assert.Contains("HighestTitle  text=\"100\"", dump);
                 Assert.Contains("EqualTitle  text=\"50\"", dump);
+                // The class's tab: its average score, lore points done and time, from its own answers.
+                dump = app.Lines("toggle UI/Views/TeacherTaskView/NavTags/Item(1)", "wait 3", "dump");
+                Assert.Contains("Slider  text=\"50.0\"", dump);
+                Assert.Contains("Slider  text=\"0.5\"", dump);
+                Assert.Contains("Slider  text=\"45.0\"", dump);
                 // Its class count opens the rank: a tab a class, a row a student.
                 app.Lines("click UI/Views/TeacherTaskView/BtnParent/TaskSmallItem[1]");
                 Assert.True(app.Reach<TaskRankView>());

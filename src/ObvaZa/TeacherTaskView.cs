@@ -1035,8 +1035,9 @@ namespace ObvaZa
             foreach (var data in datas)
             {
                 NorProcessor((data.TotalScore / (curlorecount * 10)), nor);
+                sumvalue += data.TotalScore;
             }
-            float value1 = (sumvalue / dp.DicClassStudent.Count) * (10f / dp.Curlore);
+            float value1 = (sumvalue / datas.Count()) * (10f / curlorecount);
             LineTableItem item = new LineTableItem(this, value1 / 100, "班级分数分布图", "平均分数", "班级平均分数",
                                nor, "分", datas.Count(), 100, false);
             item.Created(Content, item.Show);
@@ -1148,6 +1149,7 @@ namespace ObvaZa
                 float val = 0;
                 val = (float)dt.LorePointID.Length / (float)maxLore;
                 NorProcessor(val, nor);
+                sumLore += dt.LorePointID.Length;
             }
             LineTableItem item = new LineTableItem(this, sumLore / datas.Length / maxLore,
                                                    "知识点完成个数统计图", "平均完成个数", "平均知识点完成个数",
@@ -1333,14 +1335,15 @@ namespace ObvaZa
                 maxTime = (int)Mathf.Ceil(GMaxTime / 60 / 60) * 5;
                 trnValue = maxTime * 3600;
             }
+            float sumUseTime = 0f;
             foreach (var item in datas)
             {
                 // Times are scaled by the slowest student in this class, so that student lands in
                 // bucket 9. If every time is 0 the ratios are NaN and nothing is counted.
                 NorProcessor(item.UseTime / GMaxTime, nor);
+                sumUseTime += item.UseTime;
             }
 
-            float sumUseTime = 0f;
             LineTableItem item1 = new LineTableItem(this, sumUseTime / datas.Length / trnValue,
                                                     "任务用时分布图", "平均时间", "班级平均用时", nor, unit, datas.Length, maxTime);
             item1.Created(Content, item1.Show);

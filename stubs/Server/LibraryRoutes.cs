@@ -50,7 +50,7 @@ namespace PlatformServer
 
         /// <summary>
         /// Loads the seed's tables into the store, writes each row of "libraryfiles" (path under FilesDir,
-        /// text) and makes each source file: "seconds" gives an MP4 of that length, "text" a file
+        /// text, or seconds for an MP4 of that length) and makes each source file: "seconds" gives an MP4 of that length, "text" a file
         /// of that text. MD5 and SourceID are filled in.
         /// </summary>
         static void Seed(Server s, string path)
@@ -66,7 +66,10 @@ namespace PlatformServer
             {
                 string name = Path.Combine(s.FilesDir, (string)file["path"]);
                 Directory.CreateDirectory(Path.GetDirectoryName(name));
-                File.WriteAllText(name, (string)file["text"]);
+                if (file["seconds"] != null)
+                    File.WriteAllBytes(name, Mp4((int)file["seconds"], (string)file["path"]));
+                else
+                    File.WriteAllText(name, (string)file["text"]);
             }
             string dir = Path.Combine(s.FilesDir, "source");
             Directory.CreateDirectory(dir);
@@ -121,7 +124,7 @@ namespace PlatformServer
         }
 
         /// <summary>
-        /// SourcesInfo[] of the type whose name holds the search ("null" for all), newest first,
+        /// SourcesInfo[] of the type whose name holds the search, in any case ("null" for all), newest first,
         /// one page of PageSize: pages count from 1, and 0 is the first page too.
         /// </summary>
         static object SourceSearch(Call c)
@@ -129,7 +132,7 @@ namespace PlatformServer
             string search = c.Str("search");
             var rows = Sources(c, c.Int("type"));
             if (search != "null")
-                rows = rows.Where(r => ((string)r["sourceName"] ?? "").Contains(search));
+                rows = rows.Where(r => ((string)r["sourceName"] ?? "").Contains(search, StringComparison.OrdinalIgnoreCase));
             return Page(rows.OrderByDescending(r => (string)r["createtime"]), c.Int("page"));
         }
 
@@ -166,13 +169,13 @@ namespace PlatformServer
             return c.Store.Table("lorearticles");
         }
 
-        /// <summary>PageArticle: the articles whose title holds the search ("nul" for all), one page of PageSize.</summary>
+        /// <summary>PageArticle: the articles whose title holds the search, in any case ("nul" for all), one page of PageSize.</summary>
         static object ArticleSearch(Call c)
         {
             string search = c.Str("search");
             var rows = Articles(c);
             if (search != "nul")
-                rows = rows.Where(a => ((string)a["Title"] ?? "").Contains(search));
+                rows = rows.Where(a => ((string)a["Title"] ?? "").Contains(search, StringComparison.OrdinalIgnoreCase));
             return new JObject { ["data"] = new JArray(Page(rows.OrderBy(a => (int)a["ArtID"]), c.Int("page"))) };
         }
 

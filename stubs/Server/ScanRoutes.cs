@@ -2,7 +2,7 @@
 // model view, the web view's page messages and uploads (issue 20). Lore QR links live in the table
 // "loreqrcodes" (loreid, link, md5), materials' models in "itemmodels" (MatID and the ModelInfo
 // fields), scores a page sends in "taskloresourcedata", uploads in "files" (ID, md5, name, Url) with
-// their bytes under FilesDir/upload, served by FileRoutes.
+// their bytes under FilesDir/upload (and upload/ico), served by FileRoutes.
 using System;
 using System.IO;
 using System.Linq;
@@ -46,7 +46,8 @@ namespace PlatformServer
 
         /// <summary>
         /// FileResultData: type "have" names a kept file by fileid; "nohave" sends the file (multipart
-        /// field "file"), kept as upload/MD5.ext. The answer's json is the file's ID and Url.
+        /// field "file"), kept as upload/MD5.ext and, where the app reads a head icon (GetImage), as
+        /// upload/ico/MD5.ext. The answer's json is the file's ID and Url.
         /// </summary>
         static object UploadFile(Call c)
         {
@@ -60,6 +61,7 @@ namespace PlatformServer
             {
                 string ext = text("filetype") ?? Path.GetExtension(text("filename"));
                 string md5 = Keep(c, "upload", fields["file"], ext);
+                Keep(c, "upload/ico", fields["file"], ext);
                 file = c.Store.Table("files").FirstOrDefault(r => (string)r["md5"] == md5)
                     ?? c.Store.Add("files", new JObject { ["md5"] = md5, ["name"] = text("filename"), ["Url"] = "upload/" + md5 + ext });
             }
