@@ -49,9 +49,8 @@ namespace PlatformServer
         }
 
         /// <summary>
-        /// Loads the seed's tables into the store, writes each row of "libraryfiles" (path under FilesDir,
-        /// text, or seconds for an MP4 of that length) and makes each source file: "seconds" gives an MP4 of that length, "text" a file
-        /// of that text. MD5 and SourceID are filled in.
+        /// Loads the seed's tables into the store, writes each row of "libraryfiles" (path under FilesDir)
+        /// and makes each source file, as Content gives them. MD5 and SourceID are filled in.
         /// </summary>
         static void Seed(Server s, string path)
         {
@@ -66,10 +65,7 @@ namespace PlatformServer
             {
                 string name = Path.Combine(s.FilesDir, (string)file["path"]);
                 Directory.CreateDirectory(Path.GetDirectoryName(name));
-                if (file["seconds"] != null)
-                    File.WriteAllBytes(name, Mp4((int)file["seconds"], (string)file["path"]));
-                else
-                    File.WriteAllText(name, (string)file["text"]);
+                File.WriteAllBytes(name, Content(file, (string)file["path"]));
             }
             string dir = Path.Combine(s.FilesDir, "source");
             Directory.CreateDirectory(dir);
@@ -77,8 +73,7 @@ namespace PlatformServer
             {
                 foreach (JObject file in (JArray)source["file"] ?? new JArray())
                 {
-                    byte[] bytes = file["seconds"] != null ? Mp4((int)file["seconds"], (string)file["Name"])
-                        : Encoding.UTF8.GetBytes((string)file["text"] ?? "");
+                    byte[] bytes = Content(file, (string)file["Name"]);
                     string md5 = Md5(bytes);
                     File.WriteAllBytes(Path.Combine(dir, md5 + (string)file["Type"]), bytes);
                     file["MD5"] = md5;
@@ -87,6 +82,12 @@ namespace PlatformServer
                     file.Remove("text");
                 }
             }
+        }
+
+        /// <summary>A seed file's bytes: "seconds" gives an MP4 of that length (named name), "text" that text.</summary>
+        static byte[] Content(JObject file, string name)
+        {
+            return file["seconds"] != null ? Mp4((int)file["seconds"], name) : Encoding.UTF8.GetBytes((string)file["text"] ?? "");
         }
 
         static string Md5(byte[] bytes)

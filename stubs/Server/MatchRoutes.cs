@@ -217,7 +217,7 @@ namespace PlatformServer
                 ["ID"] = i + 1,
                 ["Name"] = p.FileName,
                 ["Type"] = Path.GetExtension(p.FileName),
-                ["MD5"] = ScanRoutes.Keep(c, "upload/ico", p.Data, Path.GetExtension(p.FileName))
+                ["MD5"] = ScanRoutes.Keep(c, p.Data, Path.GetExtension(p.FileName), "upload/ico")
             }));
             c.Store.Add("designs", new JObject
             {

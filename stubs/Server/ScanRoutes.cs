@@ -60,8 +60,7 @@ namespace PlatformServer
             else if (text("type") == "nohave" && fields.ContainsKey("file") && text("filename") != null)
             {
                 string ext = text("filetype") ?? Path.GetExtension(text("filename"));
-                string md5 = Keep(c, "upload", fields["file"], ext);
-                Keep(c, "upload/ico", fields["file"], ext);
+                string md5 = Keep(c, fields["file"], ext, "upload", "upload/ico");
                 file = c.Store.Table("files").FirstOrDefault(r => (string)r["md5"] == md5)
                     ?? c.Store.Add("files", new JObject { ["md5"] = md5, ["name"] = text("filename"), ["Url"] = "upload/" + md5 + ext });
             }
@@ -70,12 +69,15 @@ namespace PlatformServer
             return new JObject { ["error"] = "0", ["json"] = new JObject { ["ID"] = file["ID"], ["Url"] = file["Url"] } };
         }
 
-        /// <summary>Keeps bytes as folder/MD5.ext under FilesDir and answers their MD5.</summary>
-        internal static string Keep(Call c, string folder, byte[] bytes, string ext)
+        /// <summary>Keeps bytes as MD5.ext in each folder under FilesDir and answers their MD5.</summary>
+        internal static string Keep(Call c, byte[] bytes, string ext, params string[] folders)
         {
             string md5 = BitConverter.ToString(MD5.HashData(bytes)).Replace("-", "").ToLowerInvariant();
-            Directory.CreateDirectory(Path.Combine(c.Server.FilesDir, folder));
-            File.WriteAllBytes(Path.Combine(c.Server.FilesDir, folder, md5 + ext), bytes);
+            foreach (string folder in folders)
+            {
+                Directory.CreateDirectory(Path.Combine(c.Server.FilesDir, folder));
+                File.WriteAllBytes(Path.Combine(c.Server.FilesDir, folder, md5 + ext), bytes);
+            }
             return md5;
         }
 
