@@ -90,7 +90,8 @@ namespace PlatformServer
             return file["seconds"] != null ? Mp4((int)file["seconds"], name) : Encoding.UTF8.GetBytes((string)file["text"] ?? "");
         }
 
-        static string Md5(byte[] bytes)
+        /// <summary>The bytes' MD5 in lower-case hex, the name a kept file goes by.</summary>
+        internal static string Md5(byte[] bytes)
         {
             using (var md5 = MD5.Create())
                 return string.Concat(md5.ComputeHash(bytes).Select(b => b.ToString("x2")));

@@ -6,7 +6,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -72,7 +71,7 @@ namespace PlatformServer
         /// <summary>Keeps bytes as MD5.ext in each folder under FilesDir and answers their MD5.</summary>
         internal static string Keep(Call c, byte[] bytes, string ext, params string[] folders)
         {
-            string md5 = BitConverter.ToString(MD5.HashData(bytes)).Replace("-", "").ToLowerInvariant();
+            string md5 = LibraryRoutes.Md5(bytes);
             foreach (string folder in folders)
             {
                 Directory.CreateDirectory(Path.Combine(c.Server.FilesDir, folder));
