@@ -88,7 +88,13 @@ namespace ARSystem
 
             WWW www = new WWW(info.TargetUrl);
             yield return www;
-            Texture2D texture = www.texture;
+            Texture2D texture = new Texture2D(2, 2);
+            if (!string.IsNullOrEmpty(www.error) || !texture.LoadImage(www.bytes))
+            {
+                Debug.Log(string.Format("Load target:{0} failed:{1}", info.TargetName, www.error));
+                urls.Remove(info.TargetUrl);
+                yield break;
+            }
             //根据图片去生成对应的精灵
             Sprite sprites = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             img.sprite = sprites;
