@@ -30,6 +30,7 @@ namespace BralaDor
             int count = (int)Math.Ceiling(len / ((double)splitsize));
             Dictionary<int, float> dic = new Dictionary<int, float>();
             Dictionary<int, WebReqState.WebCallBackState> dic1 = new Dictionary<int, WebReqState.WebCallBackState>();
+            bool failed = false;
             for (int i = 0; i < count; i++)
             {
                 var request = WebRequest.Create(url) as HttpWebRequest;
@@ -63,6 +64,15 @@ namespace BralaDor
                     }
                 });
                 state.state.Id = i;
+                state.Failed = () =>
+                {
+                    lock (lockObj)
+                    {
+                        if (failed) return;
+                        failed = true;
+                    }
+                    ThreadUtility.Invoke(() => { CallBack?.Invoke("failed"); });
+                };
                 request.BeginGetResponse(new AsyncCallback(ResponseCallBack), state);
             }
         }
@@ -97,10 +107,21 @@ namespace BralaDor
             WebReqState state = ar.AsyncState as WebReqState;
             var request = state.Request as HttpWebRequest;
             if (request == null) return;
-            var response = request.EndGetResponse(ar) as HttpWebResponse;
+            HttpWebResponse response;
+            try
+            {
+                response = request.EndGetResponse(ar) as HttpWebResponse;
+            }
+            catch (Exception e)
+            {
+                (e as WebException)?.Response?.Close();
+                state.Failed?.Invoke();
+                return;
+            }
             if ((int)response.StatusCode != 206)
             {
                 response.Close();
+                state.Failed?.Invoke();
                 return;
             }
             state.CreateTemp();
@@ -120,9 +141,9 @@ namespace BralaDor
             {
                 state.fs.Write(state.Buffer, 0, count);
                 state.fs.Flush();
-                state.OrginalStream.BeginRead(state.Buffer, 0, WebReqState.BufferSize, new AsyncCallback(ReadDataCallBack), state);
                 var process = ((double)(state.fs.Length) / state.WebResponse.ContentLength).ToString("f");
                 state.state.Process = float.Parse(process);
+                state.OrginalStream.BeginRead(state.Buffer, 0, WebReqState.BufferSize, new AsyncCallback(ReadDataCallBack), state);
             }
             else
             {
@@ -140,6 +161,7 @@ namespace BralaDor
             public System.Net.WebRequest Request;
             public RequireWebAction CallBack;
             public RequireWebAction Process;
+            public UnityAction Failed;
 
             public byte[] Buffer;
             public FileStream fs;
@@ -384,6 +406,7 @@ namespace BralaDor
             if (File.Exists(path))
             {
                 callback?.Invoke(path);
+                return;
             }
             else
             {
