@@ -74,7 +74,7 @@ public class Gesture : MonoBehaviour
                 // Returns before rotating, so the triple tap does not also turn the model.
                 if (Input.GetTouch(0).tapCount == 3)
                 {
-                    if (action != null)
+                    if (action != null && Input.GetTouch(0).phase == TouchPhase.Began)
                     {
                         action();
                     }
