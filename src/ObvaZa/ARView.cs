@@ -22,16 +22,20 @@ namespace ObvaZa
 
         }
 
+        private GameObject mainCameraObject;
+
         protected override void OnShowed()
         {
             base.OnShowed();
             // The main camera stays off only while this page is shown.
-            Camera.main.gameObject.SetActive(false);
+            mainCameraObject = Camera.main.gameObject;
+            mainCameraObject.SetActive(false);
         }
 
         protected override void OnBacked()
         {
-            Camera.main.gameObject.SetActive(true);
+            if (mainCameraObject != null)
+                mainCameraObject.SetActive(true);
         }
     }
 }
