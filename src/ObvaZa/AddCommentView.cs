@@ -146,6 +146,7 @@ namespace ObvaZa
                                         // re-enables Submit.
                                         if (data.Success() && action != null)
                                         {
+                                            Backstr = null;
                                             ViewWrapper.Title.BackClick();
                                             action();
                                             ViewWrapper.LoadingState(false);
@@ -157,7 +158,6 @@ namespace ObvaZa
                                             Submit.interactable = true;
                                         }
                                     });
-                            Backstr = null;
                         }
                       }
                 }
@@ -176,6 +176,11 @@ namespace ObvaZa
                 WordText.text = string.IsNullOrEmpty(Backstr) ? "250字" : (250 - Backstr.Length).ToString() + "字";
                 timer = 0;
             }
+        }
+        public override void Destroy()
+        {
+            RabbitUtility.RemoveUpdate(Update);
+            base.Destroy();
         }
         public override void Back()
         {
