@@ -73,11 +73,9 @@ namespace ObvaZa {
             RandomCreate.SetClick(createClick);
             Next.SetClick(nextClick);
 
-            // The order matters. onTypeChanged(0) fills courseLayer synchronously, and
-            // courseChanged(0) then indexes into it. Both assume the local library has at least
-            // one course.
+            // onTypeChanged(0) fills courseLayer synchronously, and its courseChanged(0) then
+            // indexes into it. Both assume the local library has at least one course.
             onTypeChanged(0);
-            courseChanged(0);
         }
 
         private void nextClick(Button obj) {
@@ -199,7 +197,7 @@ namespace ObvaZa {
         /// <summary>
         /// The local library (0) is read synchronously. Any other value loads the course menu from
         /// the web, and courseID is set inside the callback. In both cases the first course becomes
-        /// current without raising Course.onValueChanged.
+        /// current without raising Course.onValueChanged, and its questions are loaded.
         /// </summary>
         private void onTypeChanged(int arg0) {
             info.libType = arg0;
@@ -213,7 +211,9 @@ namespace ObvaZa {
                     info.courseID = info.courseLayer[0].id1;
                     info.courseName = info.courseLayer[arg0].name1;
                     // Options were replaced directly, so the caption has to be refreshed by hand.
+                    Course.SetValueWithoutNotify(0);
                     Course.RefreshShownValue();
+                    courseChanged(0);
                     break;
                 default:
                     Controller.Call<Routes>().GetCourseMenu((courses) => {
@@ -224,7 +224,9 @@ namespace ObvaZa {
                         }
                         info.courseID = courses[0].CourseID;
                         info.courseName = courses[0].Name;
+                        Course.SetValueWithoutNotify(0);
                         Course.RefreshShownValue();
+                        courseChanged(0);
                     });
                     break;
             }

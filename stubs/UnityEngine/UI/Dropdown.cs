@@ -93,6 +93,13 @@ namespace UnityEngine.UI
 			}
 		}
 
+		/// <summary>Selects the option at index (clamped) and shows it without raising onValueChanged.</summary>
+		public void SetValueWithoutNotify(int index)
+		{
+			m_Value = options.Count == 0 ? 0 : Mathf.Clamp(index, 0, options.Count - 1);
+			RefreshShownValue();
+		}
+
 		/// <summary>Shows the selected option's text and image on the caption.</summary>
 		public void RefreshShownValue()
 		{
