@@ -49,6 +49,7 @@ namespace ObvaZa
         TaskInfo task;
         ArticleInfo curArticle;
         ArticleTaskInfo[] lores;
+        string taskContentPrefix;
 		#endregion
 
 		public ArticleTaskDetails(string name):base(name)
@@ -187,8 +188,10 @@ namespace ObvaZa
 			}
 			
 			Course.text = datas.data.TaskTypeName;
-            // Appends to the text already in the label.
-            TaskInfoContent.FindChild<Text>(string.Empty).text += datas.data.TaskContent;
+            // Appends to the text the label held before the first load.
+            Text taskContentText = TaskInfoContent.FindChild<Text>(string.Empty);
+            if (taskContentPrefix == null) taskContentPrefix = taskContentText.text;
+            taskContentText.text = taskContentPrefix + datas.data.TaskContent;
 			if (UserMger.Ins.User.IdentityType == IdentityType.Teacher)
 			{
 				Percentage.text = datas.taskfinishcrate;
