@@ -413,7 +413,7 @@ namespace ObvaZa
                 text = "秒";
                 // Under 300 s, the axis is rounded up to a whole minute, shown in seconds. For
                 // example, a maximum of 130 gives unit 180 and totalMaxX 180.
-                unit = (int)Mathf.Ceil(maxTime / 60) * 60;
+                unit = Mathf.Max(1, (int)Mathf.Ceil(maxTime / 60)) * 60;
                 totalMaxX = unit;
             }
             if (maxTime >= 300 && maxTime < 18000)
