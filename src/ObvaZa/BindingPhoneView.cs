@@ -89,14 +89,14 @@ namespace ObvaZa {
                     newInfo.LoginType = LoginType.Phone;
                     newInfo.IdentityType = UserMger.Ins.User.IdentityType;
                     newInfo.Identifier = PhoneNum.text;
-                    // If a LoginInfo is present, its credential is reused. Otherwise the literal
-                    // string "null" becomes the default password, and the user is offered a page
+                    // If a LoginInfo is present, its credential is reused. Otherwise a random
+                    // string becomes the default password, and the user is offered a page
                     // to set a real one.
                     if (li != null) {
                         newInfo.Credential = this.data.GetData<LoginInfo>().credential;
                     }
                     else {
-                        newInfo.Credential = "null";   //手机默认密码
+                        newInfo.Credential = System.Guid.NewGuid().ToString("N");   //手机默认密码
                     }
 
                     Controller.Call<Routes>().UserBind(newInfo, rd => {
