@@ -40,10 +40,14 @@ namespace ObvaZa
         int currentPage = 1;
         List<ClassChatInfo> CurrentChat = new List<ClassChatInfo>();
         /// <summary>
-        /// Creation time of the newest message known. It is the lower bound for polling and the
-        /// base for the 3-minute time-stamp rule.
+        /// Creation time of the newest message shown. It is the base for the 3-minute time-stamp
+        /// rule.
         /// </summary>
         DateTime NewMessageTime;
+        /// <summary>
+        /// Creation time of the newest message fetched. It is the lower bound for polling.
+        /// </summary>
+        DateTime PollTime;
 
         /// <summary>
         /// 控制新数据请求
@@ -154,7 +158,7 @@ namespace ObvaZa
                 // time seeds NewMessageTime.
                 if(currentPage==1)
                 {
-                    NewMessageTime = infos[0].CreateTime;
+                    NewMessageTime = PollTime = infos[0].CreateTime;
                 }
                 RabbitUtility.RunTime.StartCoroutine(LoadItem(infos));
             });
@@ -377,7 +381,7 @@ namespace ObvaZa
 
         void GetDuringClassChat()
         {
-            Controller.Call<Routes>().GetDuringClassChat(classinfo.Cid, NewMessageTime.ToString("yyyy-MM-dd HH:mm:ss"), datas =>
+            Controller.Call<Routes>().GetDuringClassChat(classinfo.Cid, PollTime.ToString("yyyy-MM-dd HH:mm:ss"), datas =>
             {
                 if (datas.Length == 0)
                 {
@@ -394,6 +398,11 @@ namespace ObvaZa
             for (int i = 0; i < datas.Length; i++)
             {
                 ClassChatInfo data = datas[i];
+
+                if (i == count - 1)
+                {
+                    PollTime = data.CreateTime;
+                }
 
                 // The user's own messages are skipped because sending already added them.
                 if (data.Uid == UserMger.Ins.User.ID)
