@@ -35,11 +35,14 @@ namespace ObvaZa
         int totalPage;
 
         /// <summary>
-        /// Creation time of the latest message shown. It is the lower bound sent when polling, and
-        /// the reference for the three-minute timestamp rule. It keeps its default value until page
-        /// 1 or a sent message sets it.
+        /// Creation time of the latest message shown. It is the reference for the three-minute
+        /// timestamp rule. It keeps its default value until page 1 or a sent message sets it.
         /// </summary>
         DateTime NewMessageTime;
+        /// <summary>
+        /// Creation time of the latest message fetched. It is the lower bound sent when polling.
+        /// </summary>
+        DateTime PollTime;
 
         public ChatSingleView(string name) : base(name)
         {
@@ -134,7 +137,7 @@ namespace ObvaZa
                 {
                     // The first entry of page 1 becomes the baseline for polling and for the time
                     // labels.
-                    NewMessageTime=eachChatInfos[0].CreateTime;
+                    NewMessageTime = PollTime = eachChatInfos[0].CreateTime;
                 }
 
                 RabbitUtility.RunTime.StartCoroutine(LoadItem(eachChatInfos));
@@ -226,7 +229,7 @@ namespace ObvaZa
         {
             // The format has whole seconds only, so fractions of a second in the baseline are not
             // sent.
-            Controller.Call<Routes>().GetDuringEachChat(UserMger.Ins.User.ID, SingleInfo.Uid, NewMessageTime.ToString("yyyy-MM-dd HH:mm:ss"), datas =>
+            Controller.Call<Routes>().GetDuringEachChat(UserMger.Ins.User.ID, SingleInfo.Uid, PollTime.ToString("yyyy-MM-dd HH:mm:ss"), datas =>
              {
                  if (datas.Length == 0)
                  {
@@ -241,6 +244,10 @@ namespace ObvaZa
             for (int i = 0; i < datas.Length; i++)
             {
                 EachChatInfo data = datas[i];
+                if (i == count - 1)
+                {
+                    PollTime = data.CreateTime;
+                }
                 // Own messages are skipped because sending already adds them locally in the
                 // EnterBtn callback.
                 if (data.Uid == UserMger.Ins.User.ID)
