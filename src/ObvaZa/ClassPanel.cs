@@ -40,6 +40,7 @@ namespace ObvaZa
         private IdentityType type;
         private string lastUser;
         private bool isLoading;
+        private int searchVersion;
         private List<ClassInfo> Classes = new List<ClassInfo>();
 
         /// <summary>
@@ -73,7 +74,7 @@ namespace ObvaZa
                     Panel2.ClearImmediate();
                     if (school != null)
                     {
-                        school.gameObject.SetActive(true);
+                        school.gameObject.SetActive(false);
                     }
                     Panel1Data();
                 }
@@ -447,6 +448,7 @@ namespace ObvaZa
         {
             Controller.Call<Routes>().GetClassInfoByTeacher(UserMger.Ins.User.ID, (datas) =>
             {
+                int version = ++searchVersion;
                 Panel1.ClearImmediate();
                 // Unlike the full load, search results are not guarded by isLoading. Each match is
                 // built with a delay of 5 through CoolStart.
@@ -456,7 +458,7 @@ namespace ObvaZa
                     {
                         if (data.ClassName.Contains(SourceSearch.text))
                         {
-                            CoroutineUtility.CoolStart(() => { CreateTeacherClassItem(data); }, 5);
+                            CoroutineUtility.CoolStart(() => { if (version == searchVersion) CreateTeacherClassItem(data); }, 5);
                         }
                     }
                 }
@@ -466,7 +468,7 @@ namespace ObvaZa
                     {
                         if (data.Sid.ToString() + data.Cid.ToString() == SourceSearch.text)
                         {
-                            CoroutineUtility.CoolStart(() => { CreateTeacherClassItem(data); }, 5);
+                            CoroutineUtility.CoolStart(() => { if (version == searchVersion) CreateTeacherClassItem(data); }, 5);
                         }
                     }
                 }
@@ -486,7 +488,14 @@ namespace ObvaZa
                 item.Show();
                 item.SetMgerBtn("班级管理", (dataModel) =>
                 {
-                    Controller.Call<Page>().ToClassManager(this, dataModel);
+                    if (data.ClassIdentityType == ClassIdentityType.SuperMger)
+                    {
+                        Controller.Call<Page>().ToClassManager(this, dataModel);
+                    }
+                    else
+                    {
+                        Controller.Call<Page>().ToLookClass(this, dataModel);
+                    }
                 }, true, true);
                 if (data.ApplyCount > 0)
                 {
@@ -582,6 +591,7 @@ namespace ObvaZa
         {
             Controller.Call<Routes>().GetClassInfoByUser(UserMger.Ins.User.ID, (datas) =>
             {
+                int version = ++searchVersion;
                 Panel1.ClearImmediate();
                 // A search that matches nothing leaves the list empty and shows no hint.
                 if (datas == null) //判空
@@ -594,7 +604,7 @@ namespace ObvaZa
                     {
                         if (data.ClassName.Contains(SourceSearch.text))
                         {
-                            CoroutineUtility.CoolStart(() => { CreateStudentClassItem(data); }, 5);
+                            CoroutineUtility.CoolStart(() => { if (version == searchVersion) CreateStudentClassItem(data); }, 5);
                         }
                     }
                 }
@@ -604,7 +614,7 @@ namespace ObvaZa
                     {
                         if (data.Sid.ToString() + data.Cid.ToString() == SourceSearch.text)
                         {
-                            CoroutineUtility.CoolStart(() => { CreateStudentClassItem(data); }, 5);
+                            CoroutineUtility.CoolStart(() => { if (version == searchVersion) CreateStudentClassItem(data); }, 5);
                         }
                     }
                 }
