@@ -68,6 +68,8 @@ public class ClassTaskDetailsView : ShareView, IAutomationField
 
     ClassTaskInfo[] classtasks;
 
+    bool taskPanelLoaded;
+
     public ClassTaskDetailsView(string name) : base(name)
     {
         this.DontCache = true;
@@ -106,12 +108,17 @@ public class ClassTaskDetailsView : ShareView, IAutomationField
 
     void SetTaskPanel()
     {
+        TaskTitle.onClick.RemoveAllListeners();
         TaskTitle.onClick.AddListener(() =>
         {
             Controller.Call<Page>().ToTaskListView(this, data);
         });
 
-        TypeTasksHandler(list.typeid, data.GetData<ClassInfo>().Cid);
+        if (!taskPanelLoaded)
+        {
+            taskPanelLoaded = true;
+            TypeTasksHandler(list.typeid, data.GetData<ClassInfo>().Cid);
+        }
 
     }
 
@@ -197,8 +204,8 @@ public class ClassTaskDetailsView : ShareView, IAutomationField
                             float sval1 = value * (1 - score / 100);
                             ScoreTable.FindFree<Image>("OutCircle").fillAmount = 1 - sval1;
 
-                            // The knowledge ring uses the completed points relative to totalLores.
-                            float lpoval1 = value * (1 - lorecompeletes / totalLores);
+                            // The knowledge ring uses the completed points relative to the average points per task.
+                            float lpoval1 = value * (1 - lorecompeletes * tasks.Length / totalLores);
                             LorePointTable.FindFree<Image>("OutCircle").fillAmount = 1 - lpoval1;
 
                             float lpival1 = value * (1 - score / 100);
