@@ -32,6 +32,7 @@ namespace ObvaZa
             Content.text = strs[1] + strs[2];
             Debug.Log(data);
             gameObject.GetComponent<Button>().onClick.AddListener(action);
+            Image.sprite = sprite;
             Image.SetNativeSize();
         }
     }
