@@ -98,9 +98,13 @@ namespace ObvaZa
                     modal.Show();
                     modal.onDateSelected += delegate (DateTime dt)
                     {
-                        // This compares against _tempStartTime, not the start label. In edit mode
-                        // or before any start is picked, it still holds default(DateTime).
-                        if ((dt - _tempStartTime).TotalMinutes < 3)
+                        // This compares against _tempStartTime, not the start label, so an end
+                        // is refused until a start is picked or loaded.
+                        if (string.IsNullOrEmpty(UnityUtility.FindChild<Text>(startTime, string.Empty).text))
+                        {
+                            ModalUtility.NormalModal("请先选择开始时间。");
+                        }
+                        else if ((dt - _tempStartTime).TotalMinutes < 3)
                         {
                             ModalUtility.NormalModal("任务开始时间和结束时间间隔不能低于3分钟。");
                         }
@@ -144,10 +148,15 @@ namespace ObvaZa
             UnityUtility.SetClick(SaveAndSend, SaveAndSendClick);
             LoadNormalData();
 
-            // Editing an existing task fills the labels only; the picked-time fields stay unset.
+            // Editing an existing task fills the labels and, when they parse, the picked-time fields.
             if (taskInfo.IsHaveID())
             {
                 editTask = true;
+                DateTime loadedTime;
+                if (DateTime.TryParse(taskInfo.StartTime, out loadedTime))
+                    _tempStartTime = loadedTime;
+                if (DateTime.TryParse(taskInfo.EndTime, out loadedTime))
+                    _tempEndTime = loadedTime;
                 TaskName.text = taskInfo.TaskName;
                 TaskContent.text = taskInfo.TaskContent;
                 UnityUtility.FindChild<Text>(startTime, string.Empty).text = taskInfo.StartTime;
@@ -199,7 +208,11 @@ namespace ObvaZa
             }
             else
             {
-                SendTask(task);
+                if (!task.NoTime && (string.IsNullOrEmpty(task.StartTime) || string.IsNullOrEmpty(task.EndTime)))
+                    ModalUtility.ImageModal("请检查任务时间信息！", null, null, null);
+                else
+                    SendTask(task);
+                SaveAndSend.interactable = true;
             }
         }
 
@@ -233,6 +246,10 @@ namespace ObvaZa
                             {
                                 SaveResult(result);
                             });
+                        }
+                        else
+                        {
+                            ModalUtility.ImageModal("创建失败", null, null, null);
                         }
                     });
                 }
@@ -280,8 +297,12 @@ namespace ObvaZa
                 task.TaskContent = TaskContent.text;
                 BralaDor.Controller.Call<Routes>().EditTask(task, delegate (TaskResultData result)
                 {
-                    taskInfo.TaskID = result.id;
+                    if (result.Success())
+                    {
+                        taskInfo.TaskID = result.id;
+                    }
                     SaveResult(result);
+                    Save.interactable = true;
                 });
             }
             else
@@ -326,6 +347,8 @@ namespace ObvaZa
             info.TaskName = TaskName.text;
             info.TaskContent = TaskContent.text;
             info.Tid = UserMger.Ins.User.ID;
+            info.StartTime = UnityUtility.FindChild<Text>(startTime, string.Empty).text;
+            info.EndTime = UnityUtility.FindChild<Text>(endTime, string.Empty).text;
             return info;
         }
 
