@@ -27,6 +27,7 @@ namespace ObvaZa
         Dropdown grade;
 
         ClassInfo classInfo;
+        int[] gradeIds;
 
         public CreateClass(string name) : base(name)
         {
@@ -63,6 +64,7 @@ namespace ObvaZa
             {
                 // Grades are ordered by Name as strings before being shown.
                 datas = datas.OrderBy(x => x.Name).ToArray();
+                gradeIds = datas.Select(x => x.ID).ToArray();
                 var list = datas.Select(info => info.Name).ToList();
                 grade.AddOptions(list);
             });
@@ -104,8 +106,8 @@ namespace ObvaZa
             classInfo.TeaID = UserMger.Ins.User.ID;
             classInfo.College = college.text;
             classInfo.ClassName = classname.text;
-            // Dropdown index plus one, e.g. the third option (index 2) gives GradeID 3.
-            classInfo.GradeID = grade.value+1;
+            // The chosen grade's ID.
+            classInfo.GradeID = gradeIds != null && grade.value < gradeIds.Length ? gradeIds[grade.value] : grade.value + 1;
             classInfo.ClassContent = classinfo.text;
             classInfo.Sid = UserMger.Ins.User.Sid;
             // Only college and class name are required. Major, grade, description and picture may
