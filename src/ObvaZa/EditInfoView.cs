@@ -75,6 +75,7 @@ namespace ObvaZa
                           UserMger.Ins.User.Sex = userInfo.Sex;
                           UserMger.Ins.User.SNO = userInfo.SNO;
                           UserMger.Ins.User.MajorID = userInfo.MajorID;
+                          UserMger.Ins.User.MajorName = major.text;
                           UserMger.Ins.User.Headpath = userInfo.Headpath;
                           UserMger.Ins.SaveUser();
                           ViewWrapper.Title.BackClick();
@@ -134,8 +135,8 @@ namespace ObvaZa
                 sview.callBack += (id, name) =>
                 {
                     major.text = name;
-                    // Only MajorID goes into the copy. The name is shown here but is not saved on
-                    // the user.
+                    // Only MajorID goes into the copy. The name is shown here and copied to the
+                    // user after a successful save.
                     userInfo.MajorID = UnityUtility.ToInt(id);
                 };
 
