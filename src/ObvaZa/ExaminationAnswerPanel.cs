@@ -343,18 +343,17 @@ namespace ObvaZa
                     Controller.Call<Routes>().GetTestTaskOption(taskInfo.TaskID, UserMger.Ins.User.ID, (answers) => 
                     {
                         Debug.Log(answers);
-                        // Only the first answer per AssessID is kept; later duplicates are
-                        // ignored.
-                        Dictionary<int, int> dic = new Dictionary<int, int>();
+                        // Every chosen answer is kept per AssessID.
+                        Dictionary<int, List<int>> dic = new Dictionary<int, List<int>>();
                         foreach (var item in answers)
                         {
                             if (dic.ContainsKey(item.AssessID))
                             {
-                                continue;
+                                dic[item.AssessID].Add(item.Number);
                             }
                             else
                             {
-                                dic.Add(item.AssessID, item.Number);
+                                dic.Add(item.AssessID, new List<int> { item.Number });
                             }
                         }
 
@@ -378,11 +377,14 @@ namespace ObvaZa
                             {
                                 // The stored Number is used as an offset from 'A': 0 gives A and 1
                                 // gives B.
-                                myanswer.Add(((char)(dic[item1.Key.ID] + 65)).ToString());
+                                foreach (var num in dic[item1.Key.ID].OrderBy(x => x))
+                                {
+                                    myanswer.Add(((char)(num + 65)).ToString());
+                                }
                             }
 
-                            // myanswer holds at most one letter, so this is true only when exactly
-                            // that single option is correct.
+                            // True only when the chosen letters, in order, match the correct
+                            // letters.
                             bool state = infoanswer.SequenceEqual(myanswer);
 
                             RectTransform analysis = item1.Key.AssessItem.FindFree<RectTransform>("analysis");
