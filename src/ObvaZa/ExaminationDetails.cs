@@ -372,7 +372,7 @@ namespace ObvaZa
                         if(DateTime.Now.Ticks < dt.Ticks)
                         {
                             TimeSpan task = dt - DateTime.Now;
-                            startTime.text = string.Format("距离考试开始时间还有:{0}时{1}分{2}秒", task.Hours, task.Minutes, task.Seconds);
+                            startTime.text = string.Format("距离考试开始时间还有:{0}时{1}分{2}秒", (int)task.TotalHours, task.Minutes, task.Seconds);
                             Start.interactable = false;
                         }
                         else
@@ -478,10 +478,12 @@ namespace ObvaZa
                         RankNum.text = string.Format("第 <size=120>{0}</size> 名", userRank.ToString());
                         float score = data.GetData<TaskInfo>().TotalScore;
                         Debug.LogError(score);
-                        // The student must appear in the ranking, or this lookup throws
-                        // KeyNotFoundException.
-                        Score.text = string.Format("{0}/{1}", scoreInfo[UserMger.Ins.User.ID].TotalScore, taskInfo.TotalScore);
-                        Time.text = scoreInfo[UserMger.Ins.User.ID].UseTime.FormatTime("HH:mm:ss");
+                        // Score and time are only shown when the student appears in the ranking.
+                        if (scoreInfo.ContainsKey(UserMger.Ins.User.ID))
+                        {
+                            Score.text = string.Format("{0}/{1}", scoreInfo[UserMger.Ins.User.ID].TotalScore, taskInfo.TotalScore);
+                            Time.text = scoreInfo[UserMger.Ins.User.ID].UseTime.FormatTime("HH:mm:ss");
+                        }
                         Debug.LogError(rightNum + "," + allNum);
                         // Correct answers over topic count, so 8 of 10 gives "80.00%".
                         float rightPercentage = (float)rightNum / (float)allNum;
