@@ -297,6 +297,7 @@ namespace ObvaZa
                 }
                 Controller.Call<Routes>().GetAssessInfosByIDs(ids.ToArray(), delegate (AssessInfo[] infos)
                 {
+                    if (infos == null || infos.Length == 0) return;
                     TopicTypeIndex += 1;
 
                     GameObject go = Content.AddChild(typeTitle);
@@ -327,6 +328,7 @@ namespace ObvaZa
                 }
                 Controller.Call<Routes>().GetAssessInfosByIDs(ids.ToArray(), delegate (AssessInfo[] infos)
                 {
+                    if (infos == null || infos.Length == 0) return;
                     TopicTypeIndex += 1;
 
                     GameObject go = Content.AddChild(typeTitle);
