@@ -273,7 +273,12 @@ namespace ObvaZa
                                 }));
 
                                 //对已经进行的知识点题目选择进行设置
-                                if (selectedInfo.selectedLorePoints != null && selectedInfo.selectedLorePoints.Count != 0)
+                                bool remembered;
+                                if (remCheck.TryGetValue(layer3.id, out remembered))
+                                {
+                                    tgl.isOn = remembered;
+                                }
+                                else if (selectedInfo.selectedLorePoints != null && selectedInfo.selectedLorePoints.Count != 0)
                                 {
                                     if (selectedInfo.selectedLorePoints.Contains(layer3.id))
                                     {
