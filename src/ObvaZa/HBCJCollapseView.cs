@@ -33,7 +33,7 @@ namespace ObvaZa
         /// Maps a search entry to its lesson row so that picking a search result can click that
         /// row.
         /// </summary>
-        private Dictionary<string, SourceNodeItem> sourceitem;
+        private Dictionary<string, SourceNodeItem> sourceitem = new Dictionary<string, SourceNodeItem>();
 
         public HBCJCollapseView(string name) : base(name)
         {
