@@ -77,9 +77,9 @@ namespace ObvaZa
             // The scale rounds sendNum up to a multiple of 10. For example, 23 sent, 20 answered
             // and 15 completed gives f1 = 30 and bars of 23/30, 20/30 and 15/30.
             float f1 = Mathf.Ceil(sendNum / 10f) * 10;
-            float v1 = sendNum / f1;
-            float v2 = (sendNum - noAnswer) / f1;
-            float v3 = completeNum / f1;
+            float v1 = f1 == 0 ? 0 : sendNum / f1;
+            float v2 = f1 == 0 ? 0 : (sendNum - noAnswer) / f1;
+            float v3 = f1 == 0 ? 0 : completeNum / f1;
             if (ani)
             {
                 RabbitUtility.PlayLerp(value =>
