@@ -28,6 +28,7 @@ namespace ObvaZa
         private InputField user;
         [ViewField]
         private InputField pass;
+        private UnityAction<bool> loginFinish;
 
         public LoginView(string name) : base(name)
         {
@@ -81,7 +82,8 @@ namespace ObvaZa
             /*登录*/
             login.SetClick(a =>
             {
-                UserMger.Ins.onFinish += (state) =>
+                UserMger.Ins.onFinish -= loginFinish;
+                loginFinish = (state) =>
                 {
                     if (state)
                     {//处理登录成功事件，不从模拟栈返回上一个视图，回退的为此视图
@@ -97,6 +99,7 @@ namespace ObvaZa
 					}
                     login.interactable = true;
                 };
+                UserMger.Ins.onFinish += loginFinish;
                 UserMger.Ins.Login(user.text,RegexUtility.MD5Encrypt32(pass.text));
             });
             /*微信登录*/
