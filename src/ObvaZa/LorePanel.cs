@@ -150,7 +150,7 @@ namespace ObvaZa {
             }
             this.normal.ab = RabbitUtility.LoadAssetBundle(Application.streamingAssetsPath + "/Courese.atlas");
             if (!ViewWrapper.atlasABPool.ContainsKey("Courese.atlas")) {
-                ViewWrapper.atlasABPool.Add("Courese.atlas", normal.icos);
+                ViewWrapper.atlasABPool.Add("Courese.atlas", normal.ab);
             }
             BookPanel_Button.onClick.AddListener(
                 () => {
@@ -433,18 +433,20 @@ namespace ObvaZa {
             }
            // The HBCJ banner is added only for school id 1655, and only once. Any school banner
            // already in the strip is removed first, so the two never show together.
-           if (UserMger.Ins.isLogin && UserMger.Ins.User.Sid == 1655 && hbcj == null) {
+           if (UserMger.Ins.isLogin && UserMger.Ins.User.Sid == 1655) {
                 if(indiviBanner != null) {
                     UnityEngine.Object.DestroyImmediate(indiviBanner);
                 }
-                hbcj = RabbitUtility.AddChild(ADPanel_Content, Resources.Load("ViewItem/NormalItem/HBCJBtn")as GameObject);
-                var btn = hbcj.GetComponent<Button>();
-                hbcj.GetComponent<LayoutElement>().minWidth = ViewWrapper.GetCurrentSize().x;
-                hbcj.GetComponent<LayoutElement>().preferredWidth = ViewWrapper.GetCurrentSize().x;
-                btn.onClick.AddListener(
-                    () => {
-                        Controller.Call<Page>().ToHBCJLevelView(this);
-                    });
+                if (hbcj == null) {
+                    hbcj = RabbitUtility.AddChild(ADPanel_Content, Resources.Load("ViewItem/NormalItem/HBCJBtn")as GameObject);
+                    var btn = hbcj.GetComponent<Button>();
+                    hbcj.GetComponent<LayoutElement>().minWidth = ViewWrapper.GetCurrentSize().x;
+                    hbcj.GetComponent<LayoutElement>().preferredWidth = ViewWrapper.GetCurrentSize().x;
+                    btn.onClick.AddListener(
+                        () => {
+                            Controller.Call<Page>().ToHBCJLevelView(this);
+                        });
+                }
                 FlushADToggle();
             } else {
                 // Leaving the 1655 case removes the HBCJ banner and rebuilds the indicators right
@@ -531,6 +533,7 @@ namespace ObvaZa {
                 }
                 var un = indiviBanner.GetComponent<LayoutElement>();
                 un.minWidth = un.preferredWidth = ViewWrapper.GetCurrentSize().x;
+                btn.onClick.RemoveAllListeners();
                 btn.onClick.AddListener(
                     () => {
                         Controller.Call<Page>().ToSchoolIndividualizationView(this, DataModel.CreateDatas(normal));
