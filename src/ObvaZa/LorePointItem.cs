@@ -89,7 +89,7 @@ namespace ObvaZa
                             {
                                 // Bar height is the fraction of the axis top, e.g. 6 studies on a
                                 // 15 axis gives 0.4.
-                                var StudySlider = new VerticalSliderItem(studyNumber.First().LoreStudyNumber / (float)value, lore.Name, false, VerticalSliderType.LorePoint, value);
+                                var StudySlider = new VerticalSliderItem(value > 0 ? studyNumber.First().LoreStudyNumber / (float)value : 0f, lore.Name, false, VerticalSliderType.LorePoint, value);
                                 StudySlider.Created(StudyContent, StudySlider.Show);
                             }
                             else
@@ -114,7 +114,7 @@ namespace ObvaZa
                                 }
                                 // The summed rate is averaged over all ranked students, not only
                                 // those with answers for this lore.
-                                var CorrectSlider = new VerticalSliderItem(rate / rankdatas.Length, lore.Name, true, VerticalSliderType.LorePoint, value);
+                                var CorrectSlider = new VerticalSliderItem(rankdatas.Length > 0 ? rate / rankdatas.Length : 0f, lore.Name, true, VerticalSliderType.LorePoint, value);
                                 CorrectSlider.Created(CorrectContent, CorrectSlider.Show);
                             }
                         });
@@ -139,17 +139,17 @@ namespace ObvaZa
                 {
                     // A student counts for a lore when the lore id appears in their LorePointID
                     // list.
-                    var cstudents = normal.compeleteStudent.Where(x => x.LorePointID.Contains(item.LorePointId) && x.Cid == cinfo.Cid);
-                    var sstudents = normal.studyStudent.Where(x => x.LorePointID.Contains(item.LorePointId) && x.Cid == cinfo.Cid);
-                    var students = normal.rankTotal.Where(x => x.Cid == cinfo.Cid);
+                    var cstudents = (normal.compeleteStudent ?? new RankInfo[0]).Where(x => x.LorePointID.Contains(item.LorePointId) && x.Cid == cinfo.Cid);
+                    var sstudents = (normal.studyStudent ?? new RankInfo[0]).Where(x => x.LorePointID.Contains(item.LorePointId) && x.Cid == cinfo.Cid);
+                    var students = (normal.rankTotal ?? new RankInfo[0]).Where(x => x.Cid == cinfo.Cid);
                     var cc = cstudents.Count() + sstudents.Count();
                         // Axis top comes from the class's total students, rounded up to a multiple
                         // of five, and is set again for every lore.
                         var max = Mathf.CeilToInt(students.Count() / 5f) *5;
                     SetLabels(max);
-                        // Studied means completed plus still studying; both fractions divide by
-                        // the class student count, so an empty class gives NaN.
-                        var StudySlider = new VerticalSliderItem(cc / (float)students.Count(), item.LoreName, false, VerticalSliderType.LorePoint, max);
+                        // Studied means completed plus still studying; the study bar divides by the
+                        // axis top and the correct bar by the class student count, so an empty class gives NaN.
+                        var StudySlider = new VerticalSliderItem(cc / (float)max, item.LoreName, false, VerticalSliderType.LorePoint, max);
                         StudySlider.Created(StudyContent, StudySlider.Show);
                         var num = cstudents.Count() / (float)students.Count();
                         var CorrectSlider = new VerticalSliderItem(num, item.LoreName, true, VerticalSliderType.LorePoint, max);
