@@ -570,6 +570,10 @@ namespace ObvaZa
                             Controller.Call<Page>().ToOtherView(this, data);
                         });
                     }
+                    else if (sourceInfo.select != SelectSourceType.TaskLore)
+                    {
+                        GameObject.DestroyImmediate(otherBtn);
+                    }
                 });
             }
         }
@@ -614,13 +618,9 @@ namespace ObvaZa
                         GameObject.DestroyImmediate(pricBtn);
                     }
 
-                    // otherActive is read when the quiz reply arrives, so it reflects only the
-                    // InitLoreOther work done by then.
-                    if (otherActive)
-                    {
-                        ShowAssess();
-                    }
-                    else
+                    // The other button is removed here only when others is known to be empty.
+                    // Otherwise InitLoreOther removes it when its own reply is empty.
+                    if (!otherActive && others != null)
                     {
                         GameObject.DestroyImmediate(otherBtn);
                     }
