@@ -101,6 +101,11 @@ namespace ObvaZa
                         {
                             Call<Routes>().UpdateTask(taskInfo, info =>
                             {
+                                if (info == null)
+                                {
+                                    ModalUtility.NormalModal("任务修改失败。");
+                                    return;
+                                }
                                 MainView view = Call<Page>().BackToMainView(this);
                                 // Subscribed after BackToMainView. When the main view is shown
                                 // again, the task group is cleared and the task panel opens nav 1
@@ -117,6 +122,11 @@ namespace ObvaZa
                         {
                             Call<Routes>().CreateTask(taskInfo, info =>
                             {
+                                if (info == null)
+                                {
+                                    ModalUtility.NormalModal("任务创建失败。");
+                                    return;
+                                }
                                 MainView view = Call<Page>().BackToMainView(this);
                                 onBacked += (a) =>
                                 {
@@ -265,7 +275,11 @@ namespace ObvaZa
                     {
                         // End must be at least 3 minutes after the picked start. With a 10:00
                         // start, 10:02 is refused and 10:03 is accepted.
-                        if ((dt - _tempStartTime).TotalMinutes < 3)
+                        if (string.IsNullOrEmpty(startTime.FindChild<Text>().text))
+                        {
+                            ModalUtility.NormalModal("请先选择开始时间。");
+                        }
+                        else if ((dt - _tempStartTime).TotalMinutes < 3)
                         {
                             ModalUtility.NormalModal("任务开始时间和结束时间间隔不能低于3分钟。");
                         }
@@ -350,6 +364,8 @@ namespace ObvaZa
                 {
                     startTime.FindChild<Text>().text = taskInfo.StartTime;
                     endTime.FindChild<Text>().text = taskInfo.EndTime;
+                    DateTime.TryParse(taskInfo.StartTime, out _tempStartTime);
+                    DateTime.TryParse(taskInfo.EndTime, out _tempEndTime);
                 }
             }
         }
