@@ -56,13 +56,14 @@ namespace ObvaZa
             base.LoadNormalData();
             Call<Routes>().GetMatchInfo(match =>
             {
-                // Only matches with State 1 are used. Each one adds its own listener to MatchBtn,
-                // and the label keeps the last one's name.
+                // Only matches with State 1 are used. Each one replaces the listener on MatchBtn,
+                // so the button and the label keep the last one.
                 var select = match.Where(x => x.State == 1);
                 foreach (var item in select)
                 {
                     MatchBtn.interactable = true;
                     MatchBtn.FindChild<Text>().text = item.Name;
+                    MatchBtn.onClick.RemoveAllListeners();
                     MatchBtn.onClick.AddListener(() =>
                     {
                         Call<Page>().ToMatchTaskView(this, DataModel.CreateDatas(item));
@@ -70,12 +71,12 @@ namespace ObvaZa
                 }
             });
             
-            // Expects data.list to hold at least three entries. Only the first three are shown.
+            // Shows at most the first three entries of data.list.
             Call<Routes>().GetMatchArticle(UserMger.Ins.User.ID, "hot", 1, (MatchArticleInfos data) =>
              {
                  // The ScrollItem is removed after Show, so these items do not act as scroll list
                  // entries in Down.
-                 for (int i = 0; i < 3; i++)
+                 for (int i = 0; i < 3 && i < Enumerable.Count(data.list); i++)
                  {
                      var item = new MajorShowItem(DataModel.CreateDatas(data.list[i]));
                      item.Created(Down, () =>
