@@ -300,7 +300,7 @@ namespace ObvaZa
             }
           
 
-            if (GameObject.Find("Clones").gameObject)
+            if (GameObject.Find("Clones") != null)
                 GameObject.Find("Clones").gameObject.SetActive(true);
         }
 
