@@ -245,8 +245,8 @@ namespace ObvaZa
 
         void InitMovie(MovieInfo info)
         {
-            // If a local .rtvideo copy named by md5 exists, it is decrypted into a single temp.mp4
-            // under persistentDataPath and played from there. Otherwise the video is streamed from
+            // If a local .rtvideo copy named by md5 exists, it is decrypted into its own temp file
+            // (named by md5) under persistentDataPath and played from there. Otherwise the video is streamed from
             // the upload URL.
             string recordDir = PublicController.GetMovieDir() + info.md5 + ".rtvideo";
             string tempDir = PublicController.GetMovieTempDir() + info.md5;
@@ -254,7 +254,7 @@ namespace ObvaZa
             if (File.Exists(recordDir))
             {
                 byte[] tempData = PublicController.Decrpty(recordDir);
-                string tempVideoPath = Application.persistentDataPath + "\\temp.mp4";
+                string tempVideoPath = Application.persistentDataPath + "\\temp_" + info.md5 + ".mp4";
                 File.WriteAllBytes(tempVideoPath, tempData);
                 movie = new Movie(this, tempVideoPath, sourceInfo.Limited,null,false);
                 MovieCreate(movie);
@@ -276,7 +276,7 @@ namespace ObvaZa
                 if (File.Exists(recordDir))
                 {
                     byte[] tempData = PublicController.Decrpty(recordDir);
-                    string tempVideoPath = Application.persistentDataPath + "\\temp.mp4";
+                    string tempVideoPath = Application.persistentDataPath + "\\temp_" + movieInfo.md5 + ".mp4";
                     File.WriteAllBytes(tempVideoPath, tempData);
                     movie = new Movie(this, tempVideoPath, sourceInfo.Limited, null, false);
                     MovieCreate(movie);
@@ -353,11 +353,17 @@ namespace ObvaZa
         {
             base.Destroy();
             movie?.Destroy();
-            // Removes the decrypted copy written by InitMovie, if there is one.
-            string tempVideoPath = Application.persistentDataPath + "\\temp.mp4";
-            if (File.Exists(tempVideoPath))
+            // Removes the decrypted copies written by InitMovie, if there are any.
+            if (curMovieArray != null)
             {
-                File.Delete(tempVideoPath);
+                foreach (MovieInfo info in curMovieArray)
+                {
+                    string tempVideoPath = Application.persistentDataPath + "\\temp_" + info.md5 + ".mp4";
+                    if (File.Exists(tempVideoPath))
+                    {
+                        File.Delete(tempVideoPath);
+                    }
+                }
             }
         }
         public override void Show()
