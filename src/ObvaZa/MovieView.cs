@@ -130,6 +130,12 @@ namespace ObvaZa
         public override void Back()
         {
             base.Back();
+            if (timer != null)
+            {
+                timer.Stop();
+                timer.Dispose();
+                timer = null;
+            }
             ViewWrapper.CloseLoadingState(false);
             // Restores portrait orientation and the title and status bars for the screen returned
             // to.
