@@ -164,6 +164,8 @@ namespace ObvaZa
                     noData.Created(Content, noData.Show);
                     return;
                 }
+                personClass = datas;
+                UpdatePersonClass();
             });
         }
 
@@ -185,11 +187,45 @@ namespace ObvaZa
 
         void UpdatePersonClass()
         {
-            // Only teachers get paged items here.
+            // Teachers and students get paged items here.
             if (UserMger.Ins.User.IdentityType == IdentityType.Teacher)
             {
                 UpdateTeacherClass();
             }
+            else if (UserMger.Ins.User.IdentityType == IdentityType.Student)
+            {
+                UpdateStudentClass();
+            }
+        }
+
+        private void UpdateStudentClass()
+        {
+            int start = (page - 1) * 10;
+            if (page == maxPage)
+            {
+                return;
+            }
+            for (int i = start; i < page * 10; i++)
+            {
+                if (i < personClass.Length)
+                {
+                    CreateStudentClassItem(personClass[i]);
+                }
+                else
+                {
+                    maxPage = page;
+                }
+            }
+        }
+
+        private void CreateStudentClassItem(ClassInfo data)
+        {
+            ClassInfoItem item = new ClassInfoItem(DataModel.CreateDatas(data));
+            item.Created(Content, () =>
+            {
+                item.Show();
+                item.gameObject.AddComponent<ScrollItem>();
+            });
         }
 
         void UpdateTeacherClass()
