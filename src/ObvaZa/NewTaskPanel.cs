@@ -39,6 +39,11 @@ namespace ObvaZa
         /// </summary>
         bool initContent;
 
+        /// <summary>
+        /// True while a page request is waiting for its reply.
+        /// </summary>
+        bool loading;
+
         public NewTaskPanel(View parentView, DataModel data) {this.parentView = parentView; this.data = data;}
 
         protected override void Initialize(GameObject go)
@@ -116,7 +121,7 @@ namespace ObvaZa
             // loads while a tab switch still waits for its first reply.
             group.action += delegate(bool state)
             {
-                if (state && !initContent)
+                if (state && !initContent && !loading)
                 {
                     if (NavTags.ActiveItem().index == 0)
                     {
@@ -195,8 +200,11 @@ namespace ObvaZa
             // because page is at least 1.
             if (page == maxPage)
                 return;
+            loading = true;
+            NavTags.SetItemsInteractable(false);
             Controller.Call<Routes>().GetTeacherSendedTaskByPage(UserMger.Ins.User.ID, page, delegate(MultiTaskInfo infos)
             {
+                loading = false;
                 // Content is cleared again on the first reply after a switch, so the new tab's
                 // list starts empty.
                 if (initContent)
@@ -233,8 +241,11 @@ namespace ObvaZa
                 return;
             Debug.LogError("GetTeacherTaskII:" + DateTime.Now);
 
+            loading = true;
+            NavTags.SetItemsInteractable(false);
             Controller.Call<Routes>().GetTeacherNotSendTaskByPage(UserMger.Ins.User.ID, page, delegate(MultiTaskInfo infos)
             {
+                loading = false;
                 Debug.LogError("GetTaskByPage:" + DateTime.Now);
 
                 if (initContent)
