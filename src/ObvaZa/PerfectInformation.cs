@@ -23,6 +23,7 @@ namespace ObvaZa
         [ViewField] Toggle tea;
         [ViewField] Dropdown sex;
         [ViewField] Dropdown grade;
+        int[] gradeIds;
         [ViewField] Button school;
         [ViewField] Button major;
         [ViewField] RectTransform InlineItem;
@@ -98,7 +99,6 @@ namespace ObvaZa
                              //追加的项目
                              Hashtable Map = new Hashtable();
                              Map.Add("课程", UserMger.Ins.User.CourseIDs);
-                             Map.Add("Credential", UserMger.Ins.User.Credential);
                              Map.Add("年级", UserMger.Ins.User.GradeID);
                              Map.Add("UserID", UserMger.Ins.User.ID);
                              Map.Add("Identifier", UserMger.Ins.User.Identifier);
@@ -228,9 +228,10 @@ namespace ObvaZa
             Controller.Call<Routes>().GetGrade(
                (datas) =>
                {
-                   // Grades are sorted by Name before being shown, so a dropdown index maps to a
-                   // position in that sorted list, not to a server ID.
+                   // Grades are sorted by Name before being shown; gradeIds keeps their IDs in
+                   // that order.
                    datas = datas.OrderBy(x => x.Name).ToArray();
+                   gradeIds = datas.Select(x => x.ID).ToArray();
                    List<string> names = datas.Select(info => info.Name).ToList();
                    grade.AddOptions(names);
                });
@@ -326,8 +327,8 @@ namespace ObvaZa
             // The dropdown index is inverted: index 0 stores 1 and index 1 stores 0.
             userInfo.Sex = 1 - sex.value;
             userInfo.SNO = SNO.text;
-            // GradeID is 1-based. The third sorted grade (index 2) stores 3.
-            userInfo.GradeID = grade.value + 1;
+            // The chosen grade's ID.
+            userInfo.GradeID = gradeIds != null && grade.value < gradeIds.Length ? gradeIds[grade.value] : grade.value + 1;
 
             if (userInfo.IsVerify())
             {
