@@ -38,6 +38,7 @@ namespace ObvaZa
         ProducItemInfo info;
         ImageFile[] Files;
         int likeClick = 0;
+        bool likeSilent;
         bool isAttention;
         LayoutElement layout;
         public ProducItem(GameObject item, DataModel data)
@@ -126,7 +127,9 @@ namespace ObvaZa
             Textures.ClearImmediate();
             newImage.gameObject.SetActive(info.BestNew);
             hotImage.gameObject.SetActive(info.BestHot);
+            likeSilent = true;
             LikeToggle.isOn = info.isgood == 1 ? true : false;
+            likeSilent = false;
             LikeTxt.color = info.isgood == 1 ? Color.red : Color.black;
             LikeTxt.text = info.Good.ToString();
             AttentionToggle.gameObject.SetActive(!(info.Uid == UserMger.Ins.User.ID));
@@ -243,6 +246,10 @@ namespace ObvaZa
             });
             LikeToggle.onValueChanged.AddListener((bool click) =>
             {
+                if (likeSilent)
+                {
+                    return;
+                }
                 //点赞请求
                 if (info.isgood == 1)
                 {
@@ -346,6 +353,7 @@ namespace ObvaZa
             {
                 DynamicInfo dynamicInfo = new DynamicInfo(info.ID, UserMger.Ins.User.ID, "good");
                 Controller.Call<Routes>().GiveDynamicInfo(dynamicInfo);
+                likeClick = 0;
             }
             //发送关注信息
             if (!isAttention && AttentionToggle.isOn)
@@ -365,6 +373,7 @@ namespace ObvaZa
                     Debug.LogError("取消成功");
                 });
             }
+            isAttention = AttentionToggle.isOn;
         }
 
         protected override void OnDisable()
