@@ -183,7 +183,7 @@ namespace ObvaZa
 				IsStart.text = "练习进行中";
 				Matching.gameObject.SetActive(true);
 			}
-			if (taskitem.IsStart() && !taskitem.IsOverTime())
+			else if (taskitem.IsStart() && !taskitem.IsOverTime())
 			{
 				IsStart.text = "竞赛进行中";
 				Matching.gameObject.SetActive(true);
