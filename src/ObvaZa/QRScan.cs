@@ -59,7 +59,7 @@ namespace ObvaZa
 		private void qrScanFinished(string dataText)
 		{
 			Debug.Log(dataText);
-			if (RegexUtility.IsInternetURL(dataText))
+			if (RegexUtility.IsInternetURL(dataText) && (callback != null || dataText != Config.config.ServerUrl + "platform/lorelib/article/38"))
 			{
 				Debug.Log("QRScan:" + dataText);
 				// Only links to the fixed scan host or the configured server are accepted. Any
@@ -96,6 +96,7 @@ namespace ObvaZa
 			{
 				NormalData normalData = new NormalData();
 				normalData.artID = 38;
+				normalData.url = dataText;
 				Controller.Call<Page>().ToShowWebView(ViewWrapper.curView, DataModel.CreateDatas(normalData)); // 内置浏览器模式
 			}
 			else
