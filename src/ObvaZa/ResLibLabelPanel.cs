@@ -36,6 +36,7 @@ namespace ObvaZa
             if (string.IsNullOrEmpty(name))
             {
                 LstData.Clear();
+                page = 1;
                 this.LabelPanel.downFlushData = true;
                 LoadNormalData();
                 return;
@@ -77,20 +78,22 @@ namespace ObvaZa
 
             this.LabelPanel.infinity.SetAmount(LstData.Count);
             this.LabelPanel.infinity.Init();
-            this.LabelPanel.infinity.updateChildrenCallback += delegate(int index, Transform trans)
-            {
-                // Rows past the loaded labels are skipped. Each bound row gets both the image view
-                // and the label itself.
-                if (LstData.Count >=index+1 )
-                {
-                    ImageInfo imageInfo = ImageInfo.LabelToImage(LstData[index]);
-                     new ImageInfoItem(trans.gameObject, DataModel.CreateDatas(imageInfo, LstData[index]));
-                    
-                }
-            };
+            this.LabelPanel.infinity.updateChildrenCallback -= UpdateLabelChild;
+            this.LabelPanel.infinity.updateChildrenCallback += UpdateLabelChild;
 
             if (onDataLoaded != null)
                 onDataLoaded();
+        }
+
+        private void UpdateLabelChild(int index, Transform trans)
+        {
+            // Rows past the loaded labels are skipped. Each bound row gets both the image view
+            // and the label itself.
+            if (LstData.Count >=index+1 )
+            {
+                ImageInfo imageInfo = ImageInfo.LabelToImage(LstData[index]);
+                 new ImageInfoItem(trans.gameObject, DataModel.CreateDatas(imageInfo, LstData[index]));
+            }
         }
 
         void FlushInfinity(LabelInfo[] datas)
