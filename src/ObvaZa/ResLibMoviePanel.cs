@@ -35,6 +35,7 @@ namespace ObvaZa
             if (string.IsNullOrEmpty(name))
             {
                 LstData.Clear();
+                page = 1;
                 this.MoviePanel.downFlushData = true;
                 LoadNormalData();
                 return;
@@ -63,19 +64,22 @@ namespace ObvaZa
             OnDataChange();
             this.MoviePanel.infinity.SetAmount(LstData.Count);
             this.MoviePanel.infinity.Init();
-            this.MoviePanel.infinity.updateChildrenCallback += delegate(int index, Transform trans)
-            {
-                // Only indexes inside the loaded list are bound.
-                if (LstData.Count >= index + 1)
-                {
-                    ImageInfo imageInfo = ImageInfo.MovieToImage(LstData[index]);
-                    new ImageInfoItem(trans.gameObject, DataModel.CreateDatas(imageInfo, LstData[index]));
-
-                }
-            };
+            this.MoviePanel.infinity.updateChildrenCallback -= BindRow;
+            this.MoviePanel.infinity.updateChildrenCallback += BindRow;
 
             if (onDataLoaded != null)
                 onDataLoaded();
+        }
+
+        private void BindRow(int index, Transform trans)
+        {
+            // Only indexes inside the loaded list are bound.
+            if (LstData.Count >= index + 1)
+            {
+                ImageInfo imageInfo = ImageInfo.MovieToImage(LstData[index]);
+                new ImageInfoItem(trans.gameObject, DataModel.CreateDatas(imageInfo, LstData[index]));
+
+            }
         }
 
         void FlushInfinity(MovieInfo[] datas)
