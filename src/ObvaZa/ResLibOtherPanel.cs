@@ -37,6 +37,7 @@ namespace ObvaZa
             if (string.IsNullOrEmpty(name))
             {
                 LstData.Clear();
+                page = 1;
                 this.OtherPanel.downFlushData = true;
                 LoadNormalData();
                 return;
@@ -69,24 +70,27 @@ namespace ObvaZa
             OnDataChange();
             this.OtherPanel.infinity.SetAmount(LstData.Count);
             this.OtherPanel.infinity.Init();
-            this.OtherPanel.infinity.updateChildrenCallback += delegate(int index, Transform trans)
-            {
-                if (LstData.Count >= index + 1)
-                {
-                    ImageInfo imageInfo = ImageInfo.OtherToImage(LstData[index]);
-                    new ImageInfoItem(trans.gameObject, DataModel.CreateDatas(imageInfo, LstData[index]));
-
-                }
-            };
+            this.OtherPanel.infinity.updateChildrenCallback -= UpdateChildren;
+            this.OtherPanel.infinity.updateChildrenCallback += UpdateChildren;
 
             if (onDataLoaded != null)
                 onDataLoaded();
         }
 
+        private void UpdateChildren(int index, Transform trans)
+        {
+            if (LstData.Count >= index + 1)
+            {
+                ImageInfo imageInfo = ImageInfo.OtherToImage(LstData[index]);
+                new ImageInfoItem(trans.gameObject, DataModel.CreateDatas(imageInfo, LstData[index]));
+
+            }
+        }
+
         void FlushInfinity(OtherInfo[] datas)
         {
-            // Scroll-loaded pages are appended as received, without the entensions filter.
-            LstData.AddRange(datas);
+            // Scroll-loaded pages are appended with the same entensions filter as the first load.
+            LstData.AddRange(datas.Where(x => x.entensions != null));
             OnDataChange();
             this.OtherPanel.infinity.SetAmount(LstData.Count);
             this.OtherPanel.EndLoadData();
