@@ -139,7 +139,7 @@ namespace ObvaZa
             var item1_0 = Collapse.GetChild(0);
             item1_0.FindChild<Toggle>("toggle").isOn = true;
             var grid1_0 = item1_0.FindChild<RectTransform>("Items");
-            var grid2_0 = grid1_0.GetChild(0);
+            var grid2_0 = grid1_0.childCount > 0 ? grid1_0.GetChild(0) : null;
             if (grid2_0)
                 grid2_0.FindChild<Toggle>("toggle").isOn = true;
         }
