@@ -88,6 +88,8 @@ namespace ObvaZa
                     //有时间
                     startTime.FindChild<Text>().text = taskInfo.StartTime;
                     endTime.FindChild<Text>().text = taskInfo.EndTime;
+                    DateTime.TryParse(taskInfo.StartTime, out _tempStartTime);
+                    DateTime.TryParse(taskInfo.EndTime, out _tempEndTime);
                 }
                 else {
                     //没时间
@@ -183,7 +185,10 @@ namespace ObvaZa
                         modal.onDateSelected += (dt) => {
                             // The end must be at least 3 minutes after the picked start. With a
                             // 10:00 start, 10:02 is refused and 10:03 is kept.
-                            if ((dt - _tempStartTime).TotalMinutes < 3) {
+                            if (string.IsNullOrEmpty(startTime.FindChild<Text>().text)) {
+                                ModalUtility.NormalModal("请先选择开始时间。");
+                            }
+                            else if ((dt - _tempStartTime).TotalMinutes < 3) {
                                 ModalUtility.NormalModal("任务开始时间和结束时间间隔不能低于3分钟。");
                             }
                             else {
@@ -240,7 +245,10 @@ namespace ObvaZa
                     modal.Created(rectTransform, () => {
                         modal.Show();
                         modal.onDateSelected += (dt) => {
-                            if ((dt - _tempStartTime).TotalMinutes < 3) {
+                            if (string.IsNullOrEmpty(startTime.FindChild<Text>().text)) {
+                                ModalUtility.NormalModal("请先选择开始时间。");
+                            }
+                            else if ((dt - _tempStartTime).TotalMinutes < 3) {
                                 ModalUtility.NormalModal("任务开始时间和结束时间间隔不能低于3分钟。");
                             }
                             else {
@@ -274,14 +282,15 @@ namespace ObvaZa
                     }
                 });
 
-                // This branch edits an existing paper. Save copies the name and times but not
-                // TaskContent; SaveAndSend copies TaskContent as well.
+                // This branch edits an existing paper. Save and SaveAndSend both copy the name,
+                // times and TaskContent.
                 if (taskInfo.AssessInfos != null && taskInfo.AssessInfos.Count != 0) {
                     //修改试卷
                     Save.onClick.AddListener(() => {
                         taskInfo.TaskName = TaskName.text;
                         taskInfo.StartTime = startTime.FindChild<Text>().text;
                         taskInfo.EndTime = endTime.FindChild<Text>().text;
+                        taskInfo.TaskContent = TaskContent.text;
                         SaveClicked();
                     });
                     SaveAndSend.onClick.AddListener(() => {
@@ -370,20 +379,20 @@ namespace ObvaZa
 
         //发送试卷任务
         private void SendUpdateTask() {
-            // After the update reply, the view goes back with tab 1 registered. Then the students
-            // are assigned, and on success a second handler selects tab 0.
+            // After a successful update reply the students are assigned, and on success the view
+            // goes back and selects tab 0.
             Controller.Call<Routes>().UpdateTask(taskInfo, info => {
                 Debug.Log(taskInfo);
-                var mainview = Controller.Call<Page>().BackToMainView(this, null);
-                onBacked += (a) => {
-                    ViewWrapper.ClearCurrentGroup(ViewGroup.Task);
-                    var MainPanel = mainview.GetCurrentPanel() as TaskPanel;
-                    MainPanel.SetNav(1);
-                };
+                if (info == null) {
+                    this.SaveAndSend.interactable = true;
+                    ModalUtility.NormalModal("任务修改失败。");
+                    return;
+                }
                 Controller.Call<Routes>().AddUserTask(taskInfo.TaskID, GetChecks(), state => {
                     if (state) {
                         var mainview1 = Controller.Call<Page>().BackToMainView(this, null);
                         onBacked += (a) => {
+                            ViewWrapper.ClearCurrentGroup(ViewGroup.Task);
                             var MainPanel = mainview1.GetCurrentPanel() as TaskPanel;
                             MainPanel.SetNav(0);
                         };
@@ -549,7 +558,7 @@ namespace ObvaZa
         //随机出题试卷信息
         private void RandomMakeInfo() {
             // 取得之前选择的题目列表
-            topicRound = data.GetData<ExTypeInfo>().TopicRound;
+            topicRound = new List<TopicInfo>(data.GetData<ExTypeInfo>().TopicRound);
 
             taskInfo.TaskName = TaskName.text;
             taskInfo.AssessInfos = new List<TopicInfo>();
@@ -569,9 +578,9 @@ namespace ObvaZa
             //题目库题目
             LayerTreeCont = extypeinfo.ExamRound;
             // i grows only when a question of extypeinfo.type is taken, and each taken question is
-            // removed from topicRound, so no question is drawn twice. topicRound must hold at
-            // least Amount questions of that type; with an empty list, indexing at 0 throws.
-            for (int i = 0; i < extypeinfo.Amount;) {
+            // removed from topicRound, so no question is drawn twice. When fewer than Amount
+            // questions of that type remain, all of them are taken.
+            for (int i = 0; i < extypeinfo.Amount && topicRound.Any(x => x.TypeID == extypeinfo.type);) {
                 int index = UnityEngine.Random.Range(0, topicRound.Count);
                 TopicInfo temp = topicRound[index];
                 //获取和数量相同的题型号的实例放传回试卷列表taskinfo
