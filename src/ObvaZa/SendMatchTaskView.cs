@@ -106,8 +106,12 @@ namespace ObvaZa
                     modal.Show();
                     modal.onDateSelected += (dt) =>
                     {
-                        // The end must be at least 3 minutes after the start. With no start
-                        // picked, _tempStartTime is default(DateTime), so almost any end passes.
+                        // The end must be at least 3 minutes after the start, which is picked first.
+                        if (string.IsNullOrEmpty(startTime.FindChild<Text>(string.Empty).text))
+                        {
+                            ModalUtility.NormalModal("请先选择开始时间。");
+                            return;
+                        }
                         if ((dt - _tempStartTime).TotalMinutes < 3)
                         {
                             ModalUtility.NormalModal("任务开始时间和结束时间间隔不能低于3分钟。");
@@ -310,10 +314,10 @@ namespace ObvaZa
         /// </summary>
         void RandomMakeInfo()
         {
-            // Draws Amount distinct questions of the chosen type. Each drawn item is removed from
-            // topicRound, so none repeats. The loop only ends if topicRound still holds enough
-            // questions of that type.
-            topicRound = data.GetData<ExTypeInfo>().TopicRound;
+            // Draws Amount distinct questions of the chosen type from a copy of the pool. Each drawn
+            // item is removed from topicRound, so none repeats. Drawing stops early once no question
+            // of that type is left.
+            topicRound = data.GetData<ExTypeInfo>().TopicRound.Where(x => x.TypeID == extypeinfo.type).ToList();
 
             taskInfo.TaskName = TaskName.text;
             // Recreated here, unlike in SelectMakeInfo, so a null list is fine on this path.
@@ -338,6 +342,7 @@ namespace ObvaZa
 
             for (int i = 0; i < extypeinfo.Amount; i++)
             {
+                if (topicRound.Count == 0) break;
                 while (true)
                 {
                     // Random.Range with ints excludes the upper bound, so the index stays inside
