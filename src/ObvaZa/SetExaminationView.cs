@@ -173,6 +173,9 @@ namespace ObvaZa
 						SelectTypeNum.text = "/"+0;
 						layerTreeLst.Clear();
 						sis.Clear();
+						ssis.Clear();
+						stis.Clear();
+						selectedTopics.Clear();
 						tis.Clear();
 						ExamRange.Clear();
 						RandomPanel.gameObject.SetActive(true);
@@ -367,9 +370,9 @@ namespace ObvaZa
 			Debug.Log(s);
 			Debug.Log(RandomTypeNum.text);
 			// Returns true when the count exceeds the bank, not when it is valid. The limit is
-			// read back from the "/N" label, so "6" against "/5" gives true. int.Parse throws on
-			// an empty or non-numeric string.
-			if (int.Parse(s) > int.Parse(RandomTypeNum.text.Replace("/", string.Empty)))
+			// read back from the "/N" label, so "6" against "/5" gives true. An empty count gives
+			// false; int.Parse throws on a non-numeric string.
+			if (!string.IsNullOrEmpty(s) && int.Parse(s) > int.Parse(RandomTypeNum.text.Replace("/", string.Empty)))
 			{
 				return true;
 			}
@@ -419,7 +422,7 @@ namespace ObvaZa
 			}
 			else
 			{
-				if (!string.IsNullOrEmpty(RandomSingleScore.text))
+				if (!string.IsNullOrEmpty(RandomSingle.text))
 				{
 					single = int.Parse(RandomSingle.text);
 				}
@@ -434,7 +437,7 @@ namespace ObvaZa
 		{
 			if (isRandom)
 			{
-				if (!string.IsNullOrEmpty(RandomSingleScore.text))
+				if (!string.IsNullOrEmpty(RandomSingle.text))
 				{
 					single = int.Parse(RandomSingle.text);
 				}
@@ -475,7 +478,7 @@ namespace ObvaZa
 
 			SelectSingle.onValueChanged.AddListener((s) =>
 			{
-				SingleChanged(s, SelectScoreText);
+				SingleScoreChanged(s, SelectScoreText, false);
 				SetScoreText(false);
 			});
 
@@ -517,8 +520,12 @@ namespace ObvaZa
 			});
 
 			RandomTypeAdd.onClick.AddListener(() => {
-				// topics stays null until GetAssessInfos returns; ToList on null throws
-				// ArgumentNullException. The item gets a copy of topics but the live layerTreeLst.
+				// topics stays null until GetAssessInfos returns; no item is added before then.
+				// The item gets a copy of topics but the live layerTreeLst.
+				if (topics == null)
+				{
+					return;
+				}
 				TypeItem ti = new TypeItem(dicId1Topic, layerTreeLst, topics.ToList<TopicInfo>());
 
 				tis.Add(ti);
@@ -707,7 +714,7 @@ namespace ObvaZa
 						}
 					}
 
-					RefreshExamRange(layerTree);
+					RefreshExamRange(layerTreeLst);
 
 					RandomTypeNum.text = "/" + SetTypeNum(RandomType.value + 1);
 					SetTypeNumS(ExamRange);
@@ -816,7 +823,7 @@ namespace ObvaZa
 							}
 						}
 					}
-					RefreshExamRange(layerTree);
+					RefreshExamRange(layerTreeLst);
 					RefreshSelectedTopics(ExamRange);
 
 
@@ -902,7 +909,7 @@ namespace ObvaZa
 
 			Create.onClick.AddListener(() => {
 				// Every added select type item must have a nonzero score.
-				if (!SelectsInv(stis))
+				if (string.IsNullOrEmpty(SelectSingleScore.text) || !SelectsInv(stis))
 				{
 					ModalUtility.NormalModal("请核对试卷信息！！！");
 					return;
@@ -912,7 +919,7 @@ namespace ObvaZa
 				o.TopicRound = selectedTopics.ToList<TopicInfo>();
 				o.ExamRound = layerTreeLst;
 				o.type = SelectType.value + 1;
-				// int.Parse and float.Parse here throw if the label or the score input is empty.
+				// int.Parse here throws if the label is empty; the score input is checked above.
 				o.Amount = int.Parse(UnityUtility.FindChild<Text>(SelectSingle, "SelectedTopicNum").text);
 				o.Score = float.Parse(SelectSingleScore.text);
 				o.isRandom = false;
@@ -1038,8 +1045,8 @@ namespace ObvaZa
 		{
 			// Reads the InputField's child Text (what is displayed), not its text property. Every
 			// added type item must stay within its own "/N" label and have a score above zero. An
-			// empty label throws.
-			if (int.Parse(UnityUtility.FindChild<Text>(RandomSingle, "Text").text) > int.Parse(RandomTypeNum.text.Replace("/", string.Empty)))
+			// empty count is rejected; an empty label throws.
+			if (string.IsNullOrEmpty(UnityUtility.FindChild<Text>(RandomSingle, "Text").text) || int.Parse(UnityUtility.FindChild<Text>(RandomSingle, "Text").text) > int.Parse(RandomTypeNum.text.Replace("/", string.Empty)))
 			{
 				return false;
 			}
