@@ -25,7 +25,7 @@ namespace ObvaZa
 		{
 			base.Show();
 
-			rectTransform.GetComponent<Image>().sprite = Resources.Load<Sprite>(Application.streamingAssetsPath+ "AngleRebar");
+			rectTransform.GetComponent<Image>().sprite = Resources.Load<Sprite>("AngleRebar");
 		}
 	}
 
