@@ -126,7 +126,7 @@ public class ShowWebView : ScrollView, IAutomationField
         bool sendCookie = IsServerUrl(this.url);
         if (sendCookie)
         {
-            UniWebView.SetCookie(url, cookie);
+            UniWebView.SetCookie(this.url, cookie);
         }
         if (webView != null)
         {
@@ -154,10 +154,11 @@ public class ShowWebView : ScrollView, IAutomationField
             {
                 Debug.LogError("SetUnityEventResultCode : " + payload.resultCode);
             });
+            view.OnMessageReceived -= View_OnMessageReceived;
             view.OnMessageReceived += View_OnMessageReceived;
         };
         webView.OnShouldClose += WebView_OnShouldClose;
-        webView.Load(url);
+        webView.Load(this.url);
     }
 
     private bool IsServerUrl(string target)
@@ -408,7 +409,7 @@ public class ShowWebView : ScrollView, IAutomationField
             view_a.backEnable = false;
             return;
         }
-        if (task.IsAritcleTask())
+        if (task != null && task.IsAritcleTask())
         {
             if (backMessage.Args.Count > 0)
             {
