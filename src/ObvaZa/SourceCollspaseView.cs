@@ -127,10 +127,9 @@ namespace ObvaZa
                     {
                         ModalUtility.ImageModal("当前有正在进行的下载任务请等候下载完成！是否跳转查看下载任务？", null, () =>
                         {
-                            // The layer's own list is replaced by a copy of the selection, so the
-                            // layer from this page's data now holds only the chosen points.
-                            layer.lst = needLoadLores.ToList();
-                            Controller.Call<Page>().ToLoadMovieView(this, DataModel.CreateDatas(layer));
+                            // A separate layer carries a copy of the selection, so the layer from
+                            // this page's data keeps its own groups.
+                            Controller.Call<Page>().ToLoadMovieView(this, DataModel.CreateDatas(CreateLoadLayer(layer)));
                         }, () =>
                         {
                         });
@@ -140,16 +139,14 @@ namespace ObvaZa
                     // with no network the click does nothing.
                     if (Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork)
                     {
-                        layer.lst = needLoadLores.ToList();
-                        Controller.Call<Page>().ToLoadMovieView(this, DataModel.CreateDatas(layer));
+                        Controller.Call<Page>().ToLoadMovieView(this, DataModel.CreateDatas(CreateLoadLayer(layer)));
 
                     }else
                     if (Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork)
                     {
                         ModalUtility.ImageModal("当前使用移动网络是否确认下载？", null, () =>
                         {
-                            layer.lst = needLoadLores.ToList();
-                            Controller.Call<Page>().ToLoadMovieView(this, DataModel.CreateDatas(layer));
+                            Controller.Call<Page>().ToLoadMovieView(this, DataModel.CreateDatas(CreateLoadLayer(layer)));
                         }, () =>
                         {
                         });
@@ -171,6 +168,16 @@ namespace ObvaZa
             });
         }
         private HashSet<Layer> needLoadLores = new HashSet<Layer>();
+
+        private Layer CreateLoadLayer(Layer layer)
+        {
+            Layer loadLayer = new Layer();
+            loadLayer.id = layer.id;
+            loadLayer.sid = layer.sid;
+            loadLayer.name = layer.name;
+            loadLayer.lst = needLoadLores.ToList();
+            return loadLayer;
+        }
 
 
         void ChangeToLoad(bool state)
@@ -233,6 +240,7 @@ namespace ObvaZa
                 {
 
                     lstindex++;
+                    int nodeIndex = lstindex - 1;
                     // Each node is built in its own queued step, so nodes appear over several
                     // frames, and sourceitem and the search list fill in gradually.
                     CoroutineUtility.CoolStart(() =>
@@ -278,7 +286,7 @@ namespace ObvaZa
                             }
                         };
 
-                        child.transform.SetSiblingIndex(posindex);
+                        child.transform.SetSiblingIndex(nodeIndex);
 
                         // Dictionary.Add throws on a duplicate name, which also skips the
                         // search-list add; only the first node with a given name is searchable.
