@@ -146,10 +146,9 @@ namespace ObvaZa
         void FlushTime()
         {
             System.DateTime now = System.DateTime.Now;
-            // "t" gives the first letter of the AM/PM designator and \M adds a literal M, so "AM"
-            // counts as morning and any other result as afternoon. HH is 24-hour, e.g. 14:05 shows
-            // "下午 14:05".
-            string tmp_str = (now.ToString("t\\M") == "AM") ? "上午" : "下午";
+            // An hour below 12 counts as morning and any other hour as afternoon. HH is 24-hour,
+            // e.g. 14:05 shows "下午 14:05".
+            string tmp_str = (now.Hour < 12) ? "上午" : "下午";
             time.text = tmp_str + " " + now.ToString("HH:mm");
         }
     }
