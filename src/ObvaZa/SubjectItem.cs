@@ -314,6 +314,7 @@ namespace BralaDor
         {
 
             GameObject.DestroyImmediate(bodytrs[index].gameObject);
+            bodytrs.RemoveAt(index);
         }
 
         public void Clear()
