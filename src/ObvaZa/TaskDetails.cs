@@ -462,6 +462,13 @@ namespace ObvaZa
 
 			ClassLabel.FindChild<Text>().text = "班级信息：" + taskInfo.ClassName;
 
+			// ArtIDs is reordered together with LorePointIDs so the two lists stay parallel.
+			if (taskInfo.ArtIDs != null && taskInfo.ArtIDs.Count() == taskInfo.LorePointIDs.Count)
+			{
+				var arts = Enumerable.Range(0, taskInfo.LorePointIDs.Count).OrderBy(k => taskInfo.LorePointIDs[k]).Select(k => taskInfo.ArtIDs[k]).ToList();
+				for (int i = 0; i < arts.Count; i++)
+					taskInfo.ArtIDs[i] = arts[i];
+			}
 			taskInfo.LorePointIDs.Sort(); //by id
 
 			SourceSqlDataMger.Instance.Get((LayerTree[] datas) =>
