@@ -458,6 +458,10 @@ namespace ObvaZa
                         string url = string.Format("/PersonalData/{0}/Class_{1}/TestTask_{2}/{3}.option",
                             UserMger.Ins.User.ID, taskInfo.Cid, TaskID, info.AssessID);
                         TempAssessInfo option = BralaDor.RabbitUtility.LoadObject<TempAssessInfo>(url, false);
+                        if (option == null)
+                        {
+                            continue;
+                        }
                         temps.Add(option);
                         // When a question ID repeats, only its first stored answer is used for
                         // scoring. All entries still go into the upload.
@@ -474,6 +478,8 @@ namespace ObvaZa
                         {
                             Controller.Call<Routes>().GetAssessInfosByIDs(new int[0], (assessInfo) =>
                              {
+                                 int expected = assessInfo.Count();
+                                 Action finish = null;
                                  foreach (AssessInfo info in assessInfo)
                                  {
                                      List<string> l_tasInfo = new List<string>();
@@ -525,8 +531,14 @@ namespace ObvaZa
                                          {
                                              lb.Add(false);
                                          }
+                                         if (finish != null && lb.Count == expected)
+                                         {
+                                             finish();
+                                         }
                                      });
                                  }
+                                 finish = () =>
+                                 {
                                  if (lb.Contains(false))
                                  {
                                      Debug.LogError("上传延时成绩出错");
@@ -556,6 +568,11 @@ namespace ObvaZa
                                      {
                                          Debug.Log(rd);
                                      });
+                                 }
+                                 };
+                                 if (lb.Count == expected)
+                                 {
+                                     finish();
                                  }
                              });
                         }
