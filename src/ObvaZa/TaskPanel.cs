@@ -708,6 +708,7 @@ namespace ObvaZa
             Controller.Call<Routes>().GetTaskFilterClass(UserMger.Ins.User.IdentityType, UserMger.Ins.User.ID, (datas) =>
             {
                 GameObject obj = ClassItems.GetChild(0).gameObject;
+                dicClass.Clear();
                 if (datas.Length == 0)
                 {
                     AddNullItem(ClassItems, obj);
