@@ -114,8 +114,9 @@ namespace ObvaZa
 								 }
 							 }
 						 });
-				// Subscribed again on every page finish, so a page loaded twice adds the handler
-				// twice.
+				// Re-subscribed on every page finish; the previous subscription is removed first so
+				// the handler is attached only once.
+				view.OnMessageReceived -= MessageReceived;
 				view.OnMessageReceived += MessageReceived;
 			};
 			this.view.OnShouldClose += (view) =>
@@ -225,7 +226,8 @@ namespace ObvaZa
 			if (message.Args != null)
 			{
 				// Resources of these kinds trigger an in-page notice instead of opening.
-				if (message.Args["kind"] == "rabbit-hd" || message.Args["kind"] == "rabbit-hdk")
+				string kind;
+				if (message.Args.TryGetValue("kind", out kind) && (kind == "rabbit-hd" || kind == "rabbit-hdk"))
 				{
 					Debug.LogError(message.Path);
 					Debug.LogError("openInfoModal");
