@@ -120,7 +120,7 @@ namespace ObvaZa
                     // gives a 180 s axis.
                     if (maxUseTime < 300)
                     {
-                        float dec = Mathf.Ceil((float)maxUseTime / 60) * 60;
+                        float dec = Mathf.Max(1, Mathf.Ceil((float)maxUseTime / 60)) * 60;
                         foreach (var info in sii)
                         {
                             var slider3 = new VerticalSliderItem(info.value / dec, info.name, isPercent, VerticalSliderType.Time,dec);
@@ -135,13 +135,13 @@ namespace ObvaZa
                         // Up to 18000 s the axis is in minutes rounded up to a multiple of 5, e.g.
                         // 1000 s gives 20 m.
                         int dec = (int)Mathf.Ceil((float)maxUseTime / 300) * 5;
-                        // Here slidervalue is passed unscaled while the text converts seconds to
-                        // minutes.
-                        SetSliderValue(slidervalue, SSController.GetValue(slidervalue / 60));
+                        // Here slidervalue is scaled to the minute axis while the text converts
+                        // seconds to minutes.
+                        SetSliderValue(slidervalue / (dec * 60), SSController.GetValue(slidervalue / 60));
                         SetLeft(dec, "m");
                         foreach (var info in sii)
                         {
-                            var slider3 = new VerticalSliderItem(info.value / 60, info.name, isPercent, VerticalSliderType.Time,dec);
+                            var slider3 = new VerticalSliderItem(info.value / (dec * 60), info.name, isPercent, VerticalSliderType.Time,dec);
                             slider3.Created(this.Content, slider3.Show);
                             val3 += info.value;
                         }
@@ -155,7 +155,7 @@ namespace ObvaZa
                         SetLeft(dec, "h");
                         foreach (var info in sii)
                         {
-                            var slider3 = new VerticalSliderItem(info.value / 3600, info.name, isPercent, VerticalSliderType.Time,dec);
+                            var slider3 = new VerticalSliderItem(info.value / (dec * 3600), info.name, isPercent, VerticalSliderType.Time,dec);
                             slider3.Created(this.Content, slider3.Show);
                             val3 += info.value;
                         }
