@@ -191,7 +191,9 @@ namespace ObvaZa
         /// </summary>
         public static void ClearView()
         {
-            foreach (View item in viewPool)
+            List<View> items = new List<View>();
+            foreach (View item in viewPool) items.Add(item);
+            foreach (View item in items)
             {
                 if(item != null && item.Name != "MainView")
                 {
@@ -398,6 +400,7 @@ namespace ObvaZa
                     View _view = null;
                     if (viewPool.size != 0) _view = viewPool.Peek();
                     else _view = null;
+                    bufferPool.Remove(_buff);
                     viewPool.Add(_buff);
                     if (onViewPoolChange != null)
                         onViewPoolChange();
@@ -446,6 +449,11 @@ namespace ObvaZa
                 }
             }
             ShareView _share = view as ShareView;
+            if (_share == null)
+            {
+                BlocksRaycasts(true);
+                return view;
+            }
             try
             {
                 // Once the new page is showing, the page beneath is hidden and input restored.
