@@ -92,6 +92,7 @@ namespace ObvaZa
             }
 
             TaskInfo currentTask = data.GetData<TaskInfo>();
+            watched.Add(video);
 
             Controller.Call<Routes>().GetPercentage(info =>{
                 percentageInfo.array = info;
@@ -100,6 +101,8 @@ namespace ObvaZa
                 float score = (int)(10 * percentageInfo.rateDic[2]);
                 // Example: a rate of 0.35 gives 3, and 1 of 2 videos watched gives 1.5. videos is
                 // only set once GetVideoCount has answered.
+                if (videos == null)
+                    return;
                 float rate = (float)watched.Count / (float)videos.Length;
                 score *= rate;
                 int uid = UserMger.Ins.User.ID;
@@ -180,7 +183,7 @@ namespace ObvaZa
 
             // videos is filled only when the script returns result code "0"; the payload is a
             // comma-separated list, and GetUrl cleans each entry.
-            webview.EvaluateJavaScript("GetVideoCount()", payload=>{
+            webview.OnPageFinished += (view, statusCode, pageUrl) => view.EvaluateJavaScript("GetVideoCount()", payload=>{
                 Debug.LogError("GetVideoCount : " + payload.resultCode);
                 if (payload.resultCode.Equals("0"))
                 {
@@ -222,7 +225,7 @@ namespace ObvaZa
             {
                 //销毁前一个webview并重新创建显示  
                 GameObject.Destroy(webview);
-                CreateWebView(message.Path);
+                CreateWebView(message.RawMessage);
             }
         }
 
