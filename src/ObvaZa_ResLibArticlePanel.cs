@@ -35,6 +35,7 @@ public class ResLibArticlePanel : ResLibSourceView,IAutomationField
         if (string.IsNullOrEmpty(name))
         {
             LstData.Clear();
+            page = 1;
             this.ArticlePanel.downFlushData = true;
             LoadNormalData();
             return;
@@ -81,16 +82,19 @@ public class ResLibArticlePanel : ResLibSourceView,IAutomationField
         // just this batch.
         this.ArticlePanel.infinity.SetAmount(LstData.Count);
         this.ArticlePanel.infinity.Init();
-        this.ArticlePanel.infinity.updateChildrenCallback += delegate(int index, Transform trans)
-        {
-            // Indexes past the loaded data are left unbound.
-            if (LstData.Count >= index + 1)
-            {
-                ArticleInfoItem ApI = new ArticleInfoItem(trans.gameObject, DataModel.CreateDatas(LstData[index]));
-            }
-        };
+        this.ArticlePanel.infinity.updateChildrenCallback -= UpdateArticleChild;
+        this.ArticlePanel.infinity.updateChildrenCallback += UpdateArticleChild;
         if (onDataLoaded != null)
             onDataLoaded();
+    }
+
+    private void UpdateArticleChild(int index, Transform trans)
+    {
+        // Indexes past the loaded data are left unbound.
+        if (LstData.Count >= index + 1)
+        {
+            ArticleInfoItem ApI = new ArticleInfoItem(trans.gameObject, DataModel.CreateDatas(LstData[index]));
+        }
     }
 
     /// <summary>
