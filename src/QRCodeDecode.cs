@@ -68,6 +68,7 @@ public class QRCodeDecode : MonoBehaviour {
         td.orginalc = text.GetPixels32();
         td.W = text.width;
         td.H = text.height;
+        Destroy(text);
         int wxh = td.W * td.H;
 
         td.targetbyte = new byte[wxh];
