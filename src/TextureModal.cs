@@ -230,6 +230,7 @@ public class TextureModal : ViewItem
 			MainTexture.SetNativeSize();
 			float num = MainTexture.rectTransform.sizeDelta.x / MainTexture.rectTransform.sizeDelta.y;
 			MainTexture.rectTransform.sizeDelta = new Vector2(720f, 720f / num);
+			ahp.GetComponent<ImageScrollRect>().RefreshOriginalSize();
 			Resources.UnloadUnusedAssets();
 			GC.Collect();
 			DoLoading(isLoading: false);
