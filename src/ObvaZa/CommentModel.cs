@@ -271,6 +271,11 @@ namespace ObvaZa
                 this.Placeholder.text = "写评论";
             }
         }
+        public override void Destroy()
+        {
+            RabbitUtility.RemoveUpdate(Update);
+            base.Destroy();
+        }
         public override void Back()
         {
             Vector2 size = ViewWrapper.GetCurrentSize();
