@@ -1320,7 +1320,7 @@ namespace ObvaZa
             if (GMaxTime < 300)
             {
                 unit = "秒";
-                maxTime = (int)Mathf.Ceil(GMaxTime / 60) * 60;
+                maxTime = Mathf.Max(1, (int)Mathf.Ceil(GMaxTime / 60)) * 60;
                 trnValue = maxTime;
             }
             if (GMaxTime > 300 && GMaxTime < 18000)
