@@ -189,7 +189,7 @@ namespace ObvaZa
 
         /// <summary>
         /// Sends only net changes: a like if the last toggle was on, and a follow call only when
-        /// the toggle differs from the starting state.
+        /// the toggle differs from the state last sent.
         /// </summary>
         void SendDynamicInfo()
         {
@@ -206,6 +206,7 @@ namespace ObvaZa
                         Debug.LogError("点赞失败");
                     }
                 });
+                likeClick = 0;
             }
 
             if (!isAttention && AttentionToggle.isOn)
@@ -226,6 +227,7 @@ namespace ObvaZa
                     Debug.LogError("取消成功");
                 });
             }
+            isAttention = AttentionToggle.isOn;
         }
 
         /// <summary>
