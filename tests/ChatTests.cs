@@ -108,6 +108,15 @@ namespace Tests
                     Post(app, teacher, "addeachchat", "otheruid", "2", "content", "Yes, at nine.");
                 Assert.True(PlayerLoop.RunUntil(() => Bubbles("ChatSingleView", "ChatOtherItem").Length == 1, 8f));
                 Assert.Equal("Yes, at nine.", Bubbles("ChatSingleView", "ChatOtherItem")[0]);
+
+                // A message the teacher sends just before the student's own still arrives with the next poll.
+                app.Lines("wait 1.1");
+                using (var teacher = Device(app, "13900000001", "teacher123"))
+                    Post(app, teacher, "addeachchat", "otheruid", "2", "content", "Bring gloves.");
+                app.Lines("type UI/Views/ChatSingleView/Buttom/InputField Thanks", "click UI/Views/ChatSingleView/Buttom/EnterBtn");
+                Assert.True(PlayerLoop.RunUntil(() => Bubbles("ChatSingleView", "ChatUserItem").Length == 2, 10f));
+                Assert.True(PlayerLoop.RunUntil(() => Bubbles("ChatSingleView", "ChatOtherItem").Length == 2, 8f));
+                Assert.Equal(new[] { "Yes, at nine.", "Bring gloves." }, Bubbles("ChatSingleView", "ChatOtherItem"));
             }
         }
 

@@ -59,7 +59,8 @@ namespace Tests
         [Fact]
         public void TeacherCreatesAClass()
         {
-            using (var app = new App(Seed()))
+            // Grades are listed by name, so the first one shown is 2023 (ID 7).
+            using (var app = new App(s => { Seed()(s); s.Store.Add("grades", new JObject { ["ID"] = 7, ["Name"] = "2023" }); }))
             {
                 app.LogIn("13900000001", "teacher123");
                 app.Lines("click UI/Views/MainView/Bottom/navTabs/Class", "wait 1");
@@ -71,6 +72,7 @@ namespace Tests
                 JObject made = app.Server.Store.Table("classes").Single(c => (string)c["ClassName"] == "Masonry 2025");
                 Assert.Equal(1, (int)made["TeaID"]);
                 Assert.Equal(1, (int)made["Sid"]);
+                Assert.Equal(7, (int)made["GradeID"]);
                 Assert.Equal("Masonry 2025管理", GameObject.Find("Title").transform.Find("current").GetComponent<Text>().text);
                 Assert.Equal("1" + made["ID"], GameObject.Find("ClassID").GetComponent<Text>().text);
             }

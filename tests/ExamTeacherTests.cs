@@ -124,6 +124,24 @@ namespace Tests
             }
         }
 
+        /// <summary>A random paper sent from the settings' Next and refused for its missing name draws its questions again when sent with one.</summary>
+        [Fact]
+        public void ARandomPaperRefusedOnceIsSentWithItsQuestions()
+        {
+            using (var app = new App())
+            {
+                SetColumnFormworkScope(app);
+                app.Lines("type " + Set + "RandomSingle 2", "type " + Set + "RandomSingleScore 5", "click " + Set + "Next", "wait 2");
+                Assert.True(app.Reach<SendExaminationView>());
+                string dump = app.Lines("toggle " + Send + "noTime", "toggle " + Send + "RightPanel/Viewport/Content/901_2", "click " + Send + "SaveAndSend", "wait 1", "dump");
+                Assert.Contains("请填写完整的信息.", dump);
+                app.Lines("click UI/Modal/sure", "type " + Send + "TaskName Formwork exam", "click " + Send + "SaveAndSend", "wait 2");
+                Assert.True(PlayerLoop.RunUntil(() => ViewWrapper.curView is MainView, 10f));
+                var task = app.Server.Store.Table("tasks").Single(t => (int)t["Tid"] == 1);
+                Assert.Equal(new[] { 1, 2 }, task["AssessInfos"].Select(a => (int)a["AssessID"]).OrderBy(x => x));
+            }
+        }
+
         [Fact]
         public void SendRefusesAStartThatIsNotLaterAndAPaperWithoutAName()
         {

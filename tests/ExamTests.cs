@@ -99,6 +99,8 @@ namespace Tests
                 SeedAnswered(s);
                 s.Store.FindById("tasks", 50)["StartTime"] = "2024-10-01 09:00:00";
                 s.Store.FindById("tasks", 50)["EndTime"] = "2024-10-02 09:00:00";
+                // Question 4 answered with both of its right options, A and C.
+                s.Store.Table("testresults")[0]["assess"][1]["Numbers"] = new JArray(0, 2);
             }))
             {
                 app.LogIn("13900000002", "student123");
@@ -111,7 +113,7 @@ namespace Tests
                 string dump = null;
                 Assert.True(PlayerLoop.RunUntil(() => (dump = app.Lines("dump")).Contains("正确答案：A,C"), 10f), dump);
                 Assert.Contains("我的答案：A</color>     <color=#3E963F>正确答案：A</color>\"", dump);
-                Assert.Contains("我的答案：A</color>     <color=#3E963F>正确答案：A,C</color>", dump);
+                Assert.Contains("我的答案：A,C</color>     <color=#3E963F>正确答案：A,C</color>", dump);
             }
         }
 

@@ -109,6 +109,11 @@ namespace Tests
                 }
                 Assert.Equal(new[] { "Article 11", "Article 12", "Article 13" }, Rows("Article", "InfoText"));
                 Assert.Equal(page * 13 / 10, height(), 1);
+                // An empty search lists the first page again.
+                Search(app, "");
+                list.verticalNormalizedPosition = 1;
+                app.Lines("wait 1");
+                Assert.Equal(new[] { "Bracing column forms", "Slab props spacing", "Striking slab forms" }, Rows("Article", "InfoText"));
             }
         }
 
@@ -225,7 +230,7 @@ namespace Tests
         [Fact]
         public void ATreesLorePointOpensUnderItsNamesWithItsContent()
         {
-            using (var app = new App())
+            using (var app = new App(App.Bought))
             {
                 app.LogIn("13900000002", "student123");
                 Assert.Contains("Text  text=\"Column formwork\"", app.Lines(Collapse.Append("dump").ToArray()));
@@ -234,6 +239,11 @@ namespace Tests
                 string dump = app.Lines("wait 2", "dump");
                 Assert.Contains("current  text=\"Formwork\\n<size=22>Column formwork</size>\"", dump);
                 Assert.Contains("TimeLong  text=\"时长 : 00:12\"", dump);
+                // Slab formwork's other material is offered beside its quiz.
+                app.Lines("back", "wait 1", "toggle UI/Views/SourceCollapseView/ViewPanel/Viewport/Content/Type/Items/1001/toggle");
+                Assert.True(app.Reach<LorelibView>());
+                app.Lines("wait 2", "click UI/Views/LorelibView/otherBtn");
+                Assert.True(app.Reach<OtherView>());
             }
         }
 
@@ -296,9 +306,13 @@ namespace Tests
                 // Reopened (查看下载), the download list shows its new, empty list.
                 Assert.Contains("当前没有正在缓存的知识点！", app.Lines("back", "wait 1", "click UI/Views/SourceCollapseView/LookLoadBtn", "wait 1", "dump"));
                 app.Lines("click UI/Modal/sure", "wait 1");
+                // The course opened again still lists both of its chapter's lore points.
+                string tree = app.Lines("back", "wait 1", "back", "wait 1", "click UI/Views/TwoLevelView/Grid/Item", "wait 2", "toggle UI/Views/SourceCollapseView/ViewPanel/Viewport/Content/Type/toggle", "wait 1", "dump");
+                Assert.Contains("Text  text=\"Column formwork\"", tree);
+                Assert.Contains("Text  text=\"Slab formwork\"", tree);
 
                 // Mine → 已下载知识点 lists it; tapping it opens the lore point.
-                app.Lines("back", "wait 1", "back", "wait 1", "back", "wait 1");
+                app.Lines("back", "wait 1", "back", "wait 1");
                 Assert.IsType<MainView>(ViewWrapper.curView);
                 string dump = app.Lines("click UI/Views/MainView/Bottom/navTabs/Mine", "wait 1", "click UI/Views/MainView/ViewPanel/MinePanel/div3/OwnedLore", "wait 1", "dump");
                 Assert.Contains("NameLabel  text=\"Slab formwork\"", dump);

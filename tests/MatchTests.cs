@@ -187,7 +187,9 @@ namespace Tests
                 // A post with a picture is kept and listed first, its picture served back.
                 string picked = System.IO.Path.Combine(app.DataPath, "picked.png");
                 System.IO.File.WriteAllBytes(picked, new Texture2D(8, 8).EncodeToPNG());
-                app.Lines("click InteractionBtn", "wait 3", "click UI/Views/ProductionShowView/ShowBtn", "wait 1", "click UI/Views/AddCommentView/pics/AddImageItem/Add");
+                // Shown again, the liked card says nothing about the like.
+                Assert.DoesNotContain("您已经点赞过此条动态！", app.Lines("click InteractionBtn", "wait 1", "dump"));
+                app.Lines("wait 2", "click UI/Views/ProductionShowView/ShowBtn", "wait 1", "click UI/Views/AddCommentView/pics/AddImageItem/Add");
                 DevMger.ins.OnPhotoPicked(picked);
                 app.Lines("type UI/Views/AddCommentView/InputField Props set out today.", "click UI/Views/AddCommentView/Submit", "wait 3");
                 string md5 = (string)app.Server.Store.Table("designs").Last()["Files"][0]["MD5"];
