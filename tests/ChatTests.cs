@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Class and single chat, comments and messages (issue 18): what one user sends, the other reads.</summary>
+    /// <summary>Class and single chat, comments and messages: what one user sends, the other reads.</summary>
     public class ChatTests
     {
         const string Panel1 = "UI/Views/MainView/ViewPanel/ClassPanel/ViewPanel/Viewport/Content/Panel1/ClassInfoItem/MainShow";

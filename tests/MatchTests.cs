@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Competitions, the production and major show, and individualization (issue 19).</summary>
+    /// <summary>Competitions, the production and major show, and individualization.</summary>
     public class MatchTests
     {
         static App Student(System.Action<PlatformServer.Server> more = null)

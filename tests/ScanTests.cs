@@ -13,7 +13,7 @@ namespace Tests
 {
     /// <summary>
     /// The scan jobs (the QR scan reading the camera's frame, the AR scan's found and lost targets),
-    /// the model view, the web view and its page messages, pay, share and uploads (issue 20).
+    /// the model view, the web view and its page messages, pay, share and uploads.
     /// </summary>
     public class ScanTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Feedback, help, about, version instruction, settings and the version notices (issue 21).</summary>
+    /// <summary>Feedback, help, about, version instruction, settings and the version notices.</summary>
     public class SystemTests
     {
         /// <summary>Not the first start (MinePanel.prefab gives the general-settings row, div4).</summary>

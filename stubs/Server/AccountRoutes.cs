@@ -1,4 +1,4 @@
-// Part of the replacement for the platform's web server: the account routes (issue 13) — phone codes,
+// Part of the replacement for the platform's web server: the account routes — phone codes,
 // register, bind, set and change password, edit the user's info, authorize a web login.
 using System;
 using System.IO;

@@ -1,5 +1,5 @@
 // Part of the replacement for the platform's web server: class and single chat, the comments of
-// designs (dynamics) and articles, and the user's messages (issue 18). Seed rows are in seed-chat.json.
+// designs (dynamics) and articles, and the user's messages. Seed rows are in seed-chat.json.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

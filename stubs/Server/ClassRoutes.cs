@@ -1,4 +1,4 @@
-// Part of the replacement for the platform's web server: the class routes (issue 14) — create, edit
+// Part of the replacement for the platform's web server: the class routes — create, edit
 // and delete a class, list a teacher's, a student's and a school's classes, apply, pass or refuse an
 // application, follow a class as a teacher, list and remove members.
 using System;

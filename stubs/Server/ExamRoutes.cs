@@ -1,5 +1,5 @@
 // Part of the replacement for the platform's web server: the routes of examinations, the question
-// bank, article and art examination questions, assessment scores and exam ranks (issue 16).
+// bank, article and art examination questions, assessment scores and exam ranks.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,5 @@
 // Part of the replacement for the platform's web server: the source and lore library, movies, lore
-// articles and the model looker's files (issue 17). Its seed is seed-library.json beside the
+// articles and the model looker's files. Its seed is seed-library.json beside the
 // program; the files of its sources are made from that seed into FilesDir/source, named by their
 // MD5 and type, and its other kept files (libraryfiles) under FilesDir.
 using System;

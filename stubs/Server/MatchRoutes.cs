@@ -1,5 +1,5 @@
 // Part of the replacement for the platform's web server: the routes of the competition, production
-// and major show and individualization screens (issue 19). Seed rows are in seed-match.json.
+// and major show and individualization screens. Seed rows are in seed-match.json.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,5 @@
 // Part of the replacement for the platform's web server: the routes of the QR and AR scans and the
-// model view, the web view's page messages and uploads (issue 20). Lore QR links live in the table
+// model view, the web view's page messages and uploads. Lore QR links live in the table
 // "loreqrcodes" (loreid, link, md5), materials' models in "itemmodels" (MatID and the ModelInfo
 // fields), scores a page sends in "taskloresourcedata", uploads in "files" (ID, md5, name, Url) with
 // their bytes under FilesDir/upload (and upload/ico), served by FileRoutes.

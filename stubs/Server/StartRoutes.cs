@@ -1,5 +1,5 @@
 // Part of the replacement for the platform's web server: the routes the app calls at start-up and
-// login (issue 12). Later issues add their own file like this one and one line in Server's constructor.
+// login. Each other group of routes has its own file like this one and one line in Server's constructor.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;

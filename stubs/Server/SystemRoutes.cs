@@ -1,5 +1,5 @@
 // Part of the replacement for the platform's web server: the routes of the feedback, about and
-// settings screens (issue 21). The version info (getapkinfo) is answered by StartRoutes.
+// settings screens. The version info (getapkinfo) is answered by StartRoutes.
 using System;
 using Newtonsoft.Json.Linq;
 

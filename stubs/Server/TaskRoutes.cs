@@ -1,4 +1,4 @@
-// Part of the replacement for the platform's web server: the routes of teaching tasks (issue 15):
+// Part of the replacement for the platform's web server: the routes of teaching tasks:
 // task types and source weights, making, changing, deleting and sending a task, the teacher's and
 // the student's task lists, the class task lists, the student's progress and the task rank.
 // Tables: tasks (TaskInfo rows, ID = TaskID), usertasks (Uid, Cid, TaskID: who received a task
