@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Sysice = System.IO;
 using RabbitSQLite;
 using RabbitSQLite.Rabbit;
 
