@@ -160,7 +160,7 @@ namespace ObvaZa
         {
             ModalUtility.InputModal(UnityUtility.FindChild<Text>(btn, "Label").text, (value) =>
             {
-                if (StringTool.StrAllChinese(value) || value.Length > 10)
+                if (StringTool.StrNotAllChinese(value) || value.Length > 10)
                 {
                     ModalUtility.Nonmodal("请输入10字内中文昵称！");
                     return;

@@ -178,7 +178,7 @@ namespace ObvaZa
                 // Valid only when the name is non-empty, every character passes IsChinese, and it
                 // has at most 10 characters. "张三" passes; "Tom" or an 11-character name fails and
                 // shows Tip.
-                if (StringTool.StrAllChinese(str) || str.Length > 10)
+                if (StringTool.StrNotAllChinese(str) || str.Length > 10)
                 {
                     nameInv = false;
                     Tip.gameObject.SetActive(true);

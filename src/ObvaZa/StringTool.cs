@@ -11,7 +11,7 @@ namespace ObvaZa
         /// RegexUtility.IsChinese; false only when every character passes. "张三" gives false, "张3"
         /// gives true.
         /// </summary>
-        public static bool StrAllChinese(string input)
+        public static bool StrNotAllChinese(string input)
         {
             if (string.IsNullOrEmpty(input))
             {
