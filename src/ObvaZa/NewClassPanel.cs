@@ -190,31 +190,11 @@ namespace ObvaZa
             // Teachers and students get paged items here.
             if (UserMger.Ins.User.IdentityType == IdentityType.Teacher)
             {
-                UpdateTeacherClass();
+                UpdateClassPage(CreateTeacherClassItem);
             }
             else if (UserMger.Ins.User.IdentityType == IdentityType.Student)
             {
-                UpdateStudentClass();
-            }
-        }
-
-        private void UpdateStudentClass()
-        {
-            int start = (page - 1) * 10;
-            if (page == maxPage)
-            {
-                return;
-            }
-            for (int i = start; i < page * 10; i++)
-            {
-                if (i < personClass.Length)
-                {
-                    CreateStudentClassItem(personClass[i]);
-                }
-                else
-                {
-                    maxPage = page;
-                }
+                UpdateClassPage(CreateStudentClassItem);
             }
         }
 
@@ -228,7 +208,8 @@ namespace ObvaZa
             });
         }
 
-        void UpdateTeacherClass()
+        /// <summary>Builds the current page of ten classes with createItem.</summary>
+        void UpdateClassPage(System.Action<ClassInfo> createItem)
         {
             int start = (page - 1) * 10;
             if (page == maxPage)
@@ -239,7 +220,7 @@ namespace ObvaZa
             {
                 if (i < personClass.Length)
                 {
-                    CreateTeacherClassItem(personClass[i]);
+                    createItem(personClass[i]);
                 }
                 else
                 {
