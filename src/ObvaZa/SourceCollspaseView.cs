@@ -209,8 +209,6 @@ namespace ObvaZa
             ViewPanel.content.Clear(true);
         }
 
-        int posindex;
-
         void InitializeData()
         {
 
@@ -303,11 +301,6 @@ namespace ObvaZa
 
 
                         #endregion
-
-                        posindex++;
-                        if (posindex == item.lst.Count - 1) {
-                            posindex = 0;
-                        }
                     });
 
                     // The hide call is queued once the last node of this group has been scheduled,
