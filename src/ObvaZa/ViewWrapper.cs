@@ -191,9 +191,7 @@ namespace ObvaZa
         /// </summary>
         public static void ClearView()
         {
-            List<View> items = new List<View>();
-            foreach (View item in viewPool) items.Add(item);
-            foreach (View item in items)
+            foreach (View item in viewPool.ToArray())
             {
                 if(item != null && item.Name != "MainView")
                 {
