@@ -82,13 +82,13 @@ public class ResLibArticlePanel : ResLibSourceView,IAutomationField
         // just this batch.
         this.ArticlePanel.infinity.SetAmount(LstData.Count);
         this.ArticlePanel.infinity.Init();
-        this.ArticlePanel.infinity.updateChildrenCallback -= UpdateArticleChild;
-        this.ArticlePanel.infinity.updateChildrenCallback += UpdateArticleChild;
+        this.ArticlePanel.infinity.updateChildrenCallback -= BindRow;
+        this.ArticlePanel.infinity.updateChildrenCallback += BindRow;
         if (onDataLoaded != null)
             onDataLoaded();
     }
 
-    private void UpdateArticleChild(int index, Transform trans)
+    private void BindRow(int index, Transform trans)
     {
         // Indexes past the loaded data are left unbound.
         if (LstData.Count >= index + 1)

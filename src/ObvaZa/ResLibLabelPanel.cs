@@ -78,14 +78,14 @@ namespace ObvaZa
 
             this.LabelPanel.infinity.SetAmount(LstData.Count);
             this.LabelPanel.infinity.Init();
-            this.LabelPanel.infinity.updateChildrenCallback -= UpdateLabelChild;
-            this.LabelPanel.infinity.updateChildrenCallback += UpdateLabelChild;
+            this.LabelPanel.infinity.updateChildrenCallback -= BindRow;
+            this.LabelPanel.infinity.updateChildrenCallback += BindRow;
 
             if (onDataLoaded != null)
                 onDataLoaded();
         }
 
-        private void UpdateLabelChild(int index, Transform trans)
+        private void BindRow(int index, Transform trans)
         {
             // Rows past the loaded labels are skipped. Each bound row gets both the image view
             // and the label itself.

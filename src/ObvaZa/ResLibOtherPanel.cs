@@ -70,14 +70,14 @@ namespace ObvaZa
             OnDataChange();
             this.OtherPanel.infinity.SetAmount(LstData.Count);
             this.OtherPanel.infinity.Init();
-            this.OtherPanel.infinity.updateChildrenCallback -= UpdateChildren;
-            this.OtherPanel.infinity.updateChildrenCallback += UpdateChildren;
+            this.OtherPanel.infinity.updateChildrenCallback -= BindRow;
+            this.OtherPanel.infinity.updateChildrenCallback += BindRow;
 
             if (onDataLoaded != null)
                 onDataLoaded();
         }
 
-        private void UpdateChildren(int index, Transform trans)
+        private void BindRow(int index, Transform trans)
         {
             if (LstData.Count >= index + 1)
             {
