@@ -43,8 +43,9 @@ namespace ObvaZa
                     case 0:
                         break;
                     case 1:
-                        // Every switch to tab 1 creates three more shelf items under
+                        // Every switch to tab 1 rebuilds the three shelf items under
                         // BookShelfPanel.
+                        BookShelfPanel.ClearImmediate();
                         FlushBookShelfPanel(BookShelfPanel);
                         break;
                     default:
