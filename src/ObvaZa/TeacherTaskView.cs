@@ -365,14 +365,16 @@ namespace ObvaZa
                             // dp.Finished may fire after the overview tab has already been shown.
                             // isFinished latches the first time it fires, so later visits to the
                             // overview draw the buttons at once instead of waiting for an event
-                            // that has already happened.
+                            // that has already happened. One handler waits, and it draws only
+                            // while the overview is still the open tab.
                             if (isFinished)
                                 CreateTestTaskButtons();
                             else
-                                dp.Finished += () =>
+                                dp.Finished = () =>
                                 {
                                     isFinished = true;
-                                    CreateTestTaskButtons();
+                                    if (NavTags.ActiveItem() == item)
+                                        CreateTestTaskButtons();
                                 };
                         }
                         else
@@ -602,7 +604,7 @@ namespace ObvaZa
                 // Mean number of knowledge points learned per student in the class.
                 info.equalValue = (float)GetLoreNum(arr) / arr.Length;
                 info.classname = curClass.Value.ClassName;
-                info.heighestValue = (float)(from x in datas where x.LorePointID.Length == x.TotalLoreCount select x).Count() / arr.Length;
+                info.heighestValue = (float)(from x in arr where x.LorePointID.Length == x.TotalLoreCount select x).Count() / arr.Length;
                 items.Add(info);
                 value += info.equalValue;
             }
