@@ -761,7 +761,7 @@ namespace ObvaZa
                 {
                     var correctRate = GetCorrectRate();
                     scoreInfo = new AssessScoreInfo();
-                    scoreInfo.score = 100;
+                    scoreInfo.totalScore = 100;
                     scoreInfo.correctRate = correctRate;
                     var score = scoreInfo.totalScore * correctRate;
                     Debug.Log(
@@ -883,9 +883,9 @@ namespace ObvaZa
 
             var taskid = taskInfo.TaskID;
             var tid = sourceInfo.tid;
-            // Recomputed from percentageInfo, so that must be present here. A total of 35 at a 0.6
+            // The total set at Initialize (0 without a percentageInfo). A total of 35 at a 0.6
             // rate sends 21, along with the picks as JSON.
-            float totalScore = (int)(10f * percentageInfo.rateDic[7]);
+            float totalScore = scoreInfo.totalScore;
             totalScore *= correctRate;
             var result = RabbitJson.ToJson(temps);
 
