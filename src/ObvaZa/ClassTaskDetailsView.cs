@@ -135,11 +135,14 @@ public class ClassTaskDetailsView : ShareView, IAutomationField
 
         Controller.Call<Routes>().GetClassTypeTaskInfo(cid, type, tasks =>
         {
-            // Keeps only the entries whose TaskID the server returned for this type. An entry is
-            // added once per matching server task, so a repeated TaskID adds it repeatedly.
+            // Of this type, keeps only the entries whose TaskID the server returned; other types
+            // stay for their own details. An entry is added once per matching server task, so a
+            // repeated TaskID adds it repeatedly.
             List<TaskInfo> tmpinfos = new List<TaskInfo>();
             foreach (var infoitem in list.list)
             {
+                if (infoitem.TaskType != type)
+                    tmpinfos.Add(infoitem);
                 foreach (ClassTaskInfo taskitem in tasks)
                 {
                     if (infoitem.TaskID == taskitem.TaskID)
