@@ -510,6 +510,7 @@ namespace ObvaZa
             }
             if (selectedCourse != null)
             {
+                data.RemoveData(data.GetData<CourseMenuInfo>());
                 data.AddData(selectedCourse);
             }
             else
@@ -520,9 +521,8 @@ namespace ObvaZa
             GetNewInfo(task);
             NewTaskInfo taskinfos = data.GetData<NewTaskInfo>();
             if (taskinfos != null)
-                taskinfos = taskInfo;
-            else
-                data.AddData(taskInfo);
+                data.RemoveData(taskinfos);
+            data.AddData(taskInfo);
             BralaDor.Controller.Call<Page>().ToCopySelectLorePoint(this, data);
         }
         void GetNewInfo(TaskInfo task)
