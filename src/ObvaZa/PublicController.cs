@@ -632,12 +632,11 @@ namespace ObvaZa
                     //判断更新
                     if (serverInfo.Hash != localInfo.Hash)
                     {
-                        File.WriteAllText(jsonPath, json);
-
                         Require.WebDownLoad(serverFileName,
                             data =>
                             {
                                 Debug.Log(serverFileName + " Bundle is load!");
+                                File.WriteAllText(jsonPath, json);
                                 File.WriteAllBytes(fileName, data);
 
                                 // The bundle is only loaded, and therefore only pooled, when there
