@@ -13,7 +13,7 @@ public class SMSAuthInfo:SQLTable
     public string country;
     [DataType(SQLType.TEXT)]
     public string type;
-    [DataType(SQLType.INTEGER)]
+    [DataType(SQLType.TEXT)]
     public string phoneNumber;
     [DataType(SQLType.TEXT)]
     public string checkRecordId;
