@@ -1027,7 +1027,7 @@ namespace ObvaZa
 		}
 
 		/// <summary>
-		/// Moves selectedTopics into a new set with the same entries and returns a list snapshot.
+		/// Moves the selectedTopics still in infos into a new set and returns a list snapshot.
 		/// Anything still holding the old set keeps it.
 		/// </summary>
 		private List<TopicInfo> RefreshSelectedTopics(List<TopicInfo> infos)
@@ -1035,7 +1035,8 @@ namespace ObvaZa
 			HashSet<TopicInfo> temp = new HashSet<TopicInfo>();
 			foreach (TopicInfo info in selectedTopics)
 			{
-				temp.Add(info);
+				if (infos.Exists(x => x.AssessID == info.AssessID))
+					temp.Add(info);
 			}
 			selectedTopics = temp;
 			return selectedTopics.ToList<TopicInfo>();		
