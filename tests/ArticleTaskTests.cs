@@ -24,7 +24,7 @@ namespace Tests
         }
 
         /// <summary>Taps the active option whose label reads text; a handler's exception is logged as Unity's event system does.</summary>
-        static void Pick(string text)
+        internal static void Pick(string text)
         {
             var label = Object.FindObjectsOfType<Text>().First(t => t.text == text && t.gameObject.activeInHierarchy);
             try { label.GetComponentInParent<Toggle>().isOn = true; }

@@ -88,16 +88,20 @@ namespace Tests
                 app.Lines("click UI/Views/MainView/Bottom/navTabs/Task", "wait 1", "click Text", "wait 1",
                     "select UI/Views/TaskView/taskType 5", "click UI/Views/TaskView/Next", "wait 1");
                 Assert.True(app.Reach<SetExaminationView>());
-                app.Lines("toggle " + Set + "NavTags/Select", "click " + Set + "SelectSubjectSelect", "wait 1",
-                    "toggle UI/Views/ExaminationCollapseView/SourceCollapse/Items/3/Items/Node/toggle",
-                    "click UI/Views/ExaminationCollapseView/SourceCollapse/Items/Button/Button", "wait 1");
-                Assert.True(app.Reach<SetExaminationView>());
                 const string Right = "UI/Views/ExaminationSelectTopcis/RightPanel/Viewport/Content/";
-                app.Lines("click " + Set + "SelectTopics", "wait 2",
+                string[] pick = { "click " + Set + "SelectSubjectSelect", "wait 1",
+                    "toggle UI/Views/ExaminationCollapseView/SourceCollapse/Items/3/Items/Node/toggle",
+                    "click UI/Views/ExaminationCollapseView/SourceCollapse/Items/Button/Button", "wait 1",
+                    "click " + Set + "SelectTopics", "wait 2",
                     "toggle " + Right + "Column formwork/Items/TopicItem/Toggle", "toggle " + Right + "Slab formwork/Items/TopicItem/Toggle",
-                    "click UI/Views/ExaminationSelectTopcis/Next", "wait 1");
+                    "click UI/Views/ExaminationSelectTopcis/Next", "wait 1" };
+                app.Lines("toggle " + Set + "NavTags/Select");
+                app.Lines(pick);
                 Assert.True(app.Reach<SetExaminationView>());
                 Assert.Contains("SelectedTopicNum  text=\"2\"", app.Lines("dump"));
+                // The course row deleted takes its picks with it; picked again, they are kept.
+                Assert.Contains("SelectedTopicNum  text=\"0\"", app.Lines("click " + Set + "SelectSubjectContent/SelectSubjectItem/SubjectDelete", "wait 1", "dump"));
+                app.Lines(pick);
                 app.Lines("type " + Set + "SelectSingleScore 10", "click " + Set + "Create", "wait 1",
                     "type " + Send + "TaskName Formwork picks", "toggle " + Send + "noTime", "click " + Send + "Save", "wait 1",
                     "click UI/ImageModal/cancel", "wait 2");
@@ -107,6 +111,21 @@ namespace Tests
                 Assert.Equal(new[] { 1, 3 }, task["AssessInfos"].Select(a => (int)a["AssessID"]).OrderBy(x => x));
                 Assert.All(task["AssessInfos"], a => Assert.Equal(10f, (float)a["Score"]));
                 Assert.Empty(app.Server.Store.Table("usertasks"));
+            }
+        }
+
+        /// <summary>The overview shown again before the answers are in draws its buttons once, when they arrive.</summary>
+        [Fact]
+        public void TheSentExamsOverviewDrawsItsButtonsOnce()
+        {
+            using (var app = new App(ExamTests.SeedAnswered))
+            {
+                app.LogIn("13900000001", "teacher123");
+                app.Lines("click UI/Views/MainView/Bottom/navTabs/Task", "wait 1", "click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico");
+                Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("Canvas/UI/Views/TeacherTaskView/NavTags/Item(1)") != null, 5f));
+                string dump = app.Lines("toggle UI/Views/TeacherTaskView/NavTags/Item(1)", "toggle UI/Views/TeacherTaskView/NavTags/Item", "wait 3", "dump");
+                output.WriteLine(dump);
+                Assert.Single(dump.Split('\n'), l => l.Contains("text=\"任务名称\""));
             }
         }
 

@@ -23,7 +23,7 @@ namespace Tests
         }
 
         /// <summary>The exam, answered by student 2 in a minute: A (right) to question 1, A alone to question 4 (A and C): 10.</summary>
-        static void SeedAnswered(PlatformServer.Server s)
+        internal static void SeedAnswered(PlatformServer.Server s)
         {
             SeedExam(s);
             s.Store.Add("testresults", JObject.Parse(@"{""TaskID"": 50, ""Uid"": 2, ""UseTime"": 60, ""TotalScore"": 10,

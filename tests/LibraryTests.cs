@@ -184,6 +184,22 @@ namespace Tests
             }
         }
 
+        /// <summary>An article's quiz outside a task is scored on the device, out of 100.</summary>
+        [Fact]
+        public void AnArticlesQuizOutsideATaskIsScoredOutOfAHundred()
+        {
+            using (var app = Tab("Article"))
+            {
+                app.Lines("click UI/Views/SourceLibView/Panels/Article/ArticlePanel/Viewport/Content/Row1/InfoText", "wait 1", "page uniwebview://assessgroup?mode=0");
+                Assert.True(app.Reach<AssessView>());
+                PlayerLoop.RunFor(1);
+                ArticleTaskTests.Pick("A.Props and bearers");
+                ArticleTaskTests.Pick("A.Clean");
+                string dump = app.Lines("click UI/Views/AssessView/Content/AssessPanel/Contents/Viewport/Content/Subject/submit/Button", "wait 1", "dump");
+                Assert.Contains("<size=60>50.0</size>", dump);
+            }
+        }
+
         /// <summary>
         /// The article page's model link opens the looker on model 951: its catalogue's chapters
         /// are listed, and a chapter shows its introduction.

@@ -131,7 +131,7 @@ namespace Tests
         [Fact]
         public void TeacherSeesTheClassTaskList()
         {
-            using (var app = new App(DoneTask))
+            using (var app = new App(s => { DoneTask(s); QuizTask(s, 11); }))
             {
                 app.LogIn("13900000001", "teacher123");
                 // Class 11 (the second of the teacher's classes), its study details, the type 学+练.
@@ -143,6 +143,11 @@ namespace Tests
                 dump = app.Lines("click TaskTitle", "wait 2", "click UI/Views/TaskListView/Content/TaskItem/Ico", "wait 2", "dump");
                 log.WriteLine(dump);
                 Assert.Contains("Percentage  text=\"<size=24>50.0%</size>\"", dump);
+                // The next type's details still list its own task.
+                dump = app.Lines("back", "wait 1", "back", "wait 1", "back", "wait 1", "click UI/Views/ClassTaskView/Grid/ClassTaskSmallItem[1]", "wait 2",
+                    "click TaskTitle", "wait 2", "dump");
+                log.WriteLine(dump);
+                Assert.Contains("Task  text=\"Slab quiz\"", dump);
             }
         }
 
@@ -173,6 +178,21 @@ namespace Tests
                 dump = app.Lines("dump");
                 Assert.Contains("Label  text=\"Formwork 2024\"", dump);
                 Assert.Contains("Text  text=\"Zhang Wei\"", dump);
+            }
+        }
+
+        [Fact]
+        public void TheOverviewOfTwoClassesCountsEachClassOnItsOwn()
+        {
+            // DoneTask, also sent to class 901, whose one student (2) is done: 100 there, 50 in class 11.
+            using (var app = new App(s => { DoneTask(s); s.Store.Add("usertasks", new Newtonsoft.Json.Linq.JObject { ["TaskID"] = 7, ["Cid"] = 901, ["Uid"] = 2 }); }))
+            {
+                app.LogIn("13900000001", "teacher123");
+                TaskTab(app);
+                string dump = app.Lines("click UI/Views/MainView/ViewPanel/TaskPanel/Panel1/TaskItem/Ico", "wait 3", "dump");
+                log.WriteLine(dump);
+                // Each class's completed students over its own size: 1 of 2, and 1 of 1.
+                Assert.Matches("班级知识点学习个数统计图[\\s\\S]*?HighestTitle  text=\"0.5\"[\\s\\S]*?HighestTitle  text=\"1\"", dump);
             }
         }
 
@@ -314,6 +334,27 @@ namespace Tests
                 log.WriteLine(dump);
                 Assert.True(ViewWrapper.curView is ArticleTaskDetails);
                 Assert.Contains("ArticleName  text=\"Slab props spacing\"", dump);
+            }
+        }
+
+        [Fact]
+        public void AnotherCoursePickedAfterGoingBackShowsItsOwnLorePoints()
+        {
+            // A second course, Site Works (20), with its chapter Scaffolds.
+            using (var app = new App(s =>
+            {
+                s.Store.Add("coursemenus", Newtonsoft.Json.Linq.JObject.Parse(@"{""CourseID"": 20, ""Name"": ""Site Works"", ""Type"": ""dir"", ""Sid"": 1}"));
+                s.Store.Add("loremenus", Newtonsoft.Json.Linq.JObject.Parse(@"{""ID"": 200, ""CourseID"": 20, ""Name"": ""Scaffolds"", ""Uid"": 1, ""PID"": 0, ""Dir"": ""mychapter"", ""CType"": ""dir""}"));
+            }))
+            {
+                app.LogIn("13900000001", "teacher123");
+                TaskTab(app);
+                string dump = app.Lines("click Text", "wait 1", "select UI/Views/TaskView/sourceType 1", "click UI/Views/TaskView/Next", "wait 1",
+                    "toggle UI/Views/CopySelectCourse/Grid/CheckBox", "click UI/Views/CopySelectCourse/Next", "wait 1", "back", "wait 1",
+                    "toggle UI/Views/CopySelectCourse/Grid/CheckBox[1]", "click UI/Views/CopySelectCourse/Next", "wait 1", "dump");
+                log.WriteLine(dump);
+                Assert.Contains("Text  text=\"Scaffolds\"", dump);
+                Assert.DoesNotContain("Text  text=\"Formwork\"", dump);
             }
         }
 
